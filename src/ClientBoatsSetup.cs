@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Model pools for fishing and docked boats.
+/// </summary>
+public class ClientBoatsSetup: MonoBehaviour
+{
+    public GameObject[] FishingBoatModels;
+    public GameObject[] DockedBoatModels;
+}

@@ -1,0 +1,13 @@
+namespace ClipperLib
+{
+	/// <summary>
+	/// Values are implicit, from 0 to 3 in declaration order.
+	/// </summary>
+	public enum PolyFillType
+	{
+		pftEvenOdd,
+		pftNonZero,
+		pftPositive,
+		pftNegative,
+	}
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// Example:
+/// Battle quest completed.
+/// </summary>
+public class GameActionBattleQuestComplete : GameAction
+{
+    public GameActionBattleQuestComplete()
+    {
+
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace KingdomsClient
+{
+    /// <summary>
+    /// Holds no behaviour of its own.
+    /// </summary>
+    public class EditMenu : MonoBehaviour {
+
+    }
+}

@@ -1,0 +1,56 @@
+/// <summary>
+/// Values are implicit and follow declaration order; add new commands only at the end so existing
+/// values stay the same.
+/// </summary>
+public enum TutorialCommandType
+{
+	/// <summary>
+	/// 0 is the default value, so an unset command reads as None.
+	/// </summary>
+	None = 0,
+	RestorePoint,
+	SendMetrics,
+	LockCameraInput,
+	ClearSelection,
+	SpawnBanditCamp,
+	PrepBlacksmith,
+	SetDigsiteLocation,
+	DropWaterAfterSeconds,
+	MoveCameraToCell,
+	PanCameraToCell,
+	ForceSelectCell,
+	WaitSpecifiedTime,
+	WaitAdvisorDismissed,
+	WaitCellSelected,
+	WaitCellHeld,
+	WaitAvatarSetup,
+	WaitConstructionOf,
+	WaitCollectionOf,
+	WaitHighlightedButtonSelected,
+	WaitHighlightedArmyPanelSwordsmenSelected,
+	WaitHighlightedIconSelected,
+	WaitHighlightedPickupTaken,
+	WaitHighlightedSetupsPanelGroupTabSelected,
+	HighlightQuestPanel,
+	HighlightWorkerPanel,
+	HighlightPickup,
+	HighlightButton,
+	HighlightCell,
+	ShowAvatarPanel,
+	ShowObjectives,
+	ShowHighlights,
+	ShowAdvisorStory,
+	ShowAdvisorInstruction,
+	ShowLastCompletedObjectives,
+	WaitBattleResults,
+	ShowBattleResults,
+	SetNextArmyPanelPage,
+	AdvanceHonorLevel,
+	SetPlayerResource,
+	ShowRegistrationPanel,
+	StartKingsPath,
+	StartHonorLevelQuests,
+	AwardAdvisor,
+	HighlightAdvisorIcon,
+	TutorialComplete,
+}
