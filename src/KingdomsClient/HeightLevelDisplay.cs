@@ -1,4 +1,3 @@
-using ClientRealm;
 using KingdomsRealm;
 using System.Collections.Generic;
 using UnityEngine;
