@@ -69,7 +69,7 @@ public class BattleStatsTracker
                              && ( pvpRank.Rank >= 15 );
 
         bool wasMissonBattleAtLeastChallenging = completedBattleInfo.WasMissionBattle
-                                              && ( (int)completedBattleInfo.Difficulty >= (int)BattleDifficulty.Challenging );
+                                              && ( (int)completedBattleInfo.Difficulty >= (int)DifficultyType.Challenging );
 
         int countIncrement = 1;
 
@@ -105,7 +105,7 @@ public class BattleStatsTracker
             {
                 MissionsWonCount += countIncrement;
 
-                if( (int)completedBattleInfo.Difficulty >= (int)BattleDifficulty.Brutal )
+                if( (int)completedBattleInfo.Difficulty >= (int)DifficultyType.Brutal )
                 {
                     int numTier3UnitsInArmy = 0;
 

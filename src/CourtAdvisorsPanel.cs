@@ -113,9 +113,9 @@ public class CourtAdvisorsPanel : KingdomsClient.GamePanel
 
     ConstructionCost AdvisorCost(int durationLevel)
     {
-        // Relies on the gold cost entries for advisors being consecutive from AdvisorPrice1Day,
+        // Relies on the gold cost entries for advisors being consecutive from Advisor1Day,
         // e.g. level 2 is the value two after it.
-        int goldCostType = (int)GoldCostType.AdvisorPrice1Day + durationLevel;
+        int goldCostType = (int)GoldCostType.Advisor1Day + durationLevel;
         int cost = ClientRealmState.BattleSystemSettings.GetGoldCost((GoldCostType)goldCostType);
         return new ConstructionCost(ResourceType.Gold, cost);
     }

@@ -7,5 +7,9 @@ public enum FinancesPanelGroupTabType
     Shop = 0,
     Exchange = 1,
     Voucher = 2,
-    Count = 3
+    Count = 3,
+    /// <summary>
+    /// Named by UIManager's shop-result check; no tab of the finances group has this type.
+    /// </summary>
+    Stats = 4
 }

@@ -105,10 +105,17 @@ public enum GatedContentType
     RateUs = 90,
     Tracking = 0x5b,
     CrestSetup = 0x5c,
-    Count = 0x5d,
     /// <summary>
-    /// None has the same value as Count (93), so the two compare equal and ToString may return
+    /// Heroes of the Decade prizes, given by HeroesOfTheDecade to the top pledgers and duellists.
+    /// </summary>
+    HotdGeneralPledgeTop = 0x5d,
+    HotdGeneralPledgeLevel = 0x5e,
+    HotdGeneralDuelTopMale = 0x5f,
+    HotdGeneralDuelTopFemale = 0x60,
+    Count = 0x61,
+    /// <summary>
+    /// None has the same value as Count (97), so the two compare equal and ToString may return
     /// either name.
     /// </summary>
-    None = 0x5d
+    None = 0x61
 }

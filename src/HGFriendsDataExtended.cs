@@ -1,4 +1,3 @@
-using Kingdoms;
 using KingdomsRealm;
 using UnityEngine;
 

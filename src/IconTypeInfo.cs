@@ -215,7 +215,7 @@ public static class IconTypeInfo
         // Relies on the first QuestRewardType values lining up numerically with ResourceType up to
         // Honour; the cast is only valid while the two enums keep the same order. Any later reward
         // type shows the Honour icon.
-        if (rewardType <= KingdomsRealm.QuestRewardType.Honour)
+        if (rewardType <= KingdomsRealm.QuestRewardType.Honor)
         {
             return GetIconSpriteName((ResourceType)rewardType);
         }

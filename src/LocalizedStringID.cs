@@ -3356,9 +3356,11 @@ public enum LocalizedStringID
     Notifiction_NoLogin_5,
     Notifiction_GameUpdate,
     Notifiction_Register,
+    Notifiction_ArchiveEntryEnds,
+    Can_Not_Build_In_River,
     /// <summary>
     /// This last member has no trailing comma. Add one before appending a new member here, which is
     /// the only place a new member can go without moving any existing value.
     /// </summary>
-    Notifiction_ArchiveEntryEnds
+    Advisors_Header_Extend
 }

@@ -3899,7 +3899,9 @@ public class LocalizedStringsEnglish
 "The game has been updated! Come and see what's changed.",
 "Register for a Total War account now and be awarded 50 Gold!",
 
-"The Kingdom has a new Champion and Saint Protector!"
+"The Kingdom has a new Champion and Saint Protector!",
+"Can't be built in a river",
+"Extend"
 
 	};
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using KingdomsClient;
 
 public class MastersAssignmentPanel : KingdomsClient.GamePanel
 {
@@ -168,7 +169,7 @@ public class MastersAssignmentPanel : KingdomsClient.GamePanel
             var assignedIcon = listItem.FindIncludingInactive("AssignedIcon").gameObject;
             NGUITools.SetActive(assignedIcon, isAssigned);
             var statusLabel = listItem.FindIncludingInactive("Status").GetComponent<UILabel>();
-            LocalizedStringID stringKey = isAssigned ? LocalizedStringID.Masters_Status_Assigned : LocalizedStringID.Masters_Status_Free;
+            LocalizedStringID stringKey = isAssigned ? LocalizedStringID.Masters_Status_Assigned : LocalizedStringID.Masters_Status_Unassigned;
             statusLabel.text = LanguageManager.GetLocalizedString(stringKey);
 
             var masterDetails = ClientRealmState.ClientRealm.BattleSystemSettings.GetMasterDetailsByType(masterType);

@@ -129,7 +129,7 @@ public static class NeighboursBonus
                     ? ChurchBonusValues
                     : MilitaryBuildingBonusValues;
                     
-                return (changeType == GridCellType.Church || cell.IsChurch) ? NeighboursBonusType.ChurchBonus : NeighboursBonusType.MilitaryBuildingBonus;
+                return (changeType == GridCellType.Church || cell.IsChurch) ? NeighboursBonusType.OrderCooldownBonus : NeighboursBonusType.UnitAttackBonus;
             }
         }
 
@@ -308,7 +308,7 @@ public static class NeighboursBonus
         // Clamped so that more than six neighbours could not index past the table.
         value = bonusIndex < 0 ? 0 : ChurchBonusValues[ Math.Min( ChurchBonusValues.Length - 1, bonusIndex ) ];
         
-        return bonusIndex >= 0 ? NeighboursBonusType.ChurchBonus : NeighboursBonusType.None;
+        return bonusIndex >= 0 ? NeighboursBonusType.OrderCooldownBonus : NeighboursBonusType.None;
     }
     
     private static HashSet<GridCellType> PresentMilitaryBuildingContributorTypes( KingdomsRealm.GridCell cell )
@@ -376,7 +376,7 @@ public static class NeighboursBonus
             
         value = activeBonusIndex < 0 ? 0 : MilitaryBuildingBonusValues[ activeBonusIndex ];
 
-        return activeBonusIndex >= 0 ? NeighboursBonusType.MilitaryBuildingBonus : NeighboursBonusType.None;
+        return activeBonusIndex >= 0 ? NeighboursBonusType.UnitAttackBonus : NeighboursBonusType.None;
     }
 
     private static HashSet<GridCellType> PresentTownResidenceContributorTypes( KingdomsRealm.GridCell cell )

@@ -14,4 +14,6 @@ public enum PowerType
 	TakeAim,
 	WarCry,
 	Count,
+	Swap,
+	Taunt,
 }

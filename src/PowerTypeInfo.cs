@@ -84,23 +84,23 @@ public static class PowerTypeInfo
         switch (powerType)
         {
             case PowerType.LastStand:
-                return LocalizedStringID.OrderSetup_LastStand_Rank_0_Description + rankIndex;
+                return LocalizedStringID.OrderSetup_LastStand_Rank1 + rankIndex;
             case PowerType.Overwhelm:
-                return LocalizedStringID.OrderSetup_Overwhelm_Rank_0_Description + rankIndex;
+                return LocalizedStringID.OrderSetup_Overwhelm_Rank1 + rankIndex;
             case PowerType.Reinforce:
-                return LocalizedStringID.OrderSetup_Reinforce_Rank_0_Description + rankIndex;
+                return LocalizedStringID.OrderSetup_Reinforce_Rank1 + rankIndex;
             case PowerType.ShieldWall:
-                return LocalizedStringID.OrderSetup_ShieldWall_Rank_0_Description + rankIndex;
+                return LocalizedStringID.OrderSetup_ShieldWall_Rank1 + rankIndex;
             case PowerType.Scout:
-                return LocalizedStringID.OrderSetup_Scout_Rank_0_Description + rankIndex;
+                return LocalizedStringID.OrderSetup_Scout_Rank1 + rankIndex;
             case PowerType.SlayThemAll:
-                return LocalizedStringID.OrderSetup_SlayThemAll_Rank_0_Description + rankIndex;
+                return LocalizedStringID.OrderSetup_SlayThemAll_Rank1 + rankIndex;
             case PowerType.Swarm:
-                return LocalizedStringID.OrderSetup_Swarm_Rank_0_Description + rankIndex;
+                return LocalizedStringID.OrderSetup_Swarm_Rank1 + rankIndex;
             case PowerType.TakeAim:
-                return LocalizedStringID.OrderSetup_TakeAim_Rank_0_Description + rankIndex;
+                return LocalizedStringID.OrderSetup_TakeAim_Rank1 + rankIndex;
             case PowerType.WarCry:
-                return LocalizedStringID.OrderSetup_WarCry_Rank_0_Description + rankIndex;
+                return LocalizedStringID.OrderSetup_WarCry_Rank1 + rankIndex;
         }
 
         return LocalizedStringID.None;

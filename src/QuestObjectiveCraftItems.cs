@@ -24,7 +24,7 @@ public class QuestObjectiveCraftItems : QuestObjective
             {
                 // Both checks are needed: a completed step with NONE quality is not counted, and
                 // neither is a quality step that is not completed.
-                if (completed.Quality != CraftingQuality.NONE && completed.IsCompleted)
+                if (completed.Quality != CraftingQualityType.None && completed.IsCompleted)
                 {
                     state.Counter = Math.Min(TargetCount, ++state.Counter);
                     if (state.Counter >= TargetCount)

@@ -30,8 +30,8 @@ public class RaidersInvadersPanel : KingdomsClient.GamePanel
         var isLooting = m_event.EventType == RaiderInvaderEventType.CompletesLooting;
 
         var title = isLooting
-            ? isRaider ? LocalizedStringID.RaiderLoot_Title : LocalizedStringID.InvaderLoot_Title
-            : isRaider ? LocalizedStringID.RaiderStart_Attack_Title : LocalizedStringID.InvaderStart_Attack_Title;
+            ? isRaider ? LocalizedStringID.CastleLooted_Title : LocalizedStringID.LandLooted_Title
+            : isRaider ? LocalizedStringID.RaidersAttack_Title : LocalizedStringID.InvadersAttack_Title;
         SetTitle(title);
 
         KingdomsClient.TransformHelpers.FindIncludingInactive(Transform, "Image").GetComponent<UISprite>().spriteName = isRaider ? "RE_enemy_raiders" : "RE_enemy_invaders";
@@ -47,8 +47,8 @@ public class RaidersInvadersPanel : KingdomsClient.GamePanel
 
         var infoText = KingdomsClient.TransformHelpers.FindIncludingInactive(infoTransform, "Text").GetComponent<UILabel>();
         var infoString = isLooting
-            ? LanguageManager.GetLocalizedString(isRaider ? LocalizedStringID.RaiderLoot_InProgress : LocalizedStringID.InvaderLoot_InProgress)
-            : string.Format(LanguageManager.GetLocalizedString(isRaider ? LocalizedStringID.VillagesBeingRaidedBy : LocalizedStringID.VillagesBeingInvadedBy), raiderInvaderEvent.LootPercent);
+            ? LanguageManager.GetLocalizedString(isRaider ? LocalizedStringID.RaidersLoot_Description : LocalizedStringID.InvadersLoot_Description)
+            : string.Format(LanguageManager.GetLocalizedString(isRaider ? LocalizedStringID.RaidersAttack_Description : LocalizedStringID.InvadersAttack_Description), raiderInvaderEvent.LootPercent);
         infoText.text = infoString;
 
         var bottomSectionTransform = KingdomsClient.TransformHelpers.FindIncludingInactive(Transform, "BottomSection");

@@ -33,4 +33,10 @@ public enum ResourceType
 	/// cannot hold it.
 	/// </summary>
 	Treasure = 0x00008000,
+	/// <summary>
+	/// Flag bits a pickup package may carry on top of its resource; masked off to get the
+	/// resource.
+	/// </summary>
+	SlaveFlag = 0x00010000,
+	IsGiftBit = 0x00020000,
 }

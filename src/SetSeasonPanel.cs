@@ -137,7 +137,7 @@ public class SetSeasonPanel : GamePanel
 	public override void Hide(bool fade = false)
 	{
 		// Skips cleanup when already hidden so repeated hides from the panel group do nothing.
-		if (m_state != PanelState.Hidden)
+		if (m_state != StateType.Hidden)
 		{
 			if (m_selectedSeasonButton != null)
 			{

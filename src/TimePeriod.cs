@@ -1,4 +1,3 @@
-using LibSystem;
 
 public static class TimePeriod
 {

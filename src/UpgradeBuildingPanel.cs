@@ -242,10 +242,10 @@ public class UpgradeBuildingPanel : GamePanel
             case LocalizedStringID.Upgrade_Blacksmith_Benefit1:
                 // The difference in collection value is multiplied by 10 before display. For
                 // example, 1.5 to 2.0 is shown as 5.
-                return string.Format(effectsString, (m_cell.TierCollectionValue(m_cell.Tier + 1) - m_cell.TierCollectionValue(m_cell.Tier)) * 10);
+                return string.Format(effectsString, (m_cell.TierCollectionValue(m_cell.Tier + 1, false) - m_cell.TierCollectionValue(m_cell.Tier, false)) * 10);
                 
             case LocalizedStringID.Upgrade_Tavern_Benefit1:
-                return string.Format(effectsString, (m_cell.TierCollectionValue(m_cell.Tier + 1) - m_cell.TierCollectionValue(m_cell.Tier)) * 10);
+                return string.Format(effectsString, (m_cell.TierCollectionValue(m_cell.Tier + 1, false) - m_cell.TierCollectionValue(m_cell.Tier, false)) * 10);
                 
             case LocalizedStringID.Upgrade_Tavern_Benefit2:
                 return string.Format(effectsString, m_cell.Tier + 1 + 1);
@@ -261,7 +261,7 @@ public class UpgradeBuildingPanel : GamePanel
                 return string.Format(effectsString, m_cell.GetActiveActionsLimit(m_cell.Tier + 1));
                 
             case LocalizedStringID.Upgrade_Farm_Benefit2:
-                return string.Format(effectsString, (ClientRealmState.GetStructureSetup(GridCellType.Crop).TierCollectionValue(m_cell.Tier + 1) - ClientRealmState.GetStructureSetup(GridCellType.Crop).TierCollectionValue(m_cell.Tier)) * 10);
+                return string.Format(effectsString, (ClientRealmState.GetStructureSetup(GridCellType.Crop).TierCollectionValue(m_cell.Tier + 1, false) - ClientRealmState.GetStructureSetup(GridCellType.Crop).TierCollectionValue(m_cell.Tier, false)) * 10);
                 
             case LocalizedStringID.Upgrade_Farm_Benefit3:
                 return string.Format(effectsString, m_cell.GetTierTrackingDistance(m_cell.Tier + 1) - m_cell.GetTierTrackingDistance(m_cell.Tier));
@@ -270,7 +270,7 @@ public class UpgradeBuildingPanel : GamePanel
                 return string.Format(effectsString, m_cell.GetActiveActionsLimit(m_cell.Tier + 1));
 
             case LocalizedStringID.Upgrade_WoodCutter_Benefit2:
-                return string.Format(effectsString, (ClientRealmState.GetStructureSetup(GridCellType.DecidForest).TierCollectionValue(m_cell.Tier + 1) - ClientRealmState.GetStructureSetup(GridCellType.DecidForest).TierCollectionValue(m_cell.Tier)) * 10);
+                return string.Format(effectsString, (ClientRealmState.GetStructureSetup(GridCellType.DecidForest).TierCollectionValue(m_cell.Tier + 1, false) - ClientRealmState.GetStructureSetup(GridCellType.DecidForest).TierCollectionValue(m_cell.Tier, false)) * 10);
 
             case LocalizedStringID.Upgrade_WoodCutter_Benefit3:
                 return string.Format(effectsString, m_cell.GetTierTrackingDistance(m_cell.Tier + 1) - m_cell.GetTierTrackingDistance(m_cell.Tier));

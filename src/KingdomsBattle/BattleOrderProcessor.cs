@@ -140,7 +140,7 @@ namespace KingdomsBattle
 			// A missing enemy ID is not rejected. It turns the order into a cancel of the range
 			// attack.
 			if (enemyUnit != null && (issuedSide == enemyUnit.Side || !unit.CanRangeAttackNow || !unit.CanRangeTarget(enemyUnit))) return;
-			unit.Army.StartUnitAction(enemyUnit != null ? UnitActionType.RangeAttack : UnitActionType.RangeAttackCancel);
+			unit.Army.StartUnitAction(enemyUnit != null ? UnitActionType.Fire : UnitActionType.StopFire);
 			unit.SetRangeAttackEnemy(enemyUnit);
 		}
 

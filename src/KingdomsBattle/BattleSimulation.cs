@@ -342,7 +342,7 @@ namespace KingdomsBattle
 				if (group == null)
 					continue;
 
-				for(int i = 0; i < (int) AnimType.Count; i++)
+				for(int i = 0; i < (int) BattleAnimCategoryType.Count; i++)
 				{
 					if (group.Categories[i] != null)
 						temp.Categories[i] = group.Categories[i];

@@ -42,15 +42,15 @@ namespace KingdomsBattle
 			// tutorial and per-unit steps still run.
 			if ((int) difficulty > 0 && !clientSurrendered)
 			{
-				result.ExperienceCounts[(int) ExperienceType.PvEWins] = clientWon && difficulty == DifficultyType.Normal ? 1 : 0;
-				result.ExperienceCounts[(int) ExperienceType.PvPWins] = clientWon && difficulty == DifficultyType.Challenging ? 1 : 0;
-				// Also counts on Challenging, so a challenging win sets both PvPWins and PvTWins.
-				result.ExperienceCounts[(int) ExperienceType.PvTWins] = clientWon && (int) difficulty >= (int)DifficultyType.Challenging ? 1 : 0;
-				result.ExperienceCounts[(int) ExperienceType.PvEDefeats] = clientWon ? 0 : 1;
-				result.ExperienceCounts[(int) ExperienceType.UnitDeaths] = enemyDeadUnitCount;
-				result.ExperienceCounts[(int) ExperienceType.PerfectParrying] = clientDeadUnitCount == 0 ? 1 : 0;
-				result.ExperienceCounts[(int) ExperienceType.Challenge] = isDuelBattle ? 1 : 0;
-				result.ExperienceCounts[(int) ExperienceType.Surrender] = opponentSurrendered ? 1 : 0;
+				result.ExperienceCounts[(int) ExperienceType.EasyVictory] = clientWon && difficulty == DifficultyType.Normal ? 1 : 0;
+				result.ExperienceCounts[(int) ExperienceType.MediumVictory] = clientWon && difficulty == DifficultyType.Challenging ? 1 : 0;
+				// Also counts on Challenging, so a challenging win sets both MediumVictory and HardVictory.
+				result.ExperienceCounts[(int) ExperienceType.HardVictory] = clientWon && (int) difficulty >= (int)DifficultyType.Challenging ? 1 : 0;
+				result.ExperienceCounts[(int) ExperienceType.Defeat] = clientWon ? 0 : 1;
+				result.ExperienceCounts[(int) ExperienceType.EnemyUnitKilled] = enemyDeadUnitCount;
+				result.ExperienceCounts[(int) ExperienceType.NoUnitsLost] = clientDeadUnitCount == 0 ? 1 : 0;
+				result.ExperienceCounts[(int) ExperienceType.HumanOpponent] = isDuelBattle ? 1 : 0;
+				result.ExperienceCounts[(int) ExperienceType.EnemyFled] = opponentSurrendered ? 1 : 0;
 	
 				// Points for each experience type are its configured value times its count.
 				for (int i = 0; i < result.ExperienceCounts.Length; i++)
@@ -75,9 +75,9 @@ namespace KingdomsBattle
 					int experienceCost = battleSystemSettings.GetUpgradeStatExperienceCost(swordsmenConfig, StatType.Attack);
 					// Replaces the win points with the cost of the swordsmen's next Attack
 					// upgrade.
-					result.ExperiencePoints[(int) ExperienceType.PvEWins] = result.ExperienceCounts[(int) ExperienceType.PvEWins] * experienceCost;
-					result.ExperiencePoints[(int) ExperienceType.PvPWins] = result.ExperienceCounts[(int) ExperienceType.PvPWins] * experienceCost;
-					result.ExperiencePoints[(int) ExperienceType.PvTWins] = result.ExperienceCounts[(int) ExperienceType.PvTWins] * experienceCost;
+					result.ExperiencePoints[(int) ExperienceType.EasyVictory] = result.ExperienceCounts[(int) ExperienceType.EasyVictory] * experienceCost;
+					result.ExperiencePoints[(int) ExperienceType.MediumVictory] = result.ExperienceCounts[(int) ExperienceType.MediumVictory] * experienceCost;
+					result.ExperiencePoints[(int) ExperienceType.HardVictory] = result.ExperienceCounts[(int) ExperienceType.HardVictory] * experienceCost;
 				}
 			}
 			

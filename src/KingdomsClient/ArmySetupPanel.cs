@@ -1052,7 +1052,7 @@ namespace KingdomsClient
 				return false;
 			}
 
-			if (ClientRealmState.CanUnitUpgradeRank(unit) == UpgradeStatus.Available)
+			if (ClientRealmState.CanUnitUpgradeRank(unit) == BattleSystemSetup.CanUpgradeMessageType.Possible)
 			{
 				return true;
 			}
@@ -1060,7 +1060,7 @@ namespace KingdomsClient
 			// Checks the first four StatType values in enum order.
 			for (var i = 0; i < 4; ++i)
 			{
-				if (m_clientRealm.BattleSystemSettings.CanUnitUpgradeStat(unit, (StatType) i) == UpgradeStatus.Available)
+				if (m_clientRealm.BattleSystemSettings.CanUnitUpgradeStat(unit, (StatType) i) == BattleSystemSetup.CanUpgradeMessageType.Possible)
 				{
 					return true;
 				}
@@ -1069,7 +1069,7 @@ namespace KingdomsClient
 			var unitSetup = m_clientRealm.BattleSystemSettings.GetUnitSetup(unit.Type, unit.TierIndex);
 			for (var i = 0; i < unitSetup.Skills.Length; ++i)
 			{
-				if (m_clientRealm.BattleSystemSettings.CanUnitUpgradeSkill(unit, i) == UpgradeStatus.Available)
+				if (m_clientRealm.BattleSystemSettings.CanUnitUpgradeSkill(unit, i) == BattleSystemSetup.CanUpgradeMessageType.Possible)
 				{
 					return true;
 				}

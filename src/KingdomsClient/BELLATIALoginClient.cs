@@ -38,7 +38,7 @@ namespace KingdomsClient
 			string address = m_authServerAddress;
 			address += "auth/resend_activation/" + email.ToLower();
 			
-			HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create( address);
+			HttpWebRequest webRequest = (HttpWebRequest)System.Net.WebRequest.Create( address);
 			webRequest.Timeout = m_defaultRequestTimeout;
 			webRequest.ContentType = "application/xml";
 			webRequest.Accept = "application/xml,application/xhtml+xml";
@@ -75,7 +75,7 @@ namespace KingdomsClient
 			string address = m_authServerAddress;
 			address += "auth/refresh/" + refreshToken;
 			
-			WebRequest webRequest = WebRequest.Create(address);
+			System.Net.WebRequest webRequest = System.Net.WebRequest.Create(address);
 			webRequest.Timeout = m_defaultRequestTimeout;
 			webRequest.Headers.Add("Accept: application/xml");
 			webRequest.ContentType = "application/xml;charset=UTF-8";
@@ -130,7 +130,7 @@ namespace KingdomsClient
 				url += "&session=" + session;
 			}
 			
-			HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(url);
+			HttpWebRequest webRequest = (HttpWebRequest)System.Net.WebRequest.Create(url);
 			webRequest.Timeout = m_defaultRequestTimeout;
 			webRequest.Accept = "application/xml,application/xhtml+xml,text/html;text/plain;application/json";
 			webRequest.UserAgent = "TWD Kingdoms Client";
@@ -161,7 +161,7 @@ namespace KingdomsClient
 
 		public override void RefreshSession(string session)
 		{
-			HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create( "http://" + m_loginServerAddress + "/v2/?login.c&order=refreshsession&session=" + session + "&version=" + 117);
+			HttpWebRequest webRequest = (HttpWebRequest)System.Net.WebRequest.Create( "http://" + m_loginServerAddress + "/v2/?login.c&order=refreshsession&session=" + session + "&version=" + 117);
 			
 			webRequest.Timeout = m_defaultRequestTimeout;
 			webRequest.Accept = "application/xml,application/xhtml+xml,text/html;text/plain;application/json";
@@ -193,7 +193,7 @@ namespace KingdomsClient
 
 		public override void StartTrial()
 		{
-			HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create( "http://" + m_loginServerAddress + "/v2/?login.c&order=registernewtrial&version="+117.ToString()+"&username=trial");
+			HttpWebRequest webRequest = (HttpWebRequest)System.Net.WebRequest.Create( "http://" + m_loginServerAddress + "/v2/?login.c&order=registernewtrial&version="+117.ToString()+"&username=trial");
 			
 			webRequest.Timeout = m_defaultRequestTimeout;
 			webRequest.Accept = "application/xml,application/xhtml+xml,text/html;text/plain;application/json";
@@ -225,7 +225,7 @@ namespace KingdomsClient
 
 		public override void ContinueTrial(string token)
 		{
-			HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create( "http://" + m_loginServerAddress + "/v2/?login.c&order=continuetrial"+"&version="+117+"&username="+ClientProfile.TrialUserName+"&order=continuetrial");
+			HttpWebRequest webRequest = (HttpWebRequest)System.Net.WebRequest.Create( "http://" + m_loginServerAddress + "/v2/?login.c&order=continuetrial"+"&version="+117+"&username="+ClientProfile.TrialUserName+"&order=continuetrial");
 
 			webRequest.Timeout = m_defaultRequestTimeout;
 			webRequest.Accept = "application/xml,application/xhtml+xml,text/html;text/plain;application/json";
@@ -257,7 +257,7 @@ namespace KingdomsClient
 
 		public override void GetBattleServerAddress( string session )
 		{
-			HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create( "http://" + m_loginServerAddress + "/v2/?request.c&order=getbattlebox&session=" + Client.ClientSettings.SessionID);
+			HttpWebRequest webRequest = (HttpWebRequest)System.Net.WebRequest.Create( "http://" + m_loginServerAddress + "/v2/?request.c&order=getbattlebox&session=" + Client.ClientSettings.SessionID);
 			
 			webRequest.Timeout = m_defaultRequestTimeout;
 			webRequest.Accept = "application/xml,application/xhtml+xml,text/html;text/plain;application/json";
@@ -289,7 +289,7 @@ namespace KingdomsClient
 
 		public override void GetRealmServerAddress(string session)
 		{
-			HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create( "http://" + m_loginServerAddress + "/v2/?request.c&order=getrealmbox&session=" + Client.ClientSettings.SessionID);
+			HttpWebRequest webRequest = (HttpWebRequest)System.Net.WebRequest.Create( "http://" + m_loginServerAddress + "/v2/?request.c&order=getrealmbox&session=" + Client.ClientSettings.SessionID);
 			
 			webRequest.Timeout = m_defaultRequestTimeout;
 			webRequest.Accept = "application/xml,application/xhtml+xml,text/html;text/plain;application/json";
@@ -365,7 +365,7 @@ namespace KingdomsClient
 				url += "&guid=" + guid;
 			}
 			
-			HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create( url );
+			HttpWebRequest webRequest = (HttpWebRequest)System.Net.WebRequest.Create( url );
 			webRequest.Timeout = m_defaultRequestTimeout;
 			webRequest.Accept = "application/xml,application/xhtml+xml,text/html;text/plain;application/json";
 			webRequest.UserAgent = "TWD Kingdoms Client";
@@ -433,7 +433,7 @@ namespace KingdomsClient
 			
 			byte[] loginXmlByteArray = Encoding.UTF8.GetBytes( loginXmlString );
 			
-			WebRequest webRequest = WebRequest.Create(address);
+			System.Net.WebRequest webRequest = System.Net.WebRequest.Create(address);
 			webRequest.Timeout = m_defaultRequestTimeout;
 			webRequest.ContentType = "application/xml;charset=UTF-8";
 			webRequest.Method = "POST";

@@ -98,21 +98,21 @@ namespace KingdomsClient
 			}
 		}
 
-		public void ShowPower(KingdomsBattle.PowerType powerType = KingdomsBattle.PowerType.Count)
+		public void ShowPower(PowerType powerType = PowerType.Count)
 		{
 			foreach (ButtonsBattlePanelButton button in m_buttons)
 			{
 				// Artillery buttons have no power, so showing powers never changes them.
-				if (button.PowerType != KingdomsBattle.PowerType.None)
+				if (button.PowerType != PowerType.None)
 				{
-					button.Show(powerType == KingdomsBattle.PowerType.Count || powerType == button.PowerType);
+					button.Show(powerType == PowerType.Count || powerType == button.PowerType);
 				}
 			}
 		}
 
 		//----------------------------------------------------------------------
 
-		private void AddButton(Transform masterButtonTransform, KingdomsBattle.PowerType powerType, ArmyView army)
+		private void AddButton(Transform masterButtonTransform, PowerType powerType, ArmyView army)
 		{
 			ButtonsBattlePanelButton button = CreateButton(masterButtonTransform);
 			KingdomsBattle.Power power = army.Model.GetPower(powerType);

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
-using KingdomsShared;
-using KingdomsTypes;
 using KingdomsBattle;
 
 
@@ -598,7 +596,7 @@ namespace KingdomsClient
             CrestCreate();
             // The first argument is true when the local player is on the right.
             BattlefieldView = new BattlefieldView(!(LocalClientID == 0), localSeason, Simulation.Battlefield,
-                (LocalClientID == 0 ? SideType.LEFT : SideType.RIGHT),
+                (LocalClientID == 0 ? SideType.Left : SideType.Right),
                 m_leftCrestRenderTexture, m_leftArmyColour, m_leftArmySoldierColour,
                 m_rightCrestRenderTexture, m_rightArmyColour, m_rightArmySoldierColour);
                                                             
@@ -796,7 +794,7 @@ namespace KingdomsClient
                     // An empty result with no last operation counts as a failed realm address
                     // request. It is retried up to 5 times, and after that the error path runs. A
                     // successful result resets the retry count.
-                    if (string.IsNullOrEmpty(result.ReturnValue) && result.LastOperation == BELLATIALoginClient.Operation.None)
+                    if (string.IsNullOrEmpty(result.ReturnValue) && result.LastOperation == LoginClient.OperationType.None)
                     {
                         if (m_getRealmServerAddressRetries < 5)
                         {

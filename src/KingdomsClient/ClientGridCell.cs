@@ -170,11 +170,11 @@ namespace KingdomsClient
                 case GridCellType.Grass:
                     return LocalizedStringID.Grass_Name;
                 case GridCellType.PineForest:
-                    return burnt ? LocalizedStringID.Pine_Forest_Burnt_Name : LocalizedStringID.PineForestTerrain_Name;
+                    return burnt ? LocalizedStringID.Pine_Trees_Burnt_Name : LocalizedStringID.Pine_Trees_Name;
                 case GridCellType.DecidForest:
-                    return burnt ? LocalizedStringID.Decid_Forest_Burnt_Name : LocalizedStringID.DecidForestTerrain_Name;
+                    return burnt ? LocalizedStringID.Oak_Trees_Burnt_Name : LocalizedStringID.Birch_Trees_Name;
                 case GridCellType.Crop:
-                    return burnt ? LocalizedStringID.Crop_Burnt_Name : LocalizedStringID.Crop_Name;
+                    return burnt ? LocalizedStringID.Wheat_Burnt_Name : LocalizedStringID.Wheat_Name;
                 case GridCellType.Base:
                     return LocalizedStringID.Keep_Name;
                 case GridCellType.Farm:

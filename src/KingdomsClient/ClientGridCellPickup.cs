@@ -1,6 +1,5 @@
 using KingdomsRealm;
 using System.Collections.Generic;
-using ResourceType = global::ResourceType;
 using UnityEngine;
 
 namespace KingdomsClient

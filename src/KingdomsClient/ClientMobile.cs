@@ -97,7 +97,7 @@ namespace KingdomsClient
 		{
 			while (true)
 			{
-				Token token = ParsingHelpers.ReadTokenChar<Token>(reader);
+				Token token = (Token)ParsingHelpers.ReadTokenChar<Token>(reader);
 				switch (token)
 				{
 					case Token.Common:

@@ -10,7 +10,7 @@ namespace KingdomsClient {
 		/// The time is the deposit's base seconds times the quarry's seasonal modifier. Example: 60
 		/// s × 1.5 = 90 s. Any other type, including NONE, gives 0.
 		/// </summary>
-		public override float ExtractionTime (SeasonType season, GridCellType extractableType = GridCellType.NONE)
+		public override float ExtractionTime (SeasonType season, GridCellType extractableType = GridCellType.None)
 		{
 			float seasonalModifier = ClientRealmState.SeasonalExtractionTimeModifier (season, GridCellType.Quarry);
 			int extractionTime = 0;

@@ -203,7 +203,7 @@ namespace KingdomsClient
             if (m_loginClient != null) {
                 var result = m_loginClient.Update();
                 if (result != null) {
-                    if (result.Result == LoginClient.ResultType.Success)
+                    if (result.Result == LoginClient.ReturnCode.Success)
                         ParseLoginClientResult(result);
                     else if (ClientRealmState.TutorialActive || result.LastOperation == LoginClient.OperationType.RefreshSession) { //si es el tutorial o fue la salida del reset me voy a la misma
                         ReturnToLogin(result.GetErrorMessage(Client.Instance.LanguageManager));
@@ -560,7 +560,7 @@ namespace KingdomsClient
                 Client.Instance.QueueTransactionAuthorizationMessage(TransactionAuthorizationType.None);
             }
             else
-                Client.Instance.QueueTransactionAuthorizationMessage(authorized ? TransactionAuthorizationType.Authorized : TransactionAuthorizationType.NotAuthorized);
+                Client.Instance.QueueTransactionAuthorizationMessage(authorized ? TransactionAuthorizationType.UserValidated : TransactionAuthorizationType.UserDeclined);
         }
 
         public void TakeScreenShot() {

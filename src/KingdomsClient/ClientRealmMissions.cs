@@ -1,5 +1,4 @@
 using KingdomsRealm;
-using BattleSystemSetup=KingdomsRealm.BattleSystemSetup;
 
 namespace KingdomsClient {
     public class ClientRealmMissions : SharedRealmMissions

@@ -717,7 +717,7 @@ namespace KingdomsClient
         }
 
         // Try to pan the realm camera between locations
-        public bool TryPanCamera(Vector3 target, float time, float zoom = -1.0f, RealmCamera.OnCameraPanComplete onPanComplete = null)
+        public bool TryPanCamera(Vector3 target, float time = 1.0f, float zoom = -1.0f, RealmCamera.OnCameraPanComplete onPanComplete = null)
         {
             return m_realmCamera.TryBeginPan(target, time, zoom, onPanComplete, false);
         }
@@ -867,9 +867,9 @@ namespace KingdomsClient
                 // two higher neighbours, no dry neighbour at equal level and no adjacent harbour.
                 if ((!cell.HasWater && !cell.IsActiveDam) ||
                     cell.Neighbours.Count != 6 ||
-                    cell.GetHigherNeighbourCount(includeDam: false) <= 1 ||
+                    cell.GetHigherNeighbourCount(false) <= 1 ||
                     cell.DryEqualLevelNeighbourCount > 0 ||
-                    cell.HasNeigbouringType(GridCellType.Harbour, includeRestricted: false))
+                    cell.HasNeigbouringType(GridCellType.Harbour, false))
                 {
                     continue;
                 }
@@ -940,11 +940,11 @@ namespace KingdomsClient
                 ClientProfile.GetRealmCameraInfo(userName, out position, out zoom);
                 m_realmCamera.Set(position, zoom);
             }
-            if (m_regionGrid.HasExpanded)
+            if (ClientRegionGrid.HasExpanded)
             {
                 // Pan into the next area
                 TryPanCamera(lastOpenedRegionCenter, 2.0f, 1.0f);
-                m_regionGrid.HasExpanded = false;
+                ClientRegionGrid.HasExpanded = false;
             }
         }
 
@@ -1106,7 +1106,7 @@ namespace KingdomsClient
                 {
                     UpdateCameraBoundariesAndPosition(ClientRegionGrid, ClientRegionGrid.HasExpanded);
                     ClientRegionGrid.Dirty = false;
-                    m_regionGrid.HasExpanded = false;
+                    ClientRegionGrid.HasExpanded = false;
 
                     RegenerateClouds();
 
@@ -1168,7 +1168,7 @@ namespace KingdomsClient
             {
                 // If cell has pickup, try to take it
                 if (CellHasCollectablePickups(cell)
-                    || UIManager.CellHasActionIcon(cell, StructureControlButtonType.CraftingReminder.ToString()))
+                    || UIManager.CellHasActionIcon(cell, IconType.CraftingReminder.ToString()))
                 {
                     // Don't take pickups when panel for upgrade options is open
                     if (UIManager.GamePanelManager.ActiveOptionsPanel == null ||
@@ -1210,7 +1210,7 @@ namespace KingdomsClient
                                     // item menu. Otherwise a finished or failed craft forces the
                                     // selection and opens the post-crafting panel.
                                     if (!UIManager.GamePanelManager.ConstructionPopupActive &&
-                                        UIManager.CellHasActionIcon(cell, StructureControlButtonType.CraftingReminder.ToString()) &&
+                                        UIManager.CellHasActionIcon(cell, IconType.CraftingReminder.ToString()) &&
                                         ClientCraftingManager.HasCraftingItemOnCell(cell))
                                     {
                                         UIManager.GamePanelManager.TryShowCraftingItemMenuPanel(cell);
@@ -2175,11 +2175,11 @@ namespace KingdomsClient
                         break;
 
                     case "NonExclusiveCellActions":
-                        InitialiseNonExclusiveCellActions(reader, bReplay: false);
+                        InitialiseNonExclusiveCellActions(reader, serverData: false);
                         break;
 
                     case "ExclusiveCellActions":
-                        InitialiseExclusiveCellActions(reader, bReplay: false);
+                        InitialiseExclusiveCellActions(reader, serverData: false);
                         break;
 
                     case "UnitsHealingTimers":
@@ -3149,7 +3149,7 @@ namespace KingdomsClient
         void SetTopPanelResourcesText()
         {
             // Smaller than ResourceType.MaximumResourceID. The rest are not shown or not used
-            for (int resource = 0; resource < (int)ResourceType.MaximumResourceID; ++resource)
+            for (int resource = 0; resource < (int)ResourceType.Count; ++resource)
             {
                 ResourceType resourceType = (ResourceType)resource;
                 switch (resourceType)
@@ -3889,7 +3889,7 @@ namespace KingdomsClient
                 UnlockedPortraitAttributeCount = realmState.TotalUnlockedPortraitAttributesCount(true);
 
                 // Don't include the default army slot
-                for (int i = (int)GatedContentType.SecondArmySlot; i <= (int)GatedContentType.FifthArmySlot; i++)
+                for (int i = (int)GatedContentType.ArmySlot6; i <= (int)GatedContentType.ArmySlot9; i++)
                 {
                     if (realmState.GatedContent.IsUnlocked((GatedContentType)i))
                     {

@@ -611,42 +611,42 @@ namespace KingdomsClient
 				switch (token)
 				{
 				case Token.Common:
-					m_commonState.Initialise(realmState, reader);
+					m_commonState.Initialise(realmState, reader, null);
 					break;
 
 				case Token.Collectable:
 				case Token.Extractable:
 					m_extractableState = new ExtractableState();
-					m_extractableState.Initialise(reader);
+					m_extractableState.Initialise(reader, null, null);
 					break;
 
 				case Token.Constructable:
 					m_constructableState = new ConstructableState();
-					m_constructableState.Initialise(realmState, reader);
+					m_constructableState.Initialise(realmState, reader, null);
 					break;
 
 				case Token.Collector:
 					m_collectorState = new CollectorState();
-					m_collectorState.Initialise(realmState, cell, reader);
+					m_collectorState.Initialise(realmState, cell, reader, null);
 					break;
 
 				case Token.Producer:
 					m_producerState = new ProducerState();
-					m_producerState.Initialise(cell, reader);
+					m_producerState.Initialise(cell, reader, null);
 					break;
 
 				case Token.Propagator:
 					m_propagatorState = new PropagatorState();
-					m_propagatorState.Initialise(reader);
+					m_propagatorState.Initialise(reader, null);
 					break;
 
 				case Token.TownCastle:
 					m_townCastleState = new TownCastleState();
-					m_townCastleState.Initialise(realmState, reader);
+					m_townCastleState.Initialise(realmState, reader, null);
 					break;
 				case Token.TownBuilding:
 					m_townBuildingState = new TownBuildingState();
-					m_townBuildingState.Initialise(realmState, cell, reader);
+					m_townBuildingState.Initialise(realmState, cell, reader, null);
 					break;
 				
 				case Token.Path:

@@ -78,7 +78,7 @@ namespace KingdomsClient
         {
             // The guard makes repeated Hide calls safe. Bonus icons and the override cost are
             // cleared only once per visible period.
-            if (m_state != PanelState.Hidden) {
+            if (m_state != StateType.Hidden) {
                 ClientRealmState.UIManager.ClearNeighbourBonusIcons();
                 // The override cost is dropped so that a later Show without a cost falls back to
                 // the realm's construction cost.
@@ -134,7 +134,7 @@ namespace KingdomsClient
 
             SetPosition(sourceCell);
             ShowExpandButton(false);
-            Show(instant: false);
+            Show(fade: true);
         }
 
         public void ShowBetween(ClientGridCell cell0, ClientGridCell cell1, LocalizedStringID titleLabel, ConstructionCost cost, int seconds, LocalizedStringID actionLabel,
@@ -181,7 +181,7 @@ namespace KingdomsClient
 
             ShowExpandButton(false);
 
-            Show(instant : false);
+            Show(fade: true);
         }
 
         public override void PanelFrameStepUpdate(float deltaTime)
@@ -365,7 +365,7 @@ namespace KingdomsClient
             m_buildButtonClick.SetLocalizedButtonName(buttonTitle);
 
             PanelFrameStepUpdate(0.0f);
-            Show(instant : false);
+            Show(fade: true);
         }
 
         private void ShowExpandButton(bool show)

@@ -113,7 +113,7 @@ namespace KingdomsClient
       public override void Hide( bool fade = false )
       {
          // Hiding twice must not send a second clear request.
-         if( m_state != GamePanelState.Hidden )
+         if( m_state != StateType.Hidden )
          {
             base.Hide( fade );
 

@@ -134,8 +134,35 @@ namespace KingdomsClient
             return bytes;
         }
 
+        /// <summary>
+        /// Unless Key and IV hold a usable key (32 bytes) and IV (16 bytes), they are taken from
+        /// this install's PlayerPrefs, or made at random and kept there the first time, so that
+        /// what was encrypted earlier decrypts.
+        /// </summary>
         private static void GenerateUniqueKeysWhenNecessary()
         {
+            if (IsBase64OfLength(Key, 32) && IsBase64OfLength(IV, 16))
+            {
+                return;
+            }
+
+            Key = UnityEngine.PlayerPrefs.GetString("Encryption.Key", string.Empty);
+            IV = UnityEngine.PlayerPrefs.GetString("Encryption.IV", string.Empty);
+            if (!IsBase64OfLength(Key, 32) || !IsBase64OfLength(IV, 16))
+            {
+                Key = Convert.ToBase64String(RandomNumberGenerator.GetBytes(32));
+                IV = Convert.ToBase64String(RandomNumberGenerator.GetBytes(16));
+                UnityEngine.PlayerPrefs.SetString("Encryption.Key", Key);
+                UnityEngine.PlayerPrefs.SetString("Encryption.IV", IV);
+                UnityEngine.PlayerPrefs.Save();
+            }
+        }
+
+        private static bool IsBase64OfLength(string s, int length)
+        {
+            byte[] bytes = new byte[length];
+            int written;
+            return Convert.TryFromBase64String(s, bytes, out written) && written == length;
         }
     }
 }

@@ -9,7 +9,7 @@ namespace KingdomsClient
         /// This sets the root and every descendant, depth first. Recursion depth equals hierarchy
         /// depth.
         /// </summary>
-        public static void SetLayerRecursively(GameObject go, int newLayer)
+        public static void SetLayerRecursively(this GameObject go, int newLayer)
         {
             go.layer = newLayer;
             for(int i = 0; i < go.transform.childCount; ++i)

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using KingdomsShared;
 using KingdomsRealm;
-using DynamicScroll;
 
 namespace KingdomsClient
 {

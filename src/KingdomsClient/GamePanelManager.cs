@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DereferencingEngine.Extensions;
 using KingdomsRealm;
 using UnityEngine;
 

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using KingdomsRealm;
-using KingdomsRealm.History;
-using KingdomsRealm.ServerAdmin;
 using UnityEngine;
 
 namespace KingdomsClient

@@ -191,7 +191,7 @@ namespace KingdomsClient
                 new Vector3(model.Scale.x * (flipX ? -scale.x : scale.x), model.Scale.y * scale.y, model.Scale.z * scale.z));
 
             // Only standard-lit models are combined, unless grass tab quality is on.
-            if (Client.PlatformQualitySettings.GrassTab || model.Lighting == LightingType.Standard) {
+            if (Client.PlatformQualitySettings.GrassTab || model.Lighting == BatchSubmodelInfo.LightingType.Diffuse) {
                 m_combines.Add(new CombineInstance {
                     mesh = model.Mesh,
                     transform = matrix

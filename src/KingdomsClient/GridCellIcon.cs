@@ -1,5 +1,4 @@
 using System;
-using KingdomsShared;
 using UnityEngine;
 
 namespace KingdomsClient

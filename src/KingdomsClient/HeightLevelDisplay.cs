@@ -45,7 +45,7 @@ namespace KingdomsClient
             var renderer = m_gameObject.AddComponent<MeshRenderer>();
 
             // Instanced so the changes made here don't touch the shared settings material.
-            m_material = Object.Instantiate(RealmUISettings.HeightLevelsMaterial);
+            m_material = Object.Instantiate(ClientRealm.RealmUISettings.HeightLevelsMaterial);
             renderer.material = m_material;
             renderer.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
         }
@@ -137,10 +137,10 @@ namespace KingdomsClient
                     var uvs = new List<Vector2>();
                     var indices = new List<int>();
                     var color32s = new List<Color32>();
-                    var lenght = new Vector2(RealmUISettings.HeightLevelSize, RealmUISettings.HeightLevelSize);
+                    var lenght = new Vector2(ClientRealm.RealmUISettings.HeightLevelSize, ClientRealm.RealmUISettings.HeightLevelSize);
 
                     ClientHexGrid grid = (ClientHexGrid)cell.HexGrid;
-                    int diameter = RealmUISettings.HeightLevelsRadius;
+                    int diameter = ClientRealm.RealmUISettings.HeightLevelsRadius;
                     // Goes over a (2r+1) square of coordinates and keeps cells within 1.125 cell
                     // widths times r of the centre.
                     for (int y = 0; y < diameter * 2 + 1; y++)
@@ -268,7 +268,7 @@ namespace KingdomsClient
             arrow.SetActive(true);
             arrow.GetComponent<MeshRenderer>().material.SetFloat("_StartTime", Time.time);
             // level indexes HeightArrowLevelColors and must be within its bounds.
-            arrow.GetComponent<MeshRenderer>().material.color = RealmUISettings.HeightArrowLevelColors[level];
+            arrow.GetComponent<MeshRenderer>().material.color = ClientRealm.RealmUISettings.HeightArrowLevelColors[level];
 
             if (!m_assignedArrows.ContainsKey(cell))
             {
@@ -297,7 +297,7 @@ namespace KingdomsClient
         private GameObject CreateArrow(List<GameObject> arrowPool)
         {
             bool down = arrowPool == m_downArrowPool;
-            var go = Object.Instantiate(down ? RealmUISettings.HeightDisplayArrowDown : RealmUISettings.HeightDisplayArrowUp) as GameObject;
+            var go = Object.Instantiate(down ? ClientRealm.RealmUISettings.HeightDisplayArrowDown : ClientRealm.RealmUISettings.HeightDisplayArrowUp) as GameObject;
             go.name = "HeightArrow_" + (down ? "DOWN" : "UP");
             go.SetActive(false);
             arrowPool.Add(go);

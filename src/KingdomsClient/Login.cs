@@ -4,7 +4,6 @@ using System.Net;
 using System.IO;
 
 using UnityEngine;
-using compack;
 
 
 namespace KingdomsClient
@@ -534,7 +533,7 @@ namespace KingdomsClient
 
         private void ParseLoginClientResult(LoginClient.LoginCallResult result)
         {
-            if (result.Result == LoginClient.OperationResult.Success)
+            if (result.Result == LoginClient.ReturnCode.Success)
             {
                 switch (result.LastOperation)
                 {

@@ -78,7 +78,7 @@ namespace KingdomsClient
                 bool isGold = m_exchangeLayout.SourceResource == ResourceType.Gold;
                 int skilledWorkersCount = ClientRealmState.GlobalMarketsSkilledWorkerCount(activeMarkets);
                 int playerMarketCountPercent = ClientRealmState.MarketCountExchangeRatePercentage(activeMarkets, m_exchangeLayout.SourceResource, false);
-                string dynamicInfoText = "<BULLET> " + string.Format(LanguageManager.GetLocalizedString(isGold ? LocalizedStringID.Exchange_GlobalMerchants : LocalizedStringID.Exchange_Exchange), playerMarketCountPercent, activeMarkets.Count);
+                string dynamicInfoText = "<BULLET> " + string.Format(LanguageManager.GetLocalizedString(isGold ? LocalizedStringID.Exchange_MarketNumber : LocalizedStringID.Exchange_MarketNumber_SoftCurrency), playerMarketCountPercent, activeMarkets.Count);
 
                 int fullSkilledWorkersBonusPercent = ClientRealmState.MarketExchangeFullSkilledWorkersBonusPercent(activeMarkets);
                 // The skilled-worker line is added only when the bonus is positive, so zero or no

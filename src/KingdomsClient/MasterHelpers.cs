@@ -5,7 +5,7 @@ namespace KingdomsClient
 {
     public static class MasterHelpers
     {
-        public static string GetMasterTitleString(MasterType masterType, LanguageManager languageManager)
+        public static string GetMasterTitleString(this MasterType masterType, LanguageManager languageManager)
         {
             // Keys are built from the enum name, so MasterType.Priest gives
             // "Masters_Priest_Title". Renaming a member changes its key.
@@ -13,13 +13,13 @@ namespace KingdomsClient
             return languageManager.GetLocalizedString(localizationString);
         }
 
-        public static string GetMasterNameString(MasterType masterType, LanguageManager languageManager)
+        public static string GetMasterNameString(this MasterType masterType, LanguageManager languageManager)
         {
             string localizationString = "Masters_" + masterType + "_Name";
             return languageManager.GetLocalizedString(localizationString);
         }
 
-        public static string GetApplicableBuildingsDescription(BattleSystemSetup.MasterDetails masterDetails, LanguageManager languageManager)
+        public static string GetApplicableBuildingsDescription(this BattleSystemSetup.MasterDetails masterDetails, LanguageManager languageManager)
         {
             // Names are joined with ", ", and no legal buildings gives an empty string.
             string buildingList = string.Empty;
@@ -37,19 +37,19 @@ namespace KingdomsClient
             return buildingList;
         }
 
-        public static string GetEffectsDescription(BattleSystemSetup.MasterDetails masterDetails, LanguageManager languageManager) 
+        public static string GetEffectsDescription(this BattleSystemSetup.MasterDetails masterDetails, LanguageManager languageManager) 
         {
             string localizationString = languageManager.GetLocalizedString("Masters_" + masterDetails.MasterType + "_Effect");
             // The localized text must hold a {0} placeholder for EffectValue.
             return string.Format(localizationString, masterDetails.EffectValue);
         }
 
-        public static string GetMasterFlavourText(MasterType masterType, LanguageManager languageManager)
+        public static string GetMasterFlavourText(this MasterType masterType, LanguageManager languageManager)
         {
             return languageManager.GetLocalizedString("Masters_" + masterType + "_Description");
         }
 
-        public static string GetDemandsDescription(BattleSystemSetup.MasterDetails masterDetails, LanguageManager languageManager) 
+        public static string GetDemandsDescription(this BattleSystemSetup.MasterDetails masterDetails, LanguageManager languageManager) 
         {
             string localizationString = languageManager.GetLocalizedString("Masters_" + masterDetails.MasterType + "_Demand");
             return String.Format(localizationString, masterDetails.Objective.ObjectiveValue);
@@ -74,7 +74,7 @@ namespace KingdomsClient
             return localizationString;
         }
 
-        public static string GetImageSpriteName(MasterType masterType) 
+        public static string GetImageSpriteName(this MasterType masterType) 
         {
             switch(masterType)
             {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using KingdomsRealm.ServerCommands;
 using UnityEngine;
 
 namespace KingdomsClient

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Text.RegularExpressions;
 
-using KingdomsServerClientShared.CommandSystem;
-using KingdomsServerClientShared.PlayerAccountSystem;
 
 
 namespace KingdomsClient
@@ -188,7 +186,7 @@ namespace KingdomsClient
         {
             // Hiding is skipped while the base panel state is None. A panel that was never shown
             // is not hidden again.
-            if (m_state != GamePanel.PanelState.None)
+            if (m_state != GamePanel.StateType.None)
             {
                 base.Hide(fade);
             }
@@ -213,7 +211,7 @@ namespace KingdomsClient
         /// </summary>
         private void ParseLoginClientResult(LoginClient.LoginCallResult result)
         {
-            if (result.Result == LoginClient.ResultType.Ok)
+            if (result.Result == LoginClient.ReturnCode.Success)
             {
                 switch (result.LastOperation)
                 {

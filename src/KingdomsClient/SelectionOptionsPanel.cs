@@ -64,7 +64,7 @@ namespace KingdomsClient
 
 		public override void Hide(bool fade = false)
 		{
-			if(m_state != PanelState.Hidden)
+			if(m_state != StateType.Hidden)
 			{
 				PanelState = PanelState.Main;
 				if(m_selectedCell != null)

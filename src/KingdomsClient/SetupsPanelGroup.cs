@@ -1,4 +1,3 @@
-using KingdomsShared;
 
 namespace KingdomsClient
 {
@@ -391,7 +390,7 @@ namespace KingdomsClient
 				case SetupsPanelGroupTabType.Army:
 					return "RE_panel_tab_army_setup_select";
 				case SetupsPanelGroupTabType.Portrait:
-					return ClientRealm.AvatarPortraitConfig.Gender == KingdomsRealm.AvatarGender.Male ? "RE_panel_tab_portrait_select" : "RE_panel_tab_portrait_select_female";
+					return ClientRealm.AvatarPortraitConfig.Gender == GenderType.Male ? "RE_panel_tab_portrait_select" : "RE_panel_tab_portrait_select_female";
 				case SetupsPanelGroupTabType.Crest:
 					return "RE_panel_tab_coat_of_arms_select";
 				case SetupsPanelGroupTabType.Power:
@@ -409,7 +408,7 @@ namespace KingdomsClient
 				case SetupsPanelGroupTabType.Army:
 					return "RE_panel_tab_army_setup_deselect";
 				case SetupsPanelGroupTabType.Portrait:
-					return ClientRealm.AvatarPortraitConfig.Gender == KingdomsRealm.AvatarGender.Male ? "RE_panel_tab_portrait_deselect" : "RE_panel_tab_portrait_deselect_female";
+					return ClientRealm.AvatarPortraitConfig.Gender == GenderType.Male ? "RE_panel_tab_portrait_deselect" : "RE_panel_tab_portrait_deselect_female";
 				case SetupsPanelGroupTabType.Crest:
 					return "RE_panel_tab_coat_of_arms_deselect";
 				case SetupsPanelGroupTabType.Power:

@@ -2,9 +2,7 @@ namespace KingdomsClient
 {
 	using System.Collections.Generic;
 
-	using KingdomsServer;
 
-	using KingdomsShared;
 
 	using UnityEngine;
 

@@ -2,8 +2,6 @@ namespace KingdomsClient
 {
 	using System.Collections.Generic;
 
-	using KingdomsServer;
-	using KingdomsShared;
 
 	using UnityEngine;
 

@@ -1,7 +1,6 @@
 namespace KingdomsClient
 {
 	using KingdomsClient;
-	using KingdomsServer;
 
 	using UnityEngine;
 

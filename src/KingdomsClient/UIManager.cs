@@ -1092,7 +1092,7 @@ namespace KingdomsClient
 			{
                 // The finance Stats tab is closed locally before a shop result is shown, because
                 // the server does not close it.
-                if (GamePanelManager.CurrentFinancePanelGroupTab == FinancePanelGroupTab.Stats)
+                if (GamePanelManager.CurrentFinancePanelGroupTab == FinancesPanelGroupTabType.Stats)
                     GamePanelManager.HideCurrentPanel(); //This won't be controlled by the server, so auto hide this
 
 				// The "success" dialog is different to the "fail" dialog
@@ -1458,7 +1458,7 @@ namespace KingdomsClient
 					changeType = cell.CellType;
 				
 				NeighbousBonusDetails bonus = new NeighbousBonusDetails(cell, changeType);
-				if (show && bonus.BonusType != GridCellType.None)
+				if (show && bonus.BonusType != NeighboursBonusType.None)
 				{
 					// only hide/show icons that have changed, or the number of icons has changed.
 					bool changed = false;

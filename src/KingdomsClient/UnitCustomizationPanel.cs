@@ -1083,7 +1083,7 @@ namespace KingdomsClient
                             case GridCellType.KnightsQuarters:
                                 str = LocalizedStringID.UnitCustomise_UpgradeCondition_KnightsManor;
                                 break;
-                            case GridCellType.Castle:
+                            case GridCellType.Base:
                             default:
                                 //Do nothing
                                 break;

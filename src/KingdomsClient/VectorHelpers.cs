@@ -119,7 +119,7 @@ namespace KingdomsClient
         /// </summary>
         /// <param name="v">The input vector</param>
         /// <returns>The output vector</returns>
-        public static Vector3 ToVector3(Vector2D v)
+        public static Vector3 ToVector3(this Vector2D v)
         {
             // The 2D y component maps to world Z and height is set to zero.
             return new Vector3((float)v.x, 0f, (float)v.y);

@@ -47,7 +47,7 @@ namespace KingdomsClient
 
             for (; ; )
             {
-                rc = codec.Inflate();
+                rc = codec.Inflate(FlushType.None);
 
                 if (rc == ZlibConstants.Z_STREAM_END)
                 {

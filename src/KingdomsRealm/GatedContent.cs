@@ -16,7 +16,7 @@ namespace KingdomsRealm {
             // Each GatedContentType value indexes this array directly, so the size must stay above
             // the largest unlockable value or the loop below throws IndexOutOfRangeException on
             // load.
-            m_unlockedContent = new bool[93]; // counting manually gives us this
+            m_unlockedContent = new bool[(int)GatedContentType.Count];
             // Save layout is a count followed by that many enum names; an unknown name makes
             // Enum.Parse throw and aborts the whole load.
             int unlockedCount = int.Parse(ParsingHelpers.ReadWord(reader));

@@ -1177,7 +1177,7 @@ namespace KingdomsRealm
 
             // Priority order: manual lock, then sea or over-height, then water source, then region
             // and edge checks.
-            if (HexGrid.ManualLockType(this) != GridCellLockingType.Unlocked)
+            if (HexGrid.ManualLockType(this) != GridCellLockingType.None)
                 LockType = HexGrid.ManualLockType(this);
             else if (IsSea || Level > HexGrid.MaxCellLevel)
                 LockType = GridCellLockingType.HardLocked;

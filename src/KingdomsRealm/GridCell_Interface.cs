@@ -2555,7 +2555,7 @@ namespace KingdomsRealm
         {
             // Recurses down the N4/N5 chain, nDeep levels deep. With the default of 1, a cell
             // reflects when it or its N4/N5 neighbour has water.
-            return HasWater || (nDeep > 0 && Neighbours[GridCellNeighbours.N4] != null && Neighbours[GridCellNeighbours.N4].CanReflection(nDeep - 1)) || (nDeep > 0 && Neighbours[GridCellNeighbours.N5] != null && Neighbours[GridCellNeighbours.N5].CanReflection(nDeep - 1));
+            return HasWater || (nDeep > 0 && Neighbours[HexDirection.SW] != null && Neighbours[HexDirection.SW].CanReflection(nDeep - 1)) || (nDeep > 0 && Neighbours[HexDirection.SE] != null && Neighbours[HexDirection.SE].CanReflection(nDeep - 1));
         }
 
         public int TierExtractionValue(int extractorTier)

@@ -179,7 +179,13 @@ namespace KingdomsRealm
 		Stone,
 		Wood,
 		Worker,
-		Honor
+		/// <summary>
+		/// 9, in line with ResourceType.Honour: the reward types up to Honor are cast to
+		/// ResourceType (QuestReward.RewardToResourceType, IconTypeInfo).
+		/// </summary>
+		Honor = 9,
+		Monarch,
+		OnceMonarch
 	}
 	/// <summary>
 	/// Order types are sent to the realm server, so their numeric values must match on both sides;

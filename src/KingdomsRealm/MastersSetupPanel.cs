@@ -182,10 +182,10 @@ namespace KingdomsRealm {
 			var statusLabel = listItem.transform.FindIncludingInactive("Status").GetComponent<UILabel>();
 			// The order matters. Cooldown wins over everything, a master neither available nor in
 			// progress shows the default string, and in-progress wins over assigned.
-			LocalizedStringID statusStringID = masterData.IsOnCooldown ? LocalizedStringID.Masters_Cooldown :
+			LocalizedStringID statusStringID = masterData.IsOnCooldown ? LocalizedStringID.Masters_Status_AvailableIn :
 				masterData.IsAvailable == false && masterData.InProgress == false ? default(LocalizedStringID) :
-				masterData.InProgress ? LocalizedStringID.Masters_InProgress :
-				masterData.IsAssigned ? LocalizedStringID.Masters_Assigned : LocalizedStringID.Masters_Available;
+				masterData.InProgress ? LocalizedStringID.Masters_Status_InProgress :
+				masterData.IsAssigned ? LocalizedStringID.Masters_Status_Assigned : LocalizedStringID.Masters_Status_Unassigned;
 			var statusString = LanguageManager.GetLocalizedString(statusStringID);
 			if (masterData.IsOnCooldown) {
 				statusString += "\n" + UIManager.FormatTimePartial(masterData.CooldownTimer.Seconds, UIManager.TimeFormat.Dynamic);

@@ -478,7 +478,7 @@ namespace KingdomsRealm
                     if (!cell.IsUnlocked || !cell.IsNonBaseTown)
                         continue;
                     int bonus = 0;
-                    if (NeighboursBonus.Calculate(cell, out bonus) != NeighboursBonus.BonusType.None && bonus > 0)
+                    if (NeighboursBonus.Calculate(cell, out bonus) != NeighboursBonusType.None && bonus > 0)
                         ++count;
 
                 }

@@ -84,7 +84,7 @@ namespace KingdomsRealm
         public virtual bool PropagationLimitedToSameLevel { get { return false; } }
         public virtual float ProductionTime { get { return 0f; } }
 
-        public virtual float ExtractionTime(SeasonType season, GridCellType depositType = GridCellType.Undefined) { return 0f; }
+        public virtual float ExtractionTime(SeasonType season, GridCellType depositType = GridCellType.None) { return 0f; }
         public virtual float ProspectTime(SeasonType season) { return 0f; }
 
         public virtual void OnRaidersOrInvadersStartedAttacking() {}

@@ -1,0 +1,9 @@
+public enum ArmourType
+{
+	Cloth,
+	SoftLeather,
+	HardLeather,
+	ChainMail,
+	ScaleArmour,
+	SemiPlate,
+}

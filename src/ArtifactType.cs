@@ -1,0 +1,13 @@
+public enum ArtifactType
+{
+	None = 0,
+	Chalice,
+	Nail,
+	Blood,
+	ThornCrown,
+	Robe,
+	Veil,
+	Cross,
+	Lance,
+	IronCrown,
+}

@@ -1,0 +1,7 @@
+public enum BattleType
+{
+	Mission,
+	PVP,
+	Raiders,
+	Invaders,
+}

@@ -1,0 +1,11 @@
+public enum ContactWeaponType
+{
+	Dagger,
+	ShortSword,
+	LongSword,
+	Axe,
+	Mace,
+	Spear,
+	GreatAxe,
+	GreatSword,
+}

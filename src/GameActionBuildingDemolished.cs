@@ -1,0 +1,6 @@
+/// <summary>
+/// Raised when the player's demolition of a building completes.
+/// </summary>
+public class GameActionBuildingDemolished : GameAction
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Raised when a building falls to ruin.
+/// </summary>
+public class GameActionBuildingRuined : GameAction
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Raised when a building's upgrade completes.
+/// </summary>
+public class GameActionBuildingUpgraded : GameAction
+{
+}

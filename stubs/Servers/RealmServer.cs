@@ -1,0 +1,95 @@
+// Stand-in for the game's realm server (not the real server): acks every order; on Connect it sends
+// the small realm of Data/realm.txt (its ClientRealm, ClientTuning and ClientRealmState messages, each
+// as its own PackageMsg); getcrestsetup is answered CREST=<the realm's crest>; DuelRequest;-1 pairs two
+// waiting players and sends each StartDuelBattle with a battle the battle stand-in opened. Message and
+// order names are those of RealmServerMessageType / RealmClientOrderType (KingdomsRealm.cs).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Security.Cryptography;
+
+namespace Servers
+{
+    public sealed class RealmServer : PackageServer
+    {
+        readonly string m_realmFile;
+        readonly string m_battleSetupFile;
+        readonly BattleServer m_battleServer;
+        readonly string m_battleAddress;
+        Channel m_waitingForDuel;
+
+        public RealmServer(Players players, string realmFile, string battleSetupFile, BattleServer battleServer, string battleAddress) : base(players)
+        {
+            m_realmFile = realmFile;
+            m_battleSetupFile = battleSetupFile;
+            m_battleServer = battleServer;
+            m_battleAddress = battleAddress;
+        }
+
+        /// <summary>
+        /// The realm file's messages, each starting with its type's line. The tuning gets the battle
+        /// system settings of the battle setup file (its fifth line), so realm and battles share them.
+        /// </summary>
+        List<string> ReadRealm()
+        {
+            var messages = new List<string>();
+            var starts = new[] { "ClientRealm", "ClientTuning", "ClientRealmState" };
+            foreach (var line in File.ReadAllText(m_realmFile).Replace("\r\n", "\n").Split('\n'))
+            {
+                if (Array.IndexOf(starts, line) >= 0)
+                    messages.Add(string.Empty);
+                if (messages.Count > 0)
+                    messages[messages.Count - 1] += line + "\n";
+                if (line == starts[1] && File.Exists(m_battleSetupFile))
+                    messages[messages.Count - 1] += "BattleSystemSettings\n" + File.ReadAllText(m_battleSetupFile).Replace("\r\n", "\n").Split('\n')[4] + "\n";
+            }
+            return messages;
+        }
+
+        /// <summary>A line of the ClientRealm message: 2 is the portrait, 3 the crest.</summary>
+        string RealmLine(int index)
+        {
+            return ReadRealm().Find(m => m.StartsWith("ClientRealm\n")).Split('\n')[index];
+        }
+
+        protected override string AnswerPlainOrder(string order, Players.Player player)
+        {
+            return order == "getcrestsetup" ? "CREST=" + RealmLine(3) : "OK";
+        }
+
+        protected override void ProcessMessage(Channel channel, string message)
+        {
+            var words = message.Trim().Split(';');
+            switch (words[0])
+            {
+                case "Connect":
+                    foreach (var realmMessage in ReadRealm())
+                        channel.Send(realmMessage);
+                    break;
+                case "DuelRequest":
+                    if (words.Length < 2 || words[1] != "-1" || m_waitingForDuel == channel)
+                        break;
+                    if (m_waitingForDuel == null)
+                    {
+                        m_waitingForDuel = channel;
+                        break;
+                    }
+                    var infos = m_battleServer.OpenDuel();
+                    int mapSeed = RandomNumberGenerator.GetInt32(int.MaxValue);
+                    StartDuel(m_waitingForDuel, channel, infos[0], mapSeed);
+                    StartDuel(channel, m_waitingForDuel, infos[1], mapSeed);
+                    m_waitingForDuel = null;
+                    break;
+                case "DuelRequestCancel":
+                    if (m_waitingForDuel == channel)
+                        m_waitingForDuel = null;
+                    break;
+            }
+        }
+
+        void StartDuel(Channel player, Channel opponent, string encryptedRealmInfo, int mapSeed)
+        {
+            player.Send("StartDuelBattle\n" + m_battleAddress + ";" + opponent.Player.Name + ";" + RealmLine(2) + ";" + encryptedRealmInfo + ";" + mapSeed);
+        }
+    }
+}
