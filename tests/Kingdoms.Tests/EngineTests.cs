@@ -87,9 +87,11 @@ namespace Kingdoms.Tests
             holder.Value = 7;
             holder.Target = child;
             holder.Numbers.Add(3);
+            prefab.AddComponent<Recorder>();
 
             var copy = Object.Instantiate(prefab);
             var copied = copy.GetComponent<Holder>();
+            Assert.Equal(new[] { "Awake", "OnEnable" }, copy.GetComponent<Recorder>().Calls);
 
             Assert.Equal("EngineTestPrefab(Clone)", copy.name);
             Assert.Equal(7, copied.Value);

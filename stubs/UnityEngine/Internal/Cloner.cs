@@ -79,7 +79,7 @@ namespace UnityEngine.Internal
         // Copies the fields declared below the given base type.
         internal static void CopyObjectFields(object from, object to, Type stopAt, Dictionary<Object, Object> map, int depth)
         {
-            for (Type type = from.GetType(); type != null && type != stopAt && type != typeof(Component) && type != typeof(Object) && type != typeof(object); type = type.BaseType)
+            for (Type type = from.GetType(); type != null && type != stopAt && type != typeof(MonoBehaviour) && type != typeof(Component) && type != typeof(Object) && type != typeof(object); type = type.BaseType)
             {
                 bool engineType = type.Assembly == typeof(Object).Assembly;
                 foreach (FieldInfo f in type.GetFields(Fields))

@@ -1,0 +1,213 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Net;
+using System.Threading;
+using KingdomsClient;
+using Servers;
+using UnityEngine;
+using Xunit;
+
+namespace Kingdoms.Tests
+{
+    /// <summary>
+    /// The program's start: the kept profile, the quality tiers and the login server's trial.
+    /// </summary>
+    public class StartTests
+    {
+        /// <summary>
+        /// What the login server hands out as the realm server; only compared, never called.
+        /// </summary>
+        private const string RealmAddress = "realm.invalid:443";
+
+        [Fact]
+        public void ProfileKeepsTheLoginAndTheEncryptedPasswordBetweenRuns()
+        {
+            ClientProfile.SetLoginData("lord@kingdom.test", "s3cret|word", true);
+            PlayerPrefs.Save();
+            Assert.DoesNotContain("s3cret", PlayerPrefs.GetString("Profile.Password"));
+
+            // A new run: PlayerPrefs read again from their file.
+            Application.persistentDataPath = Application.persistentDataPath;
+
+            Assert.Equal("lord@kingdom.test", ClientProfile.RegisteredUserName);
+            Assert.True(ClientProfile.RememberMe);
+            Assert.Equal("s3cret|word", ClientProfile.Password);
+
+            ClientProfile.ClearRememberedUserAccount();
+            Assert.False(ClientProfile.RememberMe);
+            Assert.Equal(string.Empty, ClientProfile.Password);
+            Assert.Equal("lord@kingdom.test", ClientProfile.RegisteredUserName);
+        }
+
+        /// <summary>
+        /// The benchmark gives a lower tier to a lower frame rate (Android0VeryHigh down to
+        /// Android3Low); a lower tier of any platform must cost no more than the one above it.
+        /// </summary>
+        [Fact]
+        public void SetQualityGivesEachPlatformTierNoMoreThanTheTierAbove()
+        {
+            Client client = new GameObject("Client").AddComponent<Client>();
+            Dictionary<QualityType, int[]> costs = new Dictionary<QualityType, int[]>();
+            foreach (QualityType quality in Enum.GetValues(typeof(QualityType)))
+            {
+                if (quality == QualityType.Default)
+                {
+                    continue;
+                }
+
+                client.SetQuality(quality);
+                Assert.Equal(quality, Client.ClientSettings.Quality);
+                Assert.Equal(Client.PlatformQualitySettings.HighQuality ? "HQ" : "LQ", Client.QualityPostfixString);
+                costs[quality] = Cost(Client.PlatformQualitySettings);
+            }
+
+            QualityType[][] platforms =
+            {
+                new[] { QualityType.Android0VeryHigh, QualityType.Android1High, QualityType.Android2Middle, QualityType.Android3Low, QualityType.Android4VeryLow },
+                new[] { QualityType.Windows0VeryHigh, QualityType.Windows1High, QualityType.Windows2Middle, QualityType.Windows3Low, QualityType.Windows4VeryLow },
+                new[] { QualityType.iPad6, QualityType.iPad5, QualityType.iPad4, QualityType.iPad3, QualityType.iPad2 },
+            };
+            foreach (QualityType[] tiers in platforms)
+            {
+                for (int i = 1; i < tiers.Length; i++)
+                {
+                    int[] higher = costs[tiers[i - 1]];
+                    int[] lower = costs[tiers[i]];
+                    bool cheaper = false;
+                    for (int k = 0; k < higher.Length; k++)
+                    {
+                        Assert.True(lower[k] <= higher[k], tiers[i] + " costs more than " + tiers[i - 1] + " in setting " + k);
+                        cheaper |= lower[k] < higher[k];
+                    }
+                    Assert.True(cheaper, tiers[i] + " switches nothing off");
+                }
+            }
+
+            // This machine is a desktop: Default stands for its High tier.
+            client.SetQuality(QualityType.Default);
+            Assert.Equal(QualityType.Windows1High, Client.ClientSettings.Quality);
+        }
+
+        [Fact]
+        public void TrialStartGetsASessionAndTheRealmServer()
+        {
+            string login;
+            HttpStandIn loginServer = StartLoginServer(out login);
+            LoginClient loginClient = new BELLATIALoginClient(login);
+
+            loginClient.StartTrial();
+            LoginClient.LoginCallResult started = WaitForResult(loginClient);
+            Assert.Equal(LoginClient.OperationType.StartTrial, started.LastOperation);
+            Assert.Equal(LoginClient.ReturnCode.Success, started.Result);
+            Dictionary<string, string> values = KeyValues(started.ReturnValue);
+            Assert.Equal(login, values["SERVICE_BOX"]);
+
+            Client.ClientSettings.SessionID = values["SESSION"];
+            loginClient.GetRealmServerAddress(Client.ClientSettings.SessionID);
+            LoginClient.LoginCallResult realm = WaitForResult(loginClient);
+            Assert.Equal(LoginClient.ReturnCode.Success, realm.Result);
+            Assert.Equal(RealmAddress, KeyValues(realm.ReturnValue)["REALM_BOX"]);
+
+            // The next run continues the trial under the name the server gave it.
+            ClientProfile.TrialUserName = values["SAVE_TRIAL_USERNAME"];
+            loginClient.ContinueTrial(ClientProfile.TrialUserName);
+            LoginClient.LoginCallResult continued = WaitForResult(loginClient);
+            Assert.Equal(LoginClient.ReturnCode.Success, continued.Result);
+            Assert.True(KeyValues(continued.ReturnValue).ContainsKey("SESSION"));
+            loginServer.Stop();
+        }
+
+        [Fact]
+        public void LoginServerErrorCodesBecomeTheirMessages()
+        {
+            string login;
+            HttpStandIn loginServer = StartLoginServer(out login);
+            LoginClient loginClient = new BELLATIALoginClient(login);
+
+            ClientProfile.TrialUserName = "never-started";
+            loginClient.ContinueTrial(ClientProfile.TrialUserName);
+            LoginClient.LoginCallResult result = WaitForResult(loginClient);
+
+            Assert.Equal(LoginClient.OperationType.ContinueTrial, result.LastOperation);
+            Assert.Equal(LoginClient.ReturnCode.Unknown, result.Result);
+            Assert.Equal(new[] { LocalizedStringID.Login_Message_Resp_MISSING_TRIAL }, result.GetErrorMessages());
+            Assert.False(result.IsUserDisabled);
+            loginServer.Stop();
+
+            // A failure that named nothing reads as the unknown error.
+            Assert.Equal(LocalizedStringID.Login_Message_UnknownError, new LoginClient.LoginCallResult().GetFirstError());
+        }
+
+        /// <summary>
+        /// The login server's stand-in on a free loopback port, on its own (the test's
+        /// neighbours may run the whole set at the same time).
+        /// </summary>
+        private static HttpStandIn StartLoginServer(out string address)
+        {
+            LoginServer server = null;
+            HttpStandIn listener = new HttpStandIn(new IPEndPoint(IPAddress.Loopback, 0), null, (request, connection) => server.Handle(request, connection));
+            listener.Start();
+            address = listener.EndPoint.ToString();
+            server = new LoginServer(new Players(), address, RealmAddress, "battle.invalid:443");
+            return listener;
+        }
+
+        private static LoginClient.LoginCallResult WaitForResult(LoginClient loginClient)
+        {
+            Stopwatch clock = Stopwatch.StartNew();
+            while (clock.Elapsed < TimeSpan.FromSeconds(20))
+            {
+                LoginClient.LoginCallResult result = loginClient.Update();
+                if (result != null)
+                {
+                    return result;
+                }
+                Thread.Sleep(10);
+            }
+            throw new TimeoutException("no answer from the login server");
+        }
+
+        private static Dictionary<string, string> KeyValues(string reply)
+        {
+            Dictionary<string, string> values = new Dictionary<string, string>();
+            foreach (string line in reply.Split('\n'))
+            {
+                int equals = line.IndexOf('=');
+                if (equals > 0)
+                {
+                    values[line.Substring(0, equals)] = line.Substring(equals + 1).Trim();
+                }
+            }
+            return values;
+        }
+
+        /// <summary>
+        /// Every setting as a number that grows with what it costs to draw.
+        /// </summary>
+        private static int[] Cost(PlatformQualitySettings s)
+        {
+            int soldiers = s.SoldiersTech == PlatformQualitySettings.ESoldiersTech.Sprites ? 0
+                : s.SoldiersTech == PlatformQualitySettings.ESoldiersTech.SingleMesh ? 1
+                : s.SoldiersTech == PlatformQualitySettings.ESoldiersTech.SingleMeshEffect ? 2 : 3;
+            bool[] on =
+            {
+                s.HighQuality, s.Alpha2Passes, !s.BattleAnimationHalfFrames, s.CloudShadows, !s.GrassLowQA, s.GrassTab,
+                s.RealmHighQualityParticles, s.RealmTerrainHighQuality, s.WaterEdge, s.WaterGeometryEdge, s.WheatHighQuality,
+                s.PostProBloom, s.PostProColorCorrectionCurves, s.PostProColorCorrectionLut, s.PostProContrastEnhance,
+                s.PostProDepthOfField, s.PostProGlobalFog, s.PostProScreenOverlay, s.RealmFog, s.BattleFog,
+            };
+            List<int> cost = new List<int>();
+            foreach (bool b in on)
+            {
+                cost.Add(b ? 1 : 0);
+            }
+            cost.AddRange(new[]
+            {
+                (int)(s.RealmRenderSize.x * 100), (int)(s.BattleRenderSize.y * 100), s.CloudSlices, s.RealmTerrainSegments,
+                s.WaterReflectionTextureSize, (int)s.RealmShadows, soldiers, -(int)s.SoldiersQuality, (int)s.WaterQuality,
+            });
+            return cost.ToArray();
+        }
+    }
+}
