@@ -178,5 +178,6 @@ public enum IconType
     SilverDeposit = 0x9c,
     StoneDeposit = 0x9d,
     Prospect = 0x9e,
-    NeighbourBonus = 0x9f
+    NeighbourBonus = 0x9f,
+    ResourceGift = 0xa0
 }

@@ -3358,9 +3358,11 @@ public enum LocalizedStringID
     Notifiction_Register,
     Notifiction_ArchiveEntryEnds,
     Can_Not_Build_In_River,
+    Advisors_Header_Extend,
+    Resource_Message_Reached100kMessage,
     /// <summary>
     /// This last member has no trailing comma. Add one before appending a new member here, which is
     /// the only place a new member can go without moving any existing value.
     /// </summary>
-    Advisors_Header_Extend
+    Crafting_Error_Insufficient_Limited_Resource
 }

@@ -3901,7 +3901,9 @@ public class LocalizedStringsEnglish
 
 "The Kingdom has a new Champion and Saint Protector!",
 "Can't be built in a river",
-"Extend"
+"Extend",
+"{0} - You have reached the maximum of 100,000.",
+"You do not have enough of the resources needed to recruit this unit."
 
 	};
 

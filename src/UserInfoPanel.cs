@@ -245,7 +245,7 @@ public class UserInfoPanel : GamePanel
             ClientRealmState.UIManager.GamePanelManager.TryShowCourtAdvisorsPanel();
         }
 
-        ClientRealmState.UIManager.TryHighlightButton(m_advisorButton.transform.parent.name + "/" + m_advisorButton.name);
+        ClientRealmState.UIManager.TryHighlightButton(m_advisorButton.transform.parent.name + "/" + m_advisorButton.name, false);
     }
 
     private void OnFlag0Clicked(GameObject button)

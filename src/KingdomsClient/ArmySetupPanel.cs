@@ -471,7 +471,7 @@ namespace KingdomsClient
 			GamePanelManager.HideCurrentPanel();
 			// m_selectedUnit must be set here. The disband button is only shown while a unit is
 			// selected.
-			var messageText = LanguageManager.GetLocalizedString(UnitTypeInfo.IsArtillery(m_selectedUnit.Type) ? LocalizedStringID.ArmySetup_Disband_Warning_Artillery : LocalizedStringID.ArmySetup_Disband_Warning_Basic);
+			var messageText = LanguageManager.GetLocalizedString(UnitTypeInfo.IsArtillery(m_selectedUnit.Type) ? LocalizedStringID.ArmySetup_DisbandArtillery_Confirm : LocalizedStringID.ArmySetup_Disband_Confirm);
 			var confirmText = LanguageManager.GetLocalizedString(LocalizedStringID.UI_Action_Confirm);
 			var initialiser = new ConfirmDisbandUnitPanelInitialiser(
 				LanguageManager.GetLocalizedString(LocalizedStringID.ArmySetup_Disband_Title),

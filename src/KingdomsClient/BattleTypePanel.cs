@@ -74,7 +74,7 @@ namespace KingdomsClient
 
         private void OnMissionsBattleClicked(GameObject button)
         {
-            GamePanelManager.ShowMissionsBattlePanel(showNextAvailableMission: true);
+            GamePanelManager.ShowMissionsBattlePanel(returnToBattlegrounds: true);
             ClientRealmState.ClearPanelChanges(GamePanelType.MissionsBattlePanel);
         }
 

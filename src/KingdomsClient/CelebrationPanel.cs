@@ -516,7 +516,7 @@ namespace KingdomsClient
 
 		private void SettingUpItemsPurchased()
 		{
-			InitialiseLabel("PanelTitle", m_purchaseType == ShopItemType.StarterPack ? LocalizedStringID.Gold_StarterPack : LocalizedStringID.Gold_Purchased);
+			InitialiseLabel("PanelTitle", m_purchaseType == ShopItemType.StarterPack ? LocalizedStringID.Shop_Header_StarterPack : LocalizedStringID.Shop_Header_GoldPurchased);
 
 			HideComponent("ContentTitleBackgroundLevelUp");
 			ShowComponent("ContentTitleBackground");
@@ -525,19 +525,19 @@ namespace KingdomsClient
 			UILabel desc = GetComponent("Description").GetComponent<UILabel>();
 
 			contentTitle.text = LanguageManager.GetLocalizedString("Shop_Item_" + m_purchaseType);
-			desc.text = LanguageManager.GetLocalizedString(m_purchaseType == ShopItemType.StarterPack ? LocalizedStringID.Gold_StarterPack_Description : LocalizedStringID.Gold_Purchased_Description);
+			desc.text = LanguageManager.GetLocalizedString(m_purchaseType == ShopItemType.StarterPack ? LocalizedStringID.Shop_Description_TransactionComplete_StarterPack : LocalizedStringID.Shop_Description_TransactionComplete);
 		}
 
 		private void SettingUpGoldGift(bool registrationGift)
 		{
-			InitialiseLabel("PanelTitle", registrationGift ? LocalizedStringID.Gifts_Title_Registration : LocalizedStringID.GoldGift_Title);
+			InitialiseLabel("PanelTitle", registrationGift ? LocalizedStringID.Login_Message_GoldReward_Title : LocalizedStringID.GoldGift_Title);
 
 			HideComponent("ContentTitleBackgroundLevelUp");
 			ShowComponent("ContentTitleBackground");
 
 			var contentTitle = GetComponent("ContentTitle").GetComponent<UILabel>();
 			contentTitle.text = LanguageManager.GetLocalizedString(LocalizedStringID.GoldGift_Header_GoldBonus);
-			string descriptionString = LanguageManager.GetLocalizedString(registrationGift ? LocalizedStringID.GoldGift_Description_Registration : LocalizedStringID.GoldGift_Description);
+			string descriptionString = LanguageManager.GetLocalizedString(registrationGift ? LocalizedStringID.Login_Message_GoldReward_Core : LocalizedStringID.GoldGift_Description_GoldBonus);
 			UILabel desc = GetComponent("Description").GetComponent<UILabel>();
 			desc.text = string.Format(descriptionString, m_gift.GifterName, m_gift.GifterValue, m_gift.Elements[0].Value);
 		}
@@ -773,7 +773,7 @@ namespace KingdomsClient
 						}
 					}
 
-					InitialiseLabel("Description", isKingdomsPathQuest ? LocalizedStringID.QuestComplete_Description_KingsPath : (isBattleQuest ? LocalizedStringID.QuestComplete_Description_BattleQuest : LocalizedStringID.QuestComplete_Description));
+					InitialiseLabel("Description", isKingdomsPathQuest ? LocalizedStringID.QuestComplete_KingsPath : (isBattleQuest ? LocalizedStringID.QuestComplete_BattleQuest : LocalizedStringID.QuestComplete_RealmQuest));
 
 					ClientRealmState.ActiveRewardsQuestNameLabel = m_questNameLabel;
 					ClientRealmState.IssueQuestRewardsOfferedOrder(m_questNameLabel);

@@ -779,7 +779,7 @@ namespace KingdomsClient
 
 			// A cell locked by an invader shows the invader's cell's progress. GetCell may return
 			// null, and the cell-based branches of ShowProgress then handle that.
-			ClientGridCell invaderCell = m_cell.HasInvaderLock ? m_clientRealm.ClientHexGrid.GetCell(m_cell.Invader) as ClientGridCell : null;
+			ClientGridCell invaderCell = m_cell.HasInvaderLock ? m_clientRealm.ClientHexGrid.GetCell((uint)m_cell.Invader) as ClientGridCell : null;
 			ClientGridCell progressCell = m_cell.HasInvaderLock ? invaderCell : m_cell;
 
 			// The part of the panel requring updates once per second because it has frequent changes
@@ -808,7 +808,7 @@ namespace KingdomsClient
 
 			m_cell = m_selectionItem.Cell;
 
-			ClientGridCell invaderCell = m_cell.HasInvaderLock ? m_clientRealm.ClientHexGrid.GetCell(m_cell.Invader) as ClientGridCell : null;
+			ClientGridCell invaderCell = m_cell.HasInvaderLock ? m_clientRealm.ClientHexGrid.GetCell((uint)m_cell.Invader) as ClientGridCell : null;
 			ClientGridCell displayCell = m_cell.HasInvaderLock ? invaderCell : m_cell;
 
 			// m_sectionsShown counts the sections filled so far; every ShowSection writes into the
@@ -2087,7 +2087,7 @@ namespace KingdomsClient
 				}
 				else
 				{
-					message = Client.Instance.LanguageManager.GetLocalizedString(normalWorker ? LocalizedStringID.Worker_Message_Age : LocalizedStringID.SkilledWorker_Message_Age);
+					message = Client.Instance.LanguageManager.GetLocalizedString(normalWorker ? LocalizedStringID.Peasant_Message_Retirement : LocalizedStringID.Craftsman_Message_Retirement);
 				}
 
 				int exchangeAge = ClientRealmState.GetStructureSetup(GridCellType.Market).MarketExchangeWorkerAgeSeconds;
@@ -2145,7 +2145,7 @@ namespace KingdomsClient
 					else if (cell.Structure == null && cell.HasWater)
 					{
 						IconType iconType = cell.IsWaterSource ? IconType.WaterSource :
-														   ClientRealmState.Season == SeasonType.Winter && !cell.IsConnectedToSea ? IconType.WaterFrozen :
+														   ClientRealmState.Season == SeasonType.Winter && !cell.IsConnectedToSea ? IconType.Ice :
 														   IconType.Water;
 						m_progress.IconCenter.spriteName = IconTypeInfo.GetIconSpriteName(iconType);
 					}
@@ -2649,7 +2649,7 @@ namespace KingdomsClient
 					rightIconName = IconTypeInfo.GetIconSpriteName(IconType.WheatDecayed);
 					break;
 				case GameTimerType.FishBeingFished:
-					leftIconName = IconTypeInfo.GetIconSpriteName(isWinter ? IconType.FishSlashCrabsWinter : IconType.FishSlashCrabs);
+					leftIconName = IconTypeInfo.GetIconSpriteName(IconType.Fishing);
 					rightIconName = IconTypeInfo.GetIconSpriteName(IconType.Food);
 					break;
 				case GameTimerType.TreesBeingFelled:
@@ -2694,7 +2694,7 @@ namespace KingdomsClient
 					rightIconName = IconTypeInfo.GetIconSpriteName(IconType.Wheat);
 					break;
 				case GameTimerType.ReadyToFish:
-					leftIconName = IconTypeInfo.GetIconSpriteName(isWinter ? IconType.FishSlashCrabsWinter : IconType.FishSlashCrabs);
+					leftIconName = IconTypeInfo.GetIconSpriteName(IconType.Fishing);
 					rightIconName = IconTypeInfo.GetIconSpriteName(IconType.None);
 					break;
 				case GameTimerType.ReadyToStockSheep:
@@ -2977,7 +2977,7 @@ namespace KingdomsClient
 				}
 				else if (ClientRealmState.Season == SeasonType.Winter && !cell.IsConnectedToSea)
 				{
-					return cell.IsDeepWater ? LanguageManager.GetLocalizedString(LocalizedStringID.AdvInfoPanel_Info_FrozenDeepLake) : LanguageManager.GetLocalizedString(LocalizedStringID.AdvInfoPanel_Info_FrozenLake);
+					return cell.IsDeepWater ? LanguageManager.GetLocalizedString(LocalizedStringID.AdvInfoPanel_Info_ThickIce) : LanguageManager.GetLocalizedString(LocalizedStringID.AdvInfoPanel_Info_Ice);
 				}
 				else
 				{
@@ -2995,12 +2995,12 @@ namespace KingdomsClient
 					{
 						return LanguageManager.GetLocalizedString(LocalizedStringID.AdvInfoPanel_Info_Wetlands);
 					}
-					return cell.IsFertile ? LanguageManager.GetLocalizedString(LocalizedStringID.AdvInfoPanel_Info_DryArea_CanMakePastures) : LanguageManager.GetLocalizedString(LocalizedStringID.AdvInfoPanel_Info_BarrenArea);
+					return cell.IsFertile ? LanguageManager.GetLocalizedString(LocalizedStringID.AdvInfoPanel_Info_FertileDirt) : LanguageManager.GetLocalizedString(LocalizedStringID.AdvInfoPanel_Info_Mud);
 				case GridCellType.StoneDeposit:	return LanguageManager.GetLocalizedString(LocalizedStringID.AdvInfoPanel_Info_StoneDeposit);
 				case GridCellType.CoalDeposit:	return LanguageManager.GetLocalizedString(LocalizedStringID.AdvInfoPanel_Info_CoalDeposit);
 				case GridCellType.SilverDeposit:return LanguageManager.GetLocalizedString(LocalizedStringID.AdvInfoPanel_Info_SilverDeposit);
 				case GridCellType.GoldDeposit:	return LanguageManager.GetLocalizedString(LocalizedStringID.AdvInfoPanel_Info_GoldDeposit);
-				case GridCellType.Grass:		return cell.IsFertile ? LanguageManager.GetLocalizedString(LocalizedStringID.AdvInfoPanel_Info_Pasture_CanMakeFarms) : LanguageManager.GetLocalizedString(LocalizedStringID.AdvInfoPanel_Info_Pasture);
+				case GridCellType.Grass:		return cell.IsFertile ? LanguageManager.GetLocalizedString(LocalizedStringID.AdvInfoPanel_Info_FertileGrass) : LanguageManager.GetLocalizedString(LocalizedStringID.AdvInfoPanel_Info_Grass);
 				case GridCellType.PineForest:   return LanguageManager.GetLocalizedString(LocalizedStringID.AdvInfoPanel_Info_PineTrees);
 				case GridCellType.DecidForest:  return LanguageManager.GetLocalizedString(LocalizedStringID.AdvInfoPanel_Info_OakTrees);
 				case GridCellType.Tree:	return LanguageManager.GetLocalizedString(LocalizedStringID.AdvInfoPanel_Info_OakTrees);

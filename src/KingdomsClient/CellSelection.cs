@@ -55,8 +55,8 @@ namespace KingdomsClient
                         nameId = LocalizedStringID.Water_Source_Name;
                     else
                         nameId = m_realmState.Season != SeasonType.Winter || Cell.IsConnectedToSea
-                            ? Cell.IsDeepWater ? LocalizedStringID.Deepwater_Name : LocalizedStringID.Water_Name
-                            : Cell.IsDeepWater ? LocalizedStringID.Deep_Ice_Name : LocalizedStringID.Ice_Name;
+                            ? Cell.IsDeepWater ? LocalizedStringID.DeepWater_Name : LocalizedStringID.Water_Name
+                            : Cell.IsDeepWater ? LocalizedStringID.ThickIce_Name : LocalizedStringID.Ice_Name;
                 }
                 else if (Cell.IsFish && m_realmState.Season == SeasonType.Winter) {
                     // In winter a fishing cell is named as a fishing shed.
@@ -129,18 +129,18 @@ namespace KingdomsClient
                     return null;
                 if (cell.IsBuyingGrazer) {
                     ProgressAction = m_realmState.GetCellAction(cell, cell.IsBuyingSheep ? CellActionType.BuyingSheep : CellActionType.BuyingCattle);
-                    GameTimerType gameTimerType = cell.IsBuyingSheep ? GameTimerType.BuildingSheep : GameTimerType.BuildingCattle;
+                    GameTimerType gameTimerType = cell.IsBuyingSheep ? GameTimerType.BuyingSheep : GameTimerType.BuyingCattle;
                     return new SelectionItemProgressDetails(ProgressAction.EventTimer.Seconds, ProgressAction.EventTimer.InitialSeconds,
                         ProgressAction.EventTimer.IsPaused, gameTimerType, ProgressAction);
                 }
                 // This branch returns a result for raider camps even when it is null, so the
                 // checks below never run for them.
                 if (cell.CellType == GridCellType.RaiderCamp) {
-                    ProgressAction = m_realmState.GetCellAction(cell, Cell.IsCastle ? CellActionType.RebuildMilitary : CellActionType.BuildMilitary);
+                    ProgressAction = m_realmState.GetCellAction(cell, CellActionType.Raiding);
                     // The bar shows only when the raider is seen through another cell's lock.
                     // Selecting the camp itself shows nothing.
                     return cell != Cell ? new SelectionItemProgressDetails(ProgressAction.EventTimer,
-                        Cell.IsCastle ? GameTimerType.LockedByRaider : GameTimerType.BuildingRaiderCamp, false, ProgressAction) : null;
+                        Cell.IsCastle ? GameTimerType.Disrupted : GameTimerType.Raiding, false, ProgressAction) : null;
                 }
                 else if (cell.CellType == GridCellType.InvaderCamp) {
                     ProgressAction = m_realmState.GetCellAction(cell, CellActionType.Looting);
@@ -243,7 +243,7 @@ namespace KingdomsClient
                             // The argument order here (initialSeconds first, then seconds) is
                             // different from the grazer branch.
                             return new SelectionItemProgressDetails(initialSeconds, seconds, ProgressAction.EventTimer.IsPaused,
-                            ProgressAction.EventTimer.IsPaused ? GameTimerType.CropGrowingStopped : GameTimerType.CropGrowing, ProgressAction);
+                            ProgressAction.EventTimer.IsPaused ? GameTimerType.CropFrozen : GameTimerType.CropGrowing, ProgressAction);
                         }
                     }
                 }
@@ -296,7 +296,7 @@ namespace KingdomsClient
                         // Deciduous forests use the forest timer types; every other tree type is
                         // treated as an orchard.
                         return new SelectionItemProgressDetails(initialSeconds, seconds, timer.IsPaused, cell.CellType == GridCellType.DecidForest ? timer.IsPaused ?
-                            GameTimerType.ForestGrowingStopped : GameTimerType.ForestGrowing : timer.IsPaused ? GameTimerType.OrchardGrowingStopped : GameTimerType.OrchardGrowing, ProgressAction);
+                            GameTimerType.OakFrozen : GameTimerType.OakGrowing : timer.IsPaused ? GameTimerType.PineFrozen : GameTimerType.PineGrowing, ProgressAction);
                     }
                 }
 
@@ -324,7 +324,7 @@ namespace KingdomsClient
                     if (cell.Structure.GetPropagationCellsAndDistances(isFarm).Count > 0 && m_realmState.Season != SeasonType.Winter) {
                         ProgressAction = m_realmState.GetCellAction(cell, CellActionType.Propagate);
                         return new SelectionItemProgressDetails(ProgressAction.EventTimer,
-                                        cell.IsFarm ? GameTimerType.SpreadingFood : GameTimerType.PropagatingWood, false, ProgressAction);
+                                        cell.IsFarm ? GameTimerType.PlantingCrops : GameTimerType.PlantingTrees, false, ProgressAction);
                     }
                 }
                 else if (cell.IsFillingDam) {
@@ -340,9 +340,9 @@ namespace KingdomsClient
                         // with N levels the rank runs from 0 to N-1.
                         TimeHelpers.CalculateRankBasedTimeDetails(cell.GrassLevel - 1, ClientRealm.GrassSettings.NumGrassLevels - 1,
                             grassTimer.Seconds, maxSeconds, out float seconds, out float initialSeconds);
-                        return new SelectionItemProgressDetails(initialSeconds,	seconds, grassTimer.IsPaused, grassTimer.IsPaused ? GameTimerType.GrassGrowingStopped : GameTimerType.GrassGrowing, ProgressAction);
+                        return new SelectionItemProgressDetails(initialSeconds,	seconds, grassTimer.IsPaused, grassTimer.IsPaused ? GameTimerType.GrassFrozen : GameTimerType.GrassGrowing, ProgressAction);
                     }
-                    return new SelectionItemProgressDetails(grassTimer, grassTimer.IsPaused ? GameTimerType.FertileRegrowingStopped : GameTimerType.FertileRegrowing, false, ProgressAction);
+                    return new SelectionItemProgressDetails(grassTimer, grassTimer.IsPaused ? GameTimerType.DirtFrozen : GameTimerType.DirtToGrass, false, ProgressAction);
                 }
                 return null;
             }

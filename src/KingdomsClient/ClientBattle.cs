@@ -308,7 +308,7 @@ namespace KingdomsClient
                 if (!connected)
                 {
                     // opponent has disconnected
-                    LocalizedStringID opponentConnectionStringID = (LocalizedStringID)(LocalizedStringID.Battle_Message_PlayOnYourOwn_1 + UnityEngine.Random.Range(0, 4));
+                    LocalizedStringID opponentConnectionStringID = (LocalizedStringID)(LocalizedStringID.Battle_Message_PlayerDisconnect1 + UnityEngine.Random.Range(0, 4));
                     string format = LanguageManager.GetLocalizedString(opponentConnectionStringID);
                     MessageBar.QueueMessage(string.Format(format, (LocalClientID == 0 ? m_rightName : m_leftName)));
                     MessageBar.QueueMessage(LanguageManager.GetLocalizedString(LocalizedStringID.Battle_Message_PlayerDisconnectAI));

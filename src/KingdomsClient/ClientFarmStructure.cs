@@ -20,7 +20,7 @@ namespace KingdomsClient
         protected override void OnConstructionComplete()
         {
             // reduce all crops in the area
-            Dictionary<GridCell, int> farmCells = GetCapabilityAreaCells();
+            Dictionary<GridCell, int> farmCells = GetCapabilityAreaCells(false);
 
             foreach (KeyValuePair<GridCell, int> cellValue in farmCells)
             {

@@ -159,7 +159,7 @@ namespace KingdomsClient
                             // and below get a different message.
                             if (workerCount + townCell.WorkersAssigned + townCell.SkilledWorkersAssigned > townCell.MaxTownWorkers)
                             {
-                                m_realmState.ShowMessage(townCell.Tier <= 1 ? LocalizedStringID.Worker_WarningAboutPitch : LocalizedStringID.Worker_Message_NoSpaceForMoreWorkers);
+                                m_realmState.ShowMessage(townCell.Tier <= 1 ? LocalizedStringID.Worker_Message_CastleLImit : LocalizedStringID.Worker_Message_Rank3CastleLImit);
                             }
                         }
                         else

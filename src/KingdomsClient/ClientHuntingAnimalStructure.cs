@@ -202,7 +202,7 @@ namespace KingdomsClient
                 return new Quaternion { eulerAngles = new Vector3(0, y, 0) };
             }
 
-            private GridCell GridCell 
+            private KingdomsRealm.GridCell GridCell 
             {
                 get { return m_structure.GridCell; }
             }

@@ -93,7 +93,7 @@ namespace KingdomsClient
 
                 // A non-negative tier count picks the success icon at that offset from tier 1; a
                 // negative count shows a failed track.
-                var iconType = tierCount >= 0 ? IconType.TrackSuccessTier1 + tierCount : IconType.TrackFail;
+                var iconType = tierCount >= 0 ? IconType.Tracking0 + tierCount : IconType.TrackingOutOfRange;
                 // The running index keeps each icon ID unique within this prey.
                 var icon = ClientRealmState.UIManager.ShowGridCellIcon((ClientGridCell)cell, Vector3.zero, "TrackFail" + i++, iconType, Color.white, Vector3.one, false, 0, false, true);
                 m_trackIcons.Add(icon);

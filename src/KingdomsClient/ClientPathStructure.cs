@@ -16,7 +16,7 @@ namespace KingdomsClient {
 			float angle;
 			// Picks the tile prefab and its yaw from the neighbouring connected paths. A null
 			// result means no model for this cell.
-			GameObject modelPrefab = PathEvaluator.CellPathsPrefab (ClientGridCell, KingdomsShared.Path.Connected, out angle);
+			GameObject modelPrefab = PathEvaluator.CellPathsPrefab (ClientGridCell, true, out angle);
 
 			if (modelPrefab != null) 
 			{

@@ -25,6 +25,7 @@ namespace KingdomsClient
         public static string TrialUserLordName
         {
             get { return PlayerPrefs.GetString("Profile.TrialUserLordName", string.Empty); }
+            set { PlayerPrefs.SetString("Profile.TrialUserLordName", value); }
         }
 
         public static string RegisteredUserName
@@ -117,7 +118,7 @@ namespace KingdomsClient
         public static void ClearTrialData()
         {
             TrialUserName = string.Empty;
-            PlayerPrefs.SetString("Profile.TrialUserLordName", string.Empty);
+            TrialUserLordName = string.Empty;
         }
 
         public static bool GetHasSeenIntro(string userName)

@@ -251,7 +251,7 @@ namespace KingdomsClient
             // jumps at once.
             if (m_battlefieldToLoad != BattlefieldType.None) {
                 if (ms_loadingPanel != null && ms_loadingPanel.IsHidden) {
-                    ms_loadingPanel.Show(m_battleIsPVP ? LoadingPanel.IconType.PVPArena : LoadingPanel.IconType.Battle, true);
+                    ms_loadingPanel.Show(m_battleIsPVP ? LoadingPanel.IconType.RoundShield : LoadingPanel.IconType.KiteShield, true);
                 }
                 else if (ms_loadingPanel == null || ms_loadingPanel.IsFullyVisible) {
                     ClientRealmState.SaveRealmCamera();

@@ -686,7 +686,7 @@ namespace KingdomsClient
 				{
 					// A cell locked by a raider camp shows the camp's action progress instead of
 					// its own.
-					var invader = GridCell.HexGrid.GetCell(GridCell.Invader);
+					var invader = GridCell.HexGrid.GetCell((uint)GridCell.Invader);
 					if (invader.IsRaiderCamp)
 						cell = invader;
 				}
@@ -780,7 +780,7 @@ namespace KingdomsClient
 		private void SetProgressUnderAttack(float progress)
 		{
 			GameObject wall = null;
-			var enemy = GridCell.HexGrid.GetCell(GridCell.Invader);
+			var enemy = GridCell.HexGrid.GetCell((uint)GridCell.Invader);
 			var range = GridCell.HexGrid.GetPerimeter(GridCell, enemy);
 			if (range == PerimeterType.OuterWall || range == PerimeterType.InnerWall)
 			{

@@ -121,9 +121,9 @@ namespace KingdomsClient
             m_messageLabel.text = message;
             m_confirmButtonLabel.text = buttonText;
 
-            // Workers have no name, rank or portrait here, so the unit section is hidden and only
+            // Without a unit type (workers) there is no name, rank or portrait, so the unit section is hidden and only
             // the text remains.
-            if (unitType != UnitType.Worker)
+            if (unitType != UnitType.None)
             {
                 m_unitSection.NameLabel.text = ClientRealmState.GetUnitNameString(unitType);
                 m_unitSection.RankLabel.text = UIArmyLayout.GetRankString(unitRank, "<Star>");

@@ -269,7 +269,7 @@ namespace KingdomsClient
             get
             {
                 // When there are two cells, the popup sits at the midpoint between them.
-                Vector3 position = m_targetCell != null ? Vector3.Lerp(m_sourceCell.NGUIPosition(), m_targetCell.NGUIPosition(), 0.5f) : m_sourceCell.NGUIPosition();
+                Vector3 position = m_targetCell != null ? Vector3.Lerp(m_sourceCell.NGUIPosition(UIAnchor.Side.Center), m_targetCell.NGUIPosition(UIAnchor.Side.Center), 0.5f) : m_sourceCell.NGUIPosition(UIAnchor.Side.Center);
                 float realmMapScale = Transform.parent.localScale.x;
                 // The vertical offset is half the background height minus 100, divided by the map
                 // scale, and then the whole sum is divided by the scale again. For example, a
@@ -460,7 +460,7 @@ namespace KingdomsClient
                 // When building onto a cell that already has this type, the time is shown as zero,
                 // which hides the time label and greys the icon.
                 bool upgradingToSameType = !ShownForUpgrade && ClientRealmState.SelectedCell.CellType == CellType;
-                seconds = upgradingToSameType ? 0 : ShownForUpgrade ? ClientRealmState.GetConstructionSeconds(ClientRealmState.SelectedCell.CellType, ClientRealmState.SelectedCell.Tier + 1) : ClientRealmState.GetConstructionSeconds(CellType);
+                seconds = upgradingToSameType ? 0 : ShownForUpgrade ? ClientRealmState.GetConstructionSeconds(ClientRealmState.SelectedCell.CellType, ClientRealmState.SelectedCell.Tier + 1) : ClientRealmState.GetConstructionSeconds(CellType, 0);
             }
             else {
                 // Livestock always shows a fixed five seconds.
@@ -557,7 +557,7 @@ namespace KingdomsClient
                     case NeighboursBonusType.UnitAttackBonus: {
                         bool archeryRangeBonus = selectedCell.IsArcheryRange || (CellType == GridCellType.ArcheryRange);
                         bonusText += archeryRangeBonus ? "   " : "           ";
-                        bonusText += LanguageManager.GetLocalizedString(archeryRangeBonus ? LocalizedStringID.AdvInfoPanel_Info_NeighbourBonus_RangedAttack_Header : LocalizedStringID.AdvInfoPanel_Info_NeighbourBonus_Attack_Header) + "\n";
+                        bonusText += LanguageManager.GetLocalizedString(archeryRangeBonus ? LocalizedStringID.AdvInfoPanel_Info_NeighbourBonus_MilitaryBonusRanged_Header : LocalizedStringID.AdvInfoPanel_Info_NeighbourBonus_MilitaryBonus_Header) + "\n";
                         string stringID = archeryRangeBonus ? "AdvInfoPanel_Info_NeighbourBonus_MilitaryBonusRanged" : "AdvInfoPanel_Info_NeighbourBonus_MilitaryBonus";
 
                         for (int i = 0; i < neighbourBonusDetails.PotentialValues.Length; ++i) {

@@ -523,7 +523,7 @@ namespace KingdomsClient
       {
          if( m_craftingItem.IsDoneCrafting() )
          {
-            ClientRealmState.ShowMessage( LanguageManager.GetLocalizedString( LocalizedStringID.Crafting_Message_CantDestroy ), forceSkipTutorial: true );
+            ClientRealmState.ShowMessage( LanguageManager.GetLocalizedString( LocalizedStringID.Crafting_Message_CantDestroy ), tutorialAllows: true );
          }
       }
 
@@ -535,7 +535,7 @@ namespace KingdomsClient
       {
          if( m_craftingItem.IsDoneCrafting() )
          {
-            ClientRealmState.ShowMessage( LanguageManager.GetLocalizedString( LocalizedStringID.Crafting_Message_CantCraft ), forceSkipTutorial: true );
+            ClientRealmState.ShowMessage( LanguageManager.GetLocalizedString( LocalizedStringID.Crafting_Message_CantCraft ), tutorialAllows: true );
          }
          else
          {
@@ -544,13 +544,13 @@ namespace KingdomsClient
 
             if( !craftHasSufficientResources )
             {
-               ClientRealmState.ShowMessage( LanguageManager.GetLocalizedString( LocalizedStringID.Cost_Message_InsufficientFunds ), forceSkipTutorial: true );
+               ClientRealmState.ShowMessage( LanguageManager.GetLocalizedString( LocalizedStringID.Cost_Message_InsufficientFunds ), tutorialAllows: true );
             }
             else
             {
                if( !m_cell.IsFullyStaffed )
                {
-                  ClientRealmState.ShowMessage( LanguageManager.GetLocalizedString( LocalizedStringID.Infopanel_RequiresWorkers ), forceSkipTutorial: true );
+                  ClientRealmState.ShowMessage( LanguageManager.GetLocalizedString( LocalizedStringID.Infopanel_RequiresWorkers ), tutorialAllows: true );
                }
             }
          }
@@ -560,7 +560,7 @@ namespace KingdomsClient
       {
          if( m_craftingItem.IsDoneCrafting() )
          {
-            ClientRealmState.ShowMessage( LanguageManager.GetLocalizedString( LocalizedStringID.Crafting_Message_CantMasterCraft ), forceSkipTutorial: true );
+            ClientRealmState.ShowMessage( LanguageManager.GetLocalizedString( LocalizedStringID.Crafting_Message_CantMasterCraft ), tutorialAllows: true );
          }
          else
          {
@@ -569,13 +569,13 @@ namespace KingdomsClient
 
             if( !craftHasSufficientResources )
             {
-               ClientRealmState.ShowMessage( LanguageManager.GetLocalizedString( LocalizedStringID.Cost_Message_InsufficientFunds ), forceSkipTutorial: true );
+               ClientRealmState.ShowMessage( LanguageManager.GetLocalizedString( LocalizedStringID.Cost_Message_InsufficientFunds ), tutorialAllows: true );
             }
             else
             {
                if( !m_cell.IsFullyStaffed )
                {
-                  ClientRealmState.ShowMessage( LanguageManager.GetLocalizedString( LocalizedStringID.Infopanel_RequiresWorkers ), forceSkipTutorial: true );
+                  ClientRealmState.ShowMessage( LanguageManager.GetLocalizedString( LocalizedStringID.Infopanel_RequiresWorkers ), tutorialAllows: true );
                }
             }
          }

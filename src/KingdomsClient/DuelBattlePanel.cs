@@ -88,7 +88,7 @@ namespace KingdomsClient
                 SetSuccessPanelLook(opponentName, opponentPortraitConfig);
 
                 // Return to the realm.
-                ClientRealmState.UIManager.GamePanelManager.RealmMenuPanel.Hide(soundOnSubmenuClosed: false);
+                ClientRealmState.UIManager.GamePanelManager.RealmMenuPanel.Hide(false);
             }
             else
             {

@@ -165,7 +165,7 @@ namespace KingdomsClient
             get { return GamePanelManager != null ? GamePanelManager.ClientRealmState : null; }
         }
 
-        protected LanguageManager LanguageManager
+        public LanguageManager LanguageManager
         {
             get { return Client.Instance.LanguageManager; }
         }

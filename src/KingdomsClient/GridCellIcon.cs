@@ -117,9 +117,9 @@ namespace KingdomsClient
                             sprite.spriteName = "RE_resource_frame";
                             break;
                         case IconType.Food:
-                        case KingdomsShared.IconType.Stone:
-                        case KingdomsShared.IconType.Silver:
-                        case KingdomsShared.IconType.Wood:
+                        case IconType.Stone:
+                        case IconType.Silver:
+                        case IconType.Wood:
                             sprite.spriteName = "RE_resource_frame";
                             break;
                         default:

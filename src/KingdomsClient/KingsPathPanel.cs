@@ -34,7 +34,7 @@ namespace KingdomsClient
         /// </summary>
         public void Setup(int stage)
         {
-            string suffix = ClientRealm.AvatarPortraitConfig.Gender == AvatarGender.Female ? "_Female" : string.Empty;
+            string suffix = ClientRealm.AvatarPortraitConfig.Gender == GenderType.Female ? "_Female" : string.Empty;
             SetTitle(LanguageManager.GetLocalizedString("Kings_Path_Title" + suffix));
             InitialiseLabel("AdvisorText", LanguageManager.GetLocalizedString("Kings_Path_Advisor" + (stage + 1) + suffix));
 

@@ -922,8 +922,8 @@ namespace KingdomsClient
             }
             else if (panelToShow == PanelType.StartGameQuery)
             {
-                LocalizedStringID header = m_continueGame ? LocalizedStringID.Start_Or_Continue_Tooltip_Header : LocalizedStringID.Start_Game_Tooltip_Header;
-                LocalizedStringID description = m_continueGame ? LocalizedStringID.Start_Or_Continue_Tooltip_Description : LocalizedStringID.Start_Game_Tooltip_Description;
+                LocalizedStringID header = m_continueGame ? LocalizedStringID.MainMenu_Tooltip_Header_ContinueGame : LocalizedStringID.MainMenu_Tooltip_Header_StartGame;
+                LocalizedStringID description = m_continueGame ? LocalizedStringID.MainMenu_Tooltip_Description_ContinueGame : LocalizedStringID.MainMenu_Tooltip_Description_StartGame;
                 ShowMessageBox(m_languageManager.GetLocalizedString(header), m_languageManager.GetLocalizedString(description));
             }
             else if (panelToShow == PanelType.LoginQuery)

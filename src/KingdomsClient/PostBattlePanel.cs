@@ -142,7 +142,7 @@ namespace KingdomsClient
                     // A lower Rank number is treated as a promotion, so rank 3 going to rank 2
                     // shows the promoted string.
                     LocalizedStringID locString = newRank.Rank < ClientRealmState.PVPRank.Rank ?
-                        LocalizedStringID.PostBattle_PromotedToRank : LocalizedStringID.PostBattle_DemotedToRank;
+                        LocalizedStringID.PostBattle_RankUp : LocalizedStringID.PostBattle_RankDown;
 
                     m_rightValue.text = string.Format(LanguageManager.GetLocalizedString(locString), newRank.Rank);
                 }
@@ -214,14 +214,14 @@ namespace KingdomsClient
                 if (PlayerWon)
                 {
                     LocalizedStringID locString = m_completedBattleInfo.Surrendered ? 
-                        LocalizedStringID.PostBattle_HeroVanquishedDuel_Surrendered : LocalizedStringID.PostBattle_HeroVanquishedDuel;
+                        LocalizedStringID.PostBattle_RivalSurrendered : LocalizedStringID.PostBattle_Defeated;
 
                     m_battleNameLabel.text = String.Format(LanguageManager.GetLocalizedString(locString), opponentName);
                 }
                 else
                 {
                     LocalizedStringID locString = m_completedBattleInfo.Surrendered ? 
-                        LocalizedStringID.PostBattle_HeroChallengerDuel_Surrendered : LocalizedStringID.PostBattle_HeroChallengerDuel;
+                        LocalizedStringID.PostBattle_SurrenderedTo : LocalizedStringID.PostBattle_DefeatedBy;
 
                     m_battleNameLabel.text = String.Format(LanguageManager.GetLocalizedString(locString), opponentName);
                 }

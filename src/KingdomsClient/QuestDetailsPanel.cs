@@ -67,7 +67,7 @@ namespace KingdomsClient
             }
 
             var title = TransformHelpers.FindIncludingInactive(TransformHelpers.FindIncludingInactive(Transform, "Header"), "Title").GetComponent<UILabel>();
-            title.text = LanguageManager.GetLocalizedString(questObjectiveSet.IsKingsPathQuest ? LocalizedStringID.KingQuests_Panel_Quest_Header : LocalizedStringID.Quest_Name);
+            title.text = LanguageManager.GetLocalizedString(questObjectiveSet.IsKingsPathQuest ? LocalizedStringID.Quest_Name_KingsQuest : LocalizedStringID.Quest_Name);
         }
 
         void OnConfirmClicked(UnityEngine.GameObject button)

@@ -24,7 +24,7 @@ namespace KingdomsClient
         {
             // Neighbour indices 0, 1 and 2 refer to fixed directions in the grid's neighbour list,
             // and the anchor moves depending on whether neighbour 0 is locked.
-            var referencePosition = Cell.NGUIPosition();
+            var referencePosition = Cell.NGUIPosition(UIAnchor.Side.Center);
             {
                 var neighbour = (ClientGridCell)Cell.NeighboursIncludingHardLocked[0];
                 if (neighbour != null && neighbour.LockType != GridCellLockingType.Unlocked)
@@ -40,7 +40,7 @@ namespace KingdomsClient
                         neighbour = (ClientGridCell)neighbour.NeighboursIncludingHardLocked[1];
                     }
 
-                    referencePosition = neighbour.NGUIPosition();
+                    referencePosition = neighbour.NGUIPosition(UIAnchor.Side.Center);
                 }
                 else
                 {
@@ -53,16 +53,16 @@ namespace KingdomsClient
                         var oneBelow = (ClientGridCell)Cell.HexGrid.GetCell(Cell.X, Cell.Y + 4);
                         if (oneBelow != null)
                         {
-                            referencePosition = oneBelow.NGUIPosition();
-                            referencePosition.x = Cell.NGUIPosition().x;
+                            referencePosition = oneBelow.NGUIPosition(UIAnchor.Side.Center);
+                            referencePosition.x = Cell.NGUIPosition(UIAnchor.Side.Center).x;
                         }
                         else
                         {
                             // If there is no cell at Y + 4, the label sits midway between
                             // neighbours 1 and 2.
                             referencePosition = Vector3.Lerp(
-                            neighbour.NGUIPosition(),
-                            backwardsNeighbour.NGUIPosition(),
+                            neighbour.NGUIPosition(UIAnchor.Side.Center),
+                            backwardsNeighbour.NGUIPosition(UIAnchor.Side.Center),
                             0.5f);
                         }
                     }

@@ -31,7 +31,7 @@ namespace KingdomsClient
             /// One slot per tab type, filled lazily by the indexer; a null slot means the panel has
             /// not been fetched yet.
             /// </summary>
-            private readonly GamePanel[] m_panels = new GamePanel[(int)SeasonsPanelGroupTabType.NumberOfTypes];
+            private readonly GamePanel[] m_panels = new GamePanel[(int)SeasonsPanelGroupTabType.Count];
 
             public TabPanels(SeasonsPanelGroup panelGroup)
             {
@@ -112,7 +112,7 @@ namespace KingdomsClient
             m_tabPanels = new TabPanels(this);
 
             m_tabGrid = (TransformHelpers.FindIncludingInactive(Transform, "TabPanel").GetComponent<UIGridExtended>());
-            for (var i = 0; i < (int)SeasonsPanelGroupTabType.NumberOfTypes; ++i)
+            for (var i = 0; i < (int)SeasonsPanelGroupTabType.Count; ++i)
             {
                 var tabTransform = TransformHelpers.FindIncludingInactive(Transform, "Tab" + i);
                 Transform iconTransform = TransformHelpers.FindIncludingInactive(tabTransform, "Icon");
@@ -149,7 +149,7 @@ namespace KingdomsClient
 
         public override void FirstPostRealmDeserialization()
         {
-            for (var i = 0; i < (int)SeasonsPanelGroupTabType.NumberOfTypes; ++i)
+            for (var i = 0; i < (int)SeasonsPanelGroupTabType.Count; ++i)
             {
                 if (m_tabPanels.Contains((SeasonsPanelGroupTabType)i))
                 {
@@ -191,7 +191,7 @@ namespace KingdomsClient
             base.PanelFrameStepUpdate(deltaTime);
             
             GamePanel panel = m_tabPanels[m_currentTab];
-            for (var i = 0; i < (int)SeasonsPanelGroupTabType.NumberOfTypes; ++i)
+            for (var i = 0; i < (int)SeasonsPanelGroupTabType.Count; ++i)
             {
                 if (m_tabPanels.Contains((SeasonsPanelGroupTabType)i))
                 {
@@ -203,7 +203,7 @@ namespace KingdomsClient
                         // counter keeps rising and no longer equals 2 until Show resets it.
                         if (++m_updatePanelVisibility == 2)
                         {
-                            for (var j = 0; j < (int)SeasonsPanelGroupTabType.NumberOfTypes; ++j)
+                            for (var j = 0; j < (int)SeasonsPanelGroupTabType.Count; ++j)
                             {
                                 if (j != i)
                                 {

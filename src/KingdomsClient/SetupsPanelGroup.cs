@@ -268,9 +268,9 @@ namespace KingdomsClient
 					case SetupsPanelGroupTabType.Masters: {
 							bool hasUnlockedMaster = false;
 
-							// Relies on master types being contiguous from Warlord to Merchant;
+							// Relies on master types being contiguous from Priest to Shepherd;
 							// any one unlocked opens the tab.
-							for (var masterType = MasterType.Warlord; masterType <= MasterType.Merchant; ++masterType) {
+							for (var masterType = MasterType.Priest; masterType <= MasterType.Shepherd; ++masterType) {
 								if (ClientRealmState.GatedContent.IsUnlocked(masterType)) {
 									hasUnlockedMaster = true;
 									break;

@@ -534,7 +534,7 @@ namespace KingdomsClient
 			}
 			else
 			{
-				ShowActionCells();
+				ShowActionCells(false);
 			}
 		}
 
@@ -603,7 +603,7 @@ namespace KingdomsClient
 			{
 				// The target highlights are cleared while the popup is open. OnGridCellClicked
 				// relies on this and does not redraw them while the popup is visible.
-				ShowActionCells();
+				ShowActionCells(false);
 
 				if(capability == StructureCapability.BuySheep || capability == StructureCapability.BuyCattle)
 				{
@@ -806,7 +806,7 @@ namespace KingdomsClient
 
 		private bool IsCapabilityLocked(StructureCapability capability)
 		{	
-			KingdomsRealm.MasterType masterType;
+			MasterType masterType;
 
 			switch(capability)
 			{

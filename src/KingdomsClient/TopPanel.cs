@@ -250,22 +250,22 @@ namespace KingdomsClient
                 case "SilverIcon":
                     amount = this.ClientRealmState.GetResourceAmount(ResourceType.Silver);
                     bool reachedSilverLimit = this.ClientRealmState.GetResourceAmount(ResourceType.Silver) >= 100000;
-                    localisedStringID = (reachedSilverLimit ? LocalizedStringID.Resource_Message_Reached100kMessage : LocalizedStringID.Silver_Message_Rules);
+                    localisedStringID = (reachedSilverLimit ? LocalizedStringID.Resource_Message_Reached100kMessage : LocalizedStringID.Silver_Message_HowToAcquire);
                     break;
                 case "FoodIcon":
                     amount = this.ClientRealmState.GetResourceAmount(ResourceType.Food);
                     bool reachedFoodLimit = this.ClientRealmState.GetResourceAmount(ResourceType.Food) >= 100000;
-                    localisedStringID = reachedFoodLimit ? LocalizedStringID.Resource_Message_Reached100kMessage : LocalizedStringID.Food_Message_Rules;
+                    localisedStringID = reachedFoodLimit ? LocalizedStringID.Resource_Message_Reached100kMessage : LocalizedStringID.Food_Message_HowToAcquire;
                     break;
                 case "StoneIcon":
                     amount = this.ClientRealmState.GetResourceAmount(ResourceType.Stone);
                     bool reachedStoneLimit = this.ClientRealmState.GetResourceAmount(ResourceType.Stone) >= 100000;
-                    localisedStringID = reachedStoneLimit ? LocalizedStringID.Resource_Message_Reached100kMessage : LocalizedStringID.Stone_Message_Rules;
+                    localisedStringID = reachedStoneLimit ? LocalizedStringID.Resource_Message_Reached100kMessage : LocalizedStringID.Stone_Message_HowToAcquire;
                     break;
                 case "WoodIcon":
                     amount = this.ClientRealmState.GetResourceAmount(ResourceType.Wood);
                     bool reachedWoodLimit = this.ClientRealmState.GetResourceAmount(ResourceType.Wood) >= 100000;
-                    localisedStringID = reachedWoodLimit ? LocalizedStringID.Resource_Message_Reached100kMessage : LocalizedStringID.Wood_Message_Rules;
+                    localisedStringID = reachedWoodLimit ? LocalizedStringID.Resource_Message_Reached100kMessage : LocalizedStringID.Wood_Message_HowToAcquire;
                     break;
             }
 

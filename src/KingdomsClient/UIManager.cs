@@ -1104,7 +1104,7 @@ namespace KingdomsClient
 						return true;
 					}
 				}
-				else if (GamePanelManager.TryShowWarningPanel(LocalizedStringID.Shop_Message_TransactionFailed, null, OnShopTransactionFailMessageCancel, transactionResult.Message))
+				else if (GamePanelManager.TryShowWarningPanel(LocalizedStringID.Shop_Message_TransactionFailed, null, OnShopTransactionFailMessageCancel, System.Enum.TryParse(transactionResult.Message, out LocalizedStringID serverMessage) ? serverMessage : LocalizedStringID.None))
 				{
 					ClientRealmState.LastShopTransactionResult = null;
 					return true;
@@ -1468,8 +1468,8 @@ namespace KingdomsClient
 
 					foreach (var neighbour in bonus.ContributingNeighbours)
 					{
-						if (oldNeighbours.Contains(neighbour))
-							oldNeighbours.Remove(neighbour);
+						if (oldNeighbours.Contains((ClientGridCell)neighbour))
+							oldNeighbours.Remove((ClientGridCell)neighbour);
 						else
 						{
 							changed = true;  // this is a new icon
@@ -1483,7 +1483,7 @@ namespace KingdomsClient
 					    ClearNeighbourBonusIcons();
 						foreach (var neighbour in bonus.ContributingNeighbours)
 						{
-							m_neighbourBonusIcons.Add(neighbour, ShowCellBonusIcon(neighbour, IconType.NeighbourBonus, false));
+							m_neighbourBonusIcons.Add((ClientGridCell)neighbour, ShowCellBonusIcon((ClientGridCell)neighbour, IconType.NeighbourBonus, false));
 						}
 					}
 				}
@@ -1709,10 +1709,10 @@ namespace KingdomsClient
 				m_gridCellIconLists.Add(towerCell, new List<GridCellIcon>());
 			}
 
-			// Region icon types are laid out in sequence starting from Region2. The index is
-			// shifted by 2 so the name key matches, for example index 0 uses Region2 and
+			// Region plate icon types are laid out in sequence starting from RegionPlateGrasswell
+			// (region 2). The name key is shifted by 2, for example index 0 uses that plate and
 			// "Region2_Name".
-			IconType iconType = (IconType)((int)IconType.Region2 + regionIndex);
+			IconType iconType = (IconType)((int)IconType.RegionPlateGrasswell + regionIndex);
 			var iconID = iconType.ToString();
 
 			var iconCellList = m_gridCellIconLists[towerCell];

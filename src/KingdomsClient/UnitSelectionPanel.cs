@@ -178,7 +178,7 @@ namespace KingdomsClient
         {
             if (ClientRealmState.MilitaryConfig.HasUnit(unitType))
             {
-                return LocalizedStringID.BattleUnitLimit_Unique;
+                return LocalizedStringID.UnitSelection_Description_Unique;
             }
             return LocalizedStringID.Crafting_Error_Insufficient_Limited_Resource;
         }

@@ -13,6 +13,16 @@ namespace KingdomsClient
 	/// </summary>
 	public class UnitView : TroopView
 	{
+		/// <summary>
+		/// Ids of the unit option buttons that are no power (the swap and taunt buttons use
+		/// PowerType.Swap and PowerType.Taunt), past every PowerType value.
+		/// </summary>
+		public enum Button
+		{
+			ShootMode = (int)PowerType.Taunt + 1,
+			ActiveSkill
+		}
+
 		private enum ParticleAction
 		{
 			Play,

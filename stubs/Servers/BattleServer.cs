@@ -3,10 +3,10 @@
 // StartBattle -> orders -> StartVictory. Client messages are lines "<timestep>,<BattleClientMessageType>,<args>";
 // its own messages are the BattleServerMessageType name on a line, then the payload. SetupBattle carries
 // the battle settings of Data/battlesetup.txt with the players' names, and the gold and bracelets of the
-// realm the realm stand-in serves (Data/realm.txt). An EncryptedRealmInfo the realm stand-in gave out for a
-// duel joins that two-player battle; any other is a one-player (PvE) battle. A PvP order is relayed to
-// both players as BattleOrder at one timestep the server chooses; BattleEnd and Surrender are answered
-// with StartVictory.
+// realm the realm stand-in serves (Data/realm.txt). An EncryptedRealmInfo the realm stand-in gave out
+// for a battle joins it (a duel has two players); any other info starts a one-player (PvE) battle. A PvP
+// order is relayed to both players as BattleOrder at one timestep the server chooses; BattleEnd and
+// Surrender are answered with StartVictory.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,7 +21,7 @@ namespace Servers
 
         readonly string m_setupFile;
         readonly string m_realmFile;
-        readonly Dictionary<string, Battle> m_duels = new Dictionary<string, Battle>();
+        readonly Dictionary<string, Battle> m_battles = new Dictionary<string, Battle>();
 
         sealed class Battle
         {
@@ -58,19 +58,28 @@ namespace Servers
         }
 
         /// <summary>
-        /// Opens a two-player battle and returns the EncryptedRealmInfo each player hands to Connect
-        /// (the realm stand-in gives them out with StartDuelBattle).
+        /// Opens a battle for one player (PvE) or two (a duel) and returns the EncryptedRealmInfo each
+        /// player hands to Connect (the realm stand-in gives them out with StartPvEBattle / StartDuelBattle).
         /// </summary>
-        public string[] OpenDuel()
+        public string[] OpenBattle(int playerCount)
         {
             lock (this)
             {
-                var battle = new Battle { PlayerCount = 2 };
-                var infos = new[] { Players.NewKey(), Players.NewKey() };
-                foreach (var info in infos)
-                    m_duels.Add(info, battle);
+                var battle = new Battle { PlayerCount = playerCount };
+                var infos = new string[playerCount];
+                for (int i = 0; i < playerCount; i++)
+                {
+                    infos[i] = Players.NewKey();
+                    m_battles.Add(infos[i], battle);
+                }
                 return infos;
             }
+        }
+
+        /// <summary>The name of the PvE side of the battle settings: the mission the battles are fought as.</summary>
+        public string MissionName()
+        {
+            return File.ReadAllText(m_setupFile).Replace("\r\n", "\n").Split('\n')[11];
         }
 
         protected override bool StartsAgain(string package)
@@ -106,9 +115,9 @@ namespace Servers
         void Connect(Channel channel, string encryptedRealmInfo)
         {
             Battle battle;
-            if (!m_duels.TryGetValue(encryptedRealmInfo, out battle))
+            if (!m_battles.TryGetValue(encryptedRealmInfo, out battle))
                 battle = new Battle { PlayerCount = 1 };
-            m_duels.Remove(encryptedRealmInfo);
+            m_battles.Remove(encryptedRealmInfo);
             var seat = new Seat { Battle = battle, Channel = channel, ClientID = battle.Seats.Count };
             battle.Seats.Add(seat);
             channel.State = seat;

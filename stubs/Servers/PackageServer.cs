@@ -26,15 +26,18 @@ namespace Servers
             readonly AckSendReceive m_ack;
             HttpStandIn.Connection m_connection;
 
-            public Channel(string session, Players.Player player)
+            public Channel(string session, Players.Player player, string opening)
             {
                 Session = session;
+                Opening = opening;
                 Player = player;
                 m_ack = new AckSendReceive(0, ResendSeconds, 0, 0, Deliver);
             }
 
             public string Session { get; private set; }
             public Players.Player Player { get; private set; }
+            /// <summary>The package that started the channel, so a resend of it does not start it again.</summary>
+            public string Opening { get; private set; }
             /// <summary>Whatever the server keeps about this session (the battle server: its battle).</summary>
             public object State;
 
@@ -88,8 +91,8 @@ namespace Servers
             Channel channel;
             lock (m_channels)
             {
-                if (!m_channels.TryGetValue(session, out channel) || StartsAgain(order))
-                    m_channels[session] = channel = new Channel(session, player);
+                if (!m_channels.TryGetValue(session, out channel) || (StartsAgain(order) && order != channel.Opening))
+                    m_channels[session] = channel = new Channel(session, player, order);
             }
             var message = channel.Receive(order, connection);
             if (message != null)

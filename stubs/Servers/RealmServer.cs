@@ -1,6 +1,7 @@
 // Stand-in for the game's realm server (not the real server): acks every order; on Connect it sends
 // the small realm of Data/realm.txt (its ClientRealm, ClientTuning and ClientRealmState messages, each
-// as its own PackageMsg); getcrestsetup is answered CREST=<the realm's crest>; DuelRequest;-1 pairs two
+// as its own PackageMsg); getcrestsetup is answered CREST=<the realm's crest>; StartMission and Battle
+// are answered StartPvEBattle with the mission of the battle settings; DuelRequest;-1 pairs two
 // waiting players and sends each StartDuelBattle with a battle the battle stand-in opened. Message and
 // order names are those of RealmServerMessageType / RealmClientOrderType (KingdomsRealm.cs).
 using System;
@@ -66,6 +67,11 @@ namespace Servers
                     foreach (var realmMessage in ReadRealm())
                         channel.Send(realmMessage);
                     break;
+                case "StartMission":
+                case "Battle":
+                    // "StartPvEBattle" payload: mission;encryptedRealmInfo.
+                    channel.Send("StartPvEBattle\n" + m_battleServer.MissionName() + ";" + m_battleServer.OpenBattle(1)[0]);
+                    break;
                 case "DuelRequest":
                     if (words.Length < 2 || words[1] != "-1" || m_waitingForDuel == channel)
                         break;
@@ -74,7 +80,7 @@ namespace Servers
                         m_waitingForDuel = channel;
                         break;
                     }
-                    var infos = m_battleServer.OpenDuel();
+                    var infos = m_battleServer.OpenBattle(2);
                     int mapSeed = RandomNumberGenerator.GetInt32(int.MaxValue);
                     StartDuel(m_waitingForDuel, channel, infos[0], mapSeed);
                     StartDuel(channel, m_waitingForDuel, infos[1], mapSeed);

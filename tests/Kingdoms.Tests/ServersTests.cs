@@ -47,7 +47,7 @@ namespace Kingdoms.Tests
         void SendPackage(int id, string package)
         {
             Interlocked.Increment(ref m_packagesSent);
-            WebRequest.Send("http://" + StandInServers.Realm + "/?send.c&compression=1&session=" + m_session + "&order=" + Uri.EscapeDataString(package), OnReply, OnReply, null);
+            WebRequest.Send("http://" + StandInServers.Realm + "/?send.c&compression=1&session=" + m_session + "&order=" + UnityEngine.WWW.EscapeURL(package), OnReply, OnReply, null);
         }
 
         void OnReply(string message, HTTPResponse response)

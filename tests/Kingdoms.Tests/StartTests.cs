@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Net;
 using System.Threading;
 using KingdomsClient;
@@ -11,7 +12,8 @@ using Xunit;
 namespace Kingdoms.Tests
 {
     /// <summary>
-    /// The program's start: the kept profile, the quality tiers and the login server's trial.
+    /// The program's start: the kept profile, the quality tiers, the login server's trial and
+    /// terms.
     /// </summary>
     public class StartTests
     {
@@ -139,6 +141,27 @@ namespace Kingdoms.Tests
             Assert.Equal(LocalizedStringID.Login_Message_UnknownError, new LoginClient.LoginCallResult().GetFirstError());
         }
 
+        [Fact]
+        public void TermsAreOfferedUntilTheUserAcceptsThem()
+        {
+            string login;
+            HttpStandIn loginServer = StartLoginServer(out login);
+            Client.ClientSettings.LoginBoxAddress = login;
+            TnCClient tncClient = new BELLATIATnCClient();
+
+            List<LegalDocument> documents = tncClient.GetLatestTnCForClient();
+            LegalDocument eula = documents.Find(d => d.DocumentType == "TWK_EULA");
+            Assert.StartsWith("End user licence agreement", eula.Content);
+
+            foreach (LegalDocument document in tncClient.GetLatestTnCForUser("guid-1"))
+            {
+                tncClient.AcceptLegalDocument("guid-1", document);
+            }
+            Assert.Empty(tncClient.GetLatestTnCForUser("guid-1"));
+            Assert.Equal(documents.Count, tncClient.GetLatestTnCForUser("guid-2").Count);
+            loginServer.Stop();
+        }
+
         /// <summary>
         /// The login server's stand-in on a free loopback port, on its own (the test's
         /// neighbours may run the whole set at the same time).
@@ -149,7 +172,7 @@ namespace Kingdoms.Tests
             HttpStandIn listener = new HttpStandIn(new IPEndPoint(IPAddress.Loopback, 0), null, (request, connection) => server.Handle(request, connection));
             listener.Start();
             address = listener.EndPoint.ToString();
-            server = new LoginServer(new Players(), address, RealmAddress, "battle.invalid:443");
+            server = new LoginServer(new Players(), address, RealmAddress, "battle.invalid:443", Path.Combine(AppContext.BaseDirectory, "Data", "legal.txt"));
             return listener;
         }
 

@@ -105,7 +105,11 @@ public static class NGUIMath
     }
 }
 
-/// <summary>A handler in a control's list (onClick, onChange): a callback, or a method named on a target.</summary>
+/// <summary>
+/// A handler in a control's list (onClick, onChange): a callback, or a method named on a target. Serializable as in
+/// NGUI, so that a copied control's handlers name the copy's components (a callback is not copied).
+/// </summary>
+[System.Serializable]
 public class EventDelegate
 {
     public delegate void Callback();
@@ -114,6 +118,10 @@ public class EventDelegate
     public string methodName;
 
     private readonly Callback mCallback;
+
+    public EventDelegate()
+    {
+    }
 
     public EventDelegate(Callback call)
     {
@@ -132,7 +140,7 @@ public class EventDelegate
         {
             mCallback();
         }
-        else if (target != null && target.enabled)
+        else if (target != null && target.enabled && methodName != null)
         {
             MethodInfo method = target.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null);
             method.Invoke(target, null);

@@ -1,8 +1,8 @@
 // Stand-in for the NGUI interface kit (not NGUI itself): UICamera, the event source of the
 // interface. It does no ray casting: the host (or a test) says which object was touched, and
 // Notify delivers NGUI's messages (OnPress, OnClick, OnDrag...) to that object's components, as the
-// engine's SendMessage does. It keeps the touch state that the code reads and the visible and input
-// layer masks.
+// engine's SendMessage does. It keeps the touch state that the code reads (following the engine's
+// Input each frame) and the visible and input layer masks.
 using System.Reflection;
 using UnityEngine;
 
@@ -56,6 +56,23 @@ public class UICamera : MonoBehaviour
         if (currentCamera == null)
         {
             currentCamera = GetComponent<Camera>();
+        }
+    }
+
+    /// <summary>Follows the first touch, or else the mouse, as NGUI does each frame.</summary>
+    public void Update()
+    {
+        if (Input.touchCount > 0)
+        {
+            currentScheme = ControlScheme.Touch;
+            currentTouchID = 0;
+            lastTouchPosition = Input.GetTouch(0).position;
+        }
+        else
+        {
+            currentScheme = ControlScheme.Mouse;
+            currentTouchID = -1;
+            lastTouchPosition = Input.mousePosition;
         }
     }
 

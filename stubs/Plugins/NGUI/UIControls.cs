@@ -39,6 +39,12 @@ public class UIButtonColor : MonoBehaviour
         set { enabled = value; }
     }
 
+    /// <summary>Takes the target (its own object unless set) and its colour as the normal state, as NGUI does on Awake.</summary>
+    protected void Awake()
+    {
+        Init();
+    }
+
     protected virtual void OnPress(bool isPressed)
     {
         if (!isEnabled)
@@ -179,7 +185,8 @@ public class UIProgressBar : MonoBehaviour
     public UIWidget backgroundWidget;
     public List<EventDelegate> onChange = new List<EventDelegate>();
 
-    private float mValue = 1.0f;
+    // Public (NGUI serializes it) so that Instantiate, which copies the public fields of scripts, copies it.
+    public float mValue = 1.0f;
 
     /// <summary>Kept within 0..1; a new value calls onChange, with current set to this bar meanwhile.</summary>
     public float value
@@ -215,7 +222,8 @@ public class UISlider : UIProgressBar
 
 public class UIScrollBar : UISlider
 {
-    private float mSize = 1.0f;
+    // Public (NGUI serializes it) so that Instantiate, which copies the public fields of scripts, copies it.
+    public float mSize = 1.0f;
 
     public float barSize
     {
@@ -232,7 +240,8 @@ public class UIInput : MonoBehaviour
     public UILabel label;
     public int characterLimit;
 
-    private string mValue = string.Empty;
+    // Public (NGUI serializes it) so that Instantiate, which copies the public fields of scripts, copies it.
+    public string mValue = string.Empty;
 
     /// <summary>Cut to characterLimit (when above 0) and shown on the label.</summary>
     public string value

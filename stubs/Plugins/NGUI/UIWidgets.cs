@@ -58,8 +58,9 @@ public class UIWidget : UIRect
     public bool isDraggable;
     public bool autoResizeBoxCollider;
 
-    private int mWidth = 100;
-    private int mHeight = 100;
+    // Public (NGUI serializes them) so that Instantiate, which copies the public fields of scripts, copies them.
+    public int mWidth = 100;
+    public int mHeight = 100;
 
     public override float alpha
     {
