@@ -65,6 +65,7 @@ namespace Kingdoms.Tests
             regionGrid.Deserialize(new StringReader("1 0"));
             var hexGrid = new GrassGrid(regionGrid);
             m_realmState = new ClientRealmState(realm, hexGrid, regionGrid);
+            // What the realm's first deserialization sets.
             hexGrid.RealmState = m_realmState;
             typeof(ClientRealm).GetProperty("ClientRealmState").SetValue(realm, m_realmState);
             hexGrid.UpdateCellLocks();
@@ -161,6 +162,9 @@ namespace Kingdoms.Tests
                 bool allowed = PlayerActionEvaluator.EvaluateConstructionAction(m_realmState, cell, type).CanPerform;
                 Assert.Equal(allowed, page.transform.Find(type.ToString()).GetComponent<UIButton>().isEnabled);
             }
+            // A farm can go on open grass; houses need a town building beside them.
+            Assert.True(page.transform.Find("Farm").GetComponent<UIButton>().isEnabled);
+            Assert.False(page.transform.Find("Houses").GetComponent<UIButton>().isEnabled);
             Assert.Equal("0CityTab", panel.GetActiveTabName());
         }
 
