@@ -1,6 +1,9 @@
 // Stand-in for the game's servers' HTTP front (not the real servers): a small HTTP/1.1 listener on one
 // loopback port. A connection that opens with a TLS handshake is served over TLS with the certificate
-// made at start-up, any other is plain HTTP. Each request goes to the server's handler.
+// made at start-up, any other is plain HTTP. Each request goes to the server's handler. A listener made
+// with tunnels also acts as an HTTP proxy for its server: a `CONNECT host:port` is answered
+// `200 Connection established` and the tunnel is served here, over TLS with a self-signed certificate
+// made for that host when first asked (nothing is forwarded anywhere).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -8,6 +11,7 @@ using System.Net;
 using System.Net.Security;
 using System.Net.Sockets;
 using System.Security.Authentication;
+using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
@@ -23,12 +27,35 @@ namespace Servers
         readonly X509Certificate2 m_certificate;
         readonly Handler m_handler;
         readonly List<Connection> m_connections = new List<Connection>();
+        readonly Dictionary<string, X509Certificate2> m_tunnelCertificates;
 
-        public HttpStandIn(IPEndPoint endPoint, X509Certificate2 certificate, Handler handler)
+        public HttpStandIn(IPEndPoint endPoint, X509Certificate2 certificate, Handler handler, bool tunnels = false)
         {
             m_listener = new TcpListener(endPoint);
             m_certificate = certificate;
             m_handler = handler;
+            m_tunnelCertificates = tunnels ? new Dictionary<string, X509Certificate2>() : null;
+        }
+
+        /// <summary>A self-signed certificate named by the first name (CN), with every name as an alternative name.</summary>
+        public static X509Certificate2 MakeCertificate(params string[] names)
+        {
+            using (var key = RSA.Create(2048))
+            {
+                var request = new CertificateRequest("CN=" + names[0], key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+                var alternatives = new SubjectAlternativeNameBuilder();
+                foreach (var name in names)
+                {
+                    IPAddress address;
+                    if (IPAddress.TryParse(name, out address))
+                        alternatives.AddIpAddress(address);
+                    else
+                        alternatives.AddDnsName(name);
+                }
+                request.CertificateExtensions.Add(alternatives.Build());
+                using (var certificate = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1)))
+                    return X509CertificateLoader.LoadPkcs12(certificate.Export(X509ContentType.Pfx), null);
+            }
         }
 
         public IPEndPoint EndPoint { get { return (IPEndPoint)m_listener.LocalEndpoint; } }
@@ -70,20 +97,27 @@ namespace Servers
                 // A TLS connection starts with a handshake record (content type 22).
                 var first = new byte[1];
                 if (client.Client.Receive(first, SocketFlags.Peek) == 1 && first[0] == 22)
-                {
-                    var tls = new SslStream(stream, false);
-                    tls.AuthenticateAsServer(new SslServerAuthenticationOptions { ServerCertificate = m_certificate, EnabledSslProtocols = SslProtocols.None });
-                    stream = tls;
-                }
-                connection = new Connection(client, stream, this);
-                lock (m_connections)
-                    m_connections.Add(connection);
+                    stream = Secure(stream, m_certificate);
+                connection = Open(client, stream);
                 var reader = new BufferedStream(stream);
                 while (true)
                 {
                     var request = Request.Read(reader);
                     if (request == null)
                         break;
+                    if (request.Method == "CONNECT" && m_tunnelCertificates != null)
+                    {
+                        // The client takes this server for its proxy: the tunnel ends here, and its
+                        // requests come to this server's handler. (The client waits for this answer
+                        // before it speaks again, so the reader holds nothing of the tunnel yet.)
+                        var established = Encoding.ASCII.GetBytes("HTTP/1.1 200 Connection established\r\n\r\n");
+                        stream.Write(established, 0, established.Length);
+                        stream = Secure(stream, TunnelCertificate(request.Path.Substring(0, request.Path.LastIndexOf(':'))));
+                        Forget(connection);
+                        connection = Open(client, stream);
+                        reader = new BufferedStream(stream);
+                        continue;
+                    }
                     m_handler(request, connection);
                     if (connection.IsClosed)
                         break;
@@ -97,6 +131,32 @@ namespace Servers
             if (connection != null)
                 connection.Close();
             client.Close();
+        }
+
+        static Stream Secure(Stream stream, X509Certificate2 certificate)
+        {
+            var tls = new SslStream(stream, false);
+            tls.AuthenticateAsServer(new SslServerAuthenticationOptions { ServerCertificate = certificate, EnabledSslProtocols = SslProtocols.None });
+            return tls;
+        }
+
+        X509Certificate2 TunnelCertificate(string host)
+        {
+            lock (m_tunnelCertificates)
+            {
+                X509Certificate2 certificate;
+                if (!m_tunnelCertificates.TryGetValue(host, out certificate))
+                    m_tunnelCertificates[host] = certificate = MakeCertificate(host);
+                return certificate;
+            }
+        }
+
+        Connection Open(TcpClient client, Stream stream)
+        {
+            var connection = new Connection(client, stream, this);
+            lock (m_connections)
+                m_connections.Add(connection);
+            return connection;
         }
 
         void Forget(Connection connection)

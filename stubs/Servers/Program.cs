@@ -43,7 +43,7 @@ namespace Servers
                 Console.Error.WriteLine(e.Message);
                 return 1;
             }
-            Console.WriteLine("login (http) " + StandInServers.Login + ", sign-in (https) " + StandInServers.Auth + ", realm (tls) " + StandInServers.Realm + ", battle (tls) " + StandInServers.Battle);
+            Console.WriteLine("login (http) " + StandInServers.Login + ", sign-in (https, and proxy for the sign-in host) " + StandInServers.Auth + ", realm (tls) " + StandInServers.Realm + ", battle (tls) " + StandInServers.Battle);
             var stop = new ManualResetEventSlim();
             Action<PosixSignalContext> onSignal = context => { context.Cancel = true; stop.Set(); };
             using (PosixSignalRegistration.Create(PosixSignal.SIGINT, onSignal))

@@ -1,7 +1,8 @@
 // Stand-in for the game's realm server (not the real server): acks every order; on Connect it sends
 // the small realm of Data/realm.txt (its ClientRealm, ClientTuning and ClientRealmState messages, each
 // as its own PackageMsg); getcrestsetup is answered CREST=<the realm's crest>; StartMission and Battle
-// are answered StartPvEBattle with the mission of the battle settings; DuelRequest;-1 pairs two
+// are answered StartPvEBattle with the mission of the battle settings; StartShopTransaction gets a
+// DeveloperPayload and a store receipt ShopTransactionCompleted unpaid; DuelRequest;-1 pairs two
 // waiting players and sends each StartDuelBattle with a battle the battle stand-in opened. Message and
 // order names are those of RealmServerMessageType / RealmClientOrderType (KingdomsRealm.cs).
 using System;
@@ -71,6 +72,14 @@ namespace Servers
                 case "Battle":
                     // "StartPvEBattle" payload: mission;encryptedRealmInfo.
                     channel.Send("StartPvEBattle\n" + m_battleServer.MissionName() + ";" + m_battleServer.OpenBattle(1)[0]);
+                    break;
+                case "StartShopTransaction":
+                    channel.Send("DeveloperPayload\n" + Players.NewKey());
+                    break;
+                case "ShopTransactionAuthorizationResult":
+                    // No purchase is paid here: the stand-in does not verify a store's receipt, so it
+                    // refuses it (succeeded,item,amount,message).
+                    channel.Send("ShopTransactionCompleted\nFalse,None,0,unpaid");
                     break;
                 case "DuelRequest":
                     if (words.Length < 2 || words[1] != "-1" || m_waitingForDuel == channel)

@@ -1,11 +1,10 @@
 // Stand-in for the game's servers (not the real servers): starts and stops the login, sign-in, realm
 // and battle stand-ins on the loopback end points given, with a self-signed certificate made at start.
+// The sign-in port is also the proxy for the client's sign-in host (HttpStandIn's tunnels).
 using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
-using System.Security.Cryptography;
-using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 
 namespace Servers
@@ -29,7 +28,8 @@ namespace Servers
                     throw new ArgumentException("the stand-in servers serve loopback addresses only: " + endPoint);
             }
             dataDirectory = dataDirectory ?? Path.Combine(AppContext.BaseDirectory, "Data");
-            var certificate = MakeCertificate();
+            // The TLS servers' certificate, named as the client names its server.
+            var certificate = HttpStandIn.MakeCertificate("GALDAVIA_Server", "localhost", "127.0.0.1");
             var players = new Players();
             ms_listeners = new HttpStandIn[4];
             // The listeners start before the servers exist, so each server knows the others' ports.
@@ -38,7 +38,7 @@ namespace Servers
             RealmServer realmServer = null;
             BattleServer battleServer = new BattleServer(players, Path.Combine(dataDirectory, "battlesetup.txt"), Path.Combine(dataDirectory, "realm.txt"));
             ms_listeners[0] = new HttpStandIn(login, null, (q, c) => loginServer.Handle(q, c));
-            ms_listeners[1] = new HttpStandIn(auth, certificate, signInServer.Handle);
+            ms_listeners[1] = new HttpStandIn(auth, certificate, signInServer.Handle, true);
             ms_listeners[2] = new HttpStandIn(realm, certificate, (q, c) => realmServer.Handle(q, c));
             ms_listeners[3] = new HttpStandIn(battle, certificate, battleServer.Handle);
             foreach (var listener in ms_listeners)
@@ -69,22 +69,6 @@ namespace Servers
                 foreach (var listener in ms_listeners)
                     listener.Stop();
             ms_listeners = null;
-        }
-
-        /// <summary>A self-signed certificate for the TLS servers, named as the client names its server.</summary>
-        static X509Certificate2 MakeCertificate()
-        {
-            using (var key = RSA.Create(2048))
-            {
-                var request = new CertificateRequest("CN=GALDAVIA_Server", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-                var names = new SubjectAlternativeNameBuilder();
-                names.AddDnsName("GALDAVIA_Server");
-                names.AddDnsName("localhost");
-                names.AddIpAddress(IPAddress.Loopback);
-                request.CertificateExtensions.Add(names.Build());
-                using (var certificate = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1)))
-                    return X509CertificateLoader.LoadPkcs12(certificate.Export(X509ContentType.Pfx), null);
-            }
         }
     }
 }

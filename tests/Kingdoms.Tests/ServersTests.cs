@@ -19,6 +19,7 @@ namespace Kingdoms.Tests
     /// (AckSendReceive), wired as ClientComponent wires them, against the realm stand-in. TLS 1.0
     /// needs the OPENSSL_CONF of stubs/Servers/openssl-tls1.cnf (see the servers' README part).
     /// </summary>
+    [Collection("Engine")]
     public class ServersTests : IDisposable
     {
         readonly ConcurrentQueue<string> m_replies = new ConcurrentQueue<string>();
@@ -106,8 +107,7 @@ namespace Kingdoms.Tests
 
         /// <summary>
         /// The served realm, read in ClientRealm's and ClientRealmState's order with the client's own
-        /// deserializers (the mobile, structure and system manager setups and the region grid wait for
-        /// ClientRealm.cs to be in the build).
+        /// deserializers.
         /// </summary>
         [Fact]
         public void ServedRealmReadsWithTheClientsDeserializers()
@@ -121,8 +121,17 @@ namespace Kingdoms.Tests
             Assert.Equal((int)PortraitAttributeType.Count, PortraitConfig.Deserialize(realm.ReadLine()).AttributeValues.Length);
             Assert.Equal((int)CrestAttributeType.Count, CrestConfig.Deserialize(realm.ReadLine()).AttributeValues.Length);
             var sizes = ParsingHelpers.ReadLine(realm);
-            Assert.Equal(0, int.Parse(sizes[0]) % int.Parse(sizes[2]) + int.Parse(sizes[1]) % int.Parse(sizes[3]));
             Enum.Parse(typeof(CurrencyType), sizes[4]);
+            ClientMobilesSetup.DeserializeMobileSetups(realm);
+            ClientStructuresSetup.DeserializeStructureSetups(realm);
+            ClientSystemManagersSetup.DeserializeSystemManagerSetups(realm);
+            Assert.Equal(string.Empty, realm.ReadLine());
+            int regionX = int.Parse(sizes[2]);
+            int regionY = int.Parse(sizes[3]);
+            var regions = new KingdomsRealm.ClientRegionGrid(1.0f, regionX, regionY, int.Parse(sizes[0]) / regionX, int.Parse(sizes[1]) / regionY);
+            regions.Deserialize(realm);
+            Assert.True(regions.Dirty);
+            regions.Destroy();
 
             var tuning = messages[1].Split('\n');
             int settings = Array.IndexOf(tuning, "BattleSystemSettings");
