@@ -232,5 +232,67 @@ namespace Kingdoms.Tests
             });
             return cost.ToArray();
         }
+
+        /// <summary>
+        /// The sign-in calls go to the client's own sign-in host; with this machine's proxy
+        /// setting pointed at the sign-in stand-in they reach it through a CONNECT tunnel served
+        /// under that host's name. Registration links the trial (as RegistrationPanel does), a
+        /// wrong password comes back as its message, and a sign-in's token validates (as Login does).
+        /// </summary>
+        [Fact]
+        public void SignInThroughTheProxyRegistersRefusesAWrongPasswordAndValidates()
+        {
+            Players players = new Players();
+            SignInServer signIn = new SignInServer(players);
+            HttpStandIn signInServer = new HttpStandIn(new IPEndPoint(IPAddress.Loopback, 0), null, signIn.Handle, true);
+            signInServer.Start();
+            LoginServer server = null;
+            HttpStandIn loginServer = new HttpStandIn(new IPEndPoint(IPAddress.Loopback, 0), null, (request, connection) => server.Handle(request, connection));
+            loginServer.Start();
+            string login = loginServer.EndPoint.ToString();
+            server = new LoginServer(players, login, RealmAddress, "battle.invalid:443", Path.Combine(AppContext.BaseDirectory, "Data", "legal.txt"));
+
+            IWebProxy previousProxy = System.Net.WebRequest.DefaultWebProxy;
+            // Loopback (the login server) bypasses the proxy.
+            System.Net.WebRequest.DefaultWebProxy = new WebProxy("http://" + signInServer.EndPoint, true);
+            try
+            {
+                LoginClient loginClient = new BELLATIALoginClient(login);
+                loginClient.StartTrial();
+                string session = KeyValues(WaitForResult(loginClient).ReturnValue)["SESSION"];
+
+                AccountDetails account = new AccountDetails("signin@kingdom.test", "s3cret|word", false);
+                loginClient.Register(account);
+                LoginClient.LoginCallResult registered = WaitForResult(loginClient);
+                Assert.Equal(LoginClient.OperationType.Register, registered.LastOperation);
+                Assert.Equal(LoginClient.ReturnCode.Success, registered.Result);
+                string guid = registered.ReturnValue;
+
+                loginClient.Link(session, null, guid);
+                LoginClient.LoginCallResult linked = WaitForResult(loginClient);
+                Assert.Equal(LoginClient.ReturnCode.Success, linked.Result);
+                Assert.Equal(guid, linked.ReturnValue);
+
+                loginClient.Login(new AccountDetails(account.Email, "wrong|word", false), true);
+                LoginClient.LoginCallResult refused = WaitForResult(loginClient);
+                Assert.Equal(LoginClient.OperationType.Login, refused.LastOperation);
+                Assert.Equal(LoginClient.ReturnCode.Unknown, refused.Result);
+                Assert.Equal(new[] { LocalizedStringID.Login_Message_Resp_BadCredentials }, refused.GetErrorMessages());
+
+                loginClient.Login(account, true);
+                LoginClient.LoginCallResult signedIn = WaitForResult(loginClient);
+                Assert.Equal(LoginClient.ReturnCode.Success, signedIn.Result);
+                loginClient.Validate(signedIn.ReturnValue, string.Empty);
+                LoginClient.LoginCallResult validated = WaitForResult(loginClient);
+                Assert.Equal(LoginClient.OperationType.Validate, validated.LastOperation);
+                Assert.Equal(guid, KeyValues(validated.ReturnValue)["GUID"]);
+            }
+            finally
+            {
+                System.Net.WebRequest.DefaultWebProxy = previousProxy;
+                signInServer.Stop();
+                loginServer.Stop();
+            }
+        }
     }
 }

@@ -84,15 +84,17 @@ namespace UnityEngine.Internal
                 bool engineType = type.Assembly == typeof(Object).Assembly;
                 foreach (FieldInfo f in type.GetFields(Fields))
                 {
-                    if (engineType ? f.IsNotSerialized : !IsSerialized(f)) continue;
+                    if (engineType ? NotSerialized(f) : !IsSerialized(f)) continue;
                     f.SetValue(to, CopyValue(f.GetValue(from), map, depth));
                 }
             }
         }
 
+        static bool NotSerialized(FieldInfo f) { return f.IsDefined(typeof(NonSerializedAttribute), false); }
+
         static bool IsSerialized(FieldInfo f)
         {
-            if (f.IsNotSerialized || f.IsInitOnly || typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
+            if (NotSerialized(f) || f.IsInitOnly || typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
             return f.IsPublic;
         }
 
@@ -118,7 +120,7 @@ namespace UnityEngine.Internal
                 return copy;
             }
             // A [Serializable] class of the project is copied too (as the engine does, a few levels deep).
-            if (type.IsClass && type.IsSerializable && type.Assembly != typeof(string).Assembly && depth < 7 && type.GetConstructor(Type.EmptyTypes) != null)
+            if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && type.Assembly != typeof(string).Assembly && depth < 7 && type.GetConstructor(Type.EmptyTypes) != null)
             {
                 object copy = Activator.CreateInstance(type);
                 CopyObjectFields(value, copy, typeof(object), map, depth + 1);
