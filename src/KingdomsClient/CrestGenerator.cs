@@ -14,9 +14,15 @@ namespace KingdomsClient
 
         private static readonly System.Collections.Generic.Dictionary<CrestPreviewType, CrestLayout> ms_layouts = new System.Collections.Generic.Dictionary<CrestPreviewType, CrestLayout>();
 
+        // The shared UI settings of the realm or of the battle, whichever loaded them.
+        private static ClientSharedUISetup SharedUISettings
+        {
+            get { return ClientRealm.SharedUISettings != null ? ClientRealm.SharedUISettings : ClientBattle.UISettings; }
+        }
+
         public static int CrestColourCount
         {
-            get { return ClientRealm.SharedUISettings.CrestColours.Length; }
+            get { return SharedUISettings.CrestColours.Length; }
         }
 
         /// <summary>
@@ -24,7 +30,7 @@ namespace KingdomsClient
         /// </summary>
         public static bool IsallowedColourCombo(int colourIndex, int otherColourIndex)
         {
-            return colourIndex != otherColourIndex && ClientRealm.SharedUISettings.CrestColours[colourIndex] != ClientRealm.SharedUISettings.CrestColours[otherColourIndex];
+            return colourIndex != otherColourIndex && SharedUISettings.CrestColours[colourIndex] != SharedUISettings.CrestColours[otherColourIndex];
         }
 
         /// <summary>
@@ -39,7 +45,7 @@ namespace KingdomsClient
 
         public static Color PrimaryColour(int[] attributeValues)
         {
-            return ClientRealm.SharedUISettings.CrestColours[attributeValues[(int)CrestAttributeType.PrimaryColour]];
+            return SharedUISettings.CrestColours[attributeValues[(int)CrestAttributeType.PrimaryColour]];
         }
 
         /// <summary>
@@ -47,7 +53,7 @@ namespace KingdomsClient
         /// </summary>
         public static Color PrimarySoldierColour(int[] attributeValues)
         {
-            return ClientRealm.SharedUISettings.CrestColours[attributeValues[(int)CrestAttributeType.SecondaryColour]];
+            return SharedUISettings.CrestColours[attributeValues[(int)CrestAttributeType.SecondaryColour]];
         }
 
         /// <summary>

@@ -333,6 +333,6 @@ namespace KingdomsRealm {
         /// <summary>
         /// Must match the size used in the reading constructor.
         /// </summary>
-        protected readonly bool[] m_unlockedContent = new bool[93];
+        protected readonly bool[] m_unlockedContent = new bool[(int)GatedContentType.Count];
     }
 }

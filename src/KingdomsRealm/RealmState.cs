@@ -1275,7 +1275,7 @@ namespace KingdomsRealm
 		public int GetCellTypeLimit(GridCellType cellType) 
 		{
 			int cellCount = int.MaxValue;
-			// Types not named here are unlimited unless a master raises a limit.
+			// Types not named here are unlimited.
 			switch (cellType)
 			{
 				case GridCellType.Church: cellCount = MilitaryConfig.PowerTypeCount(); break;
@@ -1285,9 +1285,10 @@ namespace KingdomsRealm
 				case GridCellType.KnightsQuarters: cellCount = 3; break;
 			}
 
-			// Assigned masters add their effect value to the quarry, farm or woodcutter limit. For
-			// example, an unlimited base stays at int.MaxValue only while no such master is
-			// assigned.
+			// Assigned masters add their effect value to the quarry, farm or woodcutter limit. An
+			// unlimited type stays unlimited (adding to int.MaxValue would wrap to a negative limit).
+			if (cellCount == int.MaxValue)
+				return cellCount;
 			foreach(KeyValuePair<MasterType, AssignedMasterDetails> kvp in AssignedMasters)
 			{
 				MasterType type = kvp.Key;

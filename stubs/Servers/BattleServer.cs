@@ -6,7 +6,7 @@
 // realm the realm stand-in serves (Data/realm.txt). An EncryptedRealmInfo the realm stand-in gave out
 // for a battle joins it (a duel has two players); any other info starts a one-player (PvE) battle. A PvP
 // order is relayed to both players as BattleOrder at one timestep the server chooses; BattleEnd and
-// Surrender are answered with StartVictory.
+// Surrender are answered with StartVictory; a PvE BattleEnd with the experience of the battle played again here.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -31,6 +31,9 @@ namespace Servers
             public BattleServerMessageType Phase = BattleServerMessageType.SetupBattle;
             public float ConsumablesTimeLeft;
             public int LastOrderTimestep;
+            // PvE: the settings sent in SetupBattle and the player's orders, to replay the battle.
+            public string[] Setup;
+            public readonly List<KeyValuePair<int, string>> Orders = new List<KeyValuePair<int, string>>();
         }
 
         sealed class Seat
@@ -128,6 +131,7 @@ namespace Servers
             var lines = File.ReadAllText(m_setupFile).Replace("\r\n", "\n").Split('\n');
             foreach (var s in battle.Seats)
                 lines[6 + 5 * s.ClientID] = s.Channel.Player.Name;
+            battle.Setup = lines;
             foreach (var s in battle.Seats)
             {
                 // Header: tutorial, player count, local client id, gold, bracelets; then the seed and the settings.
@@ -168,9 +172,11 @@ namespace Servers
                         foreach (var s in battle.Seats)
                             s.Channel.Send(BattleServerMessageType.BattleOrder + "\n" + battle.LastOrderTimestep + "\n" + (seat.ClientID == 0) + "\n" + args);
                     }
+                    else if (battle.Phase == BattleServerMessageType.StartBattle)
+                        battle.Orders.Add(new KeyValuePair<int, string>(timestep, args));
                     break;
                 case BattleClientMessageType.Surrender:
-                    Victory(battle, battle.PlayerCount > 1 ? 1 - seat.ClientID : 1, seat.ClientID);
+                    Victory(battle, battle.PlayerCount > 1 ? 1 - seat.ClientID : 1, seat.ClientID, "x");
                     break;
                 case BattleClientMessageType.BattleEnd:
                     // "Win|Lose <surrendered> <victory timestep> NoRecording|Recording <r>"
@@ -178,7 +184,9 @@ namespace Servers
                     bool won = words[0] == "Win";
                     bool surrendered = words.Length > 1 && bool.Parse(words[1]);
                     int other = battle.PlayerCount > 1 ? 1 - seat.ClientID : 1;
-                    Victory(battle, won ? seat.ClientID : other, surrendered ? seat.ClientID : -1);
+                    string experience = battle.PlayerCount > 1 || battle.Phase != BattleServerMessageType.StartBattle ? "x"
+                        : ArmyExperience.Serialize(PvEExperience(battle, seat, won, surrendered, int.Parse(words[2])));
+                    Victory(battle, won ? seat.ClientID : other, surrendered ? seat.ClientID : -1, experience);
                     break;
                 case BattleClientMessageType.Info:
                     Console.WriteLine("battle " + seat.Channel.Player.Name + ": " + args);
@@ -200,14 +208,44 @@ namespace Servers
             }
         }
 
+        /// <summary>
+        /// The PvE player's experience, as the client's battle phase works it out: the battle is played again
+        /// from the seed and settings with the player's orders at their timesteps, up to the victory timestep.
+        /// </summary>
+        static ArmyExperience PvEExperience(Battle battle, Seat seat, bool won, bool surrendered, int victoryTimestep)
+        {
+            string[] l = battle.Setup;
+            var simulation = new BattleSimulation(false, battle.Seed, BattleSimulationGlobalSetup.Deserialize(l[0]), BattleSimulationChargeSetup.Deserialize(l[1]),
+                BattleSimulationRangeSetup.Deserialize(l[2]), BattleSimulationAISetup.Deserialize(l[3]), BattleSystemSetup.Deserialize(l[4]),
+                BattleAnimSetup.Deserialize(l[5]), l[10], l[15], null, false, 0, l[6], false);
+            ArmyModel army = simulation.Battlefield.LeftArmy;
+            army.EnemyArmy.Consumable = ConsumableType.None;
+            army.Consumable = (ConsumableType)Enum.Parse(typeof(ConsumableType), seat.Consumable);
+            foreach (var order in battle.Orders)
+            {
+                simulation.Update(order.Key);
+                simulation.ExecuteOrder(order.Value, true, false);
+            }
+            simulation.Update(victoryTimestep);
+            BattleSystemSetup settings = simulation.BattleSystemSettings;
+            MilitaryConfig config = simulation.GetMilitaryConfig(true);
+            DifficultyType difficulty = settings.GetMissionDifficulty(config.GetArmyRank(settings), simulation.GetMilitaryConfig(false).GetArmyRank(settings));
+            return BattleStats.CalculateExperience(won, surrendered, false, difficulty, config, army, DeadUnits(army), DeadUnits(army.EnemyArmy), false, false, false, 1, settings);
+        }
+
+        static int DeadUnits(ArmyModel army)
+        {
+            return Array.FindAll(army.Units, u => !u.IsAlive && !u.IsArtillery).Length;
+        }
+
         /// <summary>StartVictory: winning client id, surrendering client id (-1 for none), experience ("x": none).</summary>
-        void Victory(Battle battle, int winningClientID, int surrenderClientID)
+        void Victory(Battle battle, int winningClientID, int surrenderClientID, string experience)
         {
             if (battle.Phase != BattleServerMessageType.StartBattle)
                 return;
             battle.Phase = BattleServerMessageType.StartVictory;
             foreach (var seat in battle.Seats)
-                seat.Channel.Send(BattleServerMessageType.StartVictory + "\n" + winningClientID + "\n" + surrenderClientID + "\nx");
+                seat.Channel.Send(BattleServerMessageType.StartVictory + "\n" + winningClientID + "\n" + surrenderClientID + "\n" + experience);
         }
 
         protected override void Update(float deltaTime, List<Channel> channels)

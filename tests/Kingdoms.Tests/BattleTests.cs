@@ -10,9 +10,9 @@ namespace Kingdoms.Tests
     {
         // The stand-in battle server's SetupBattle data: six settings lines, then name, PVP rank,
         // crest, portrait and MilitaryConfig of the left and of the right army.
-        static readonly string[] ms_setup = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "battlesetup.txt")).Split('\n');
+        internal static readonly string[] ms_setup = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "battlesetup.txt")).Split('\n');
 
-        static BattleSimulation CreateSimulation(int seed, bool isTutorial, bool isPVP, string left = null, string right = null)
+        internal static BattleSimulation CreateSimulation(int seed, bool isTutorial, bool isPVP, string left = null, string right = null)
         {
             return new BattleSimulation(false, seed, BattleSimulationGlobalSetup.Deserialize(ms_setup[0]), BattleSimulationChargeSetup.Deserialize(ms_setup[1]),
                 BattleSimulationRangeSetup.Deserialize(ms_setup[2]), BattleSimulationAISetup.Deserialize(ms_setup[3]), BattleSystemSetup.Deserialize(ms_setup[4]),

@@ -1,0 +1,181 @@
+using System;
+using System.IO;
+using System.Reflection;
+using KingdomsClient;
+using KingdomsRealm;
+using UnityEngine;
+using UnityEngine.Internal;
+
+namespace Kingdoms.Tests
+{
+    /// <summary>
+    /// The realm scene the panel tests run in: the nodes the engine would make from the realm
+    /// scene (empty GameObjects with the named components), the settings prefabs' empty copies,
+    /// and a realm state over one open region of grass, stepped frame by frame through the
+    /// engine stand-in's player.
+    /// </summary>
+    public abstract class RealmScene : IDisposable
+    {
+        protected readonly GameObject m_uiRoot;
+        private readonly System.Collections.Generic.List<GameObject> m_roots = new System.Collections.Generic.List<GameObject>();
+        protected readonly ClientRealmState m_realmState;
+
+        protected RealmScene()
+        {
+            Node(null, "Client", typeof(Client));
+
+            // The realm scene's interface root and the nodes the realm component looks up.
+            m_uiRoot = Node(null, "UIRoot", typeof(UIRoot));
+            Transform uiCamera = Node(m_uiRoot.transform, "UICamera").transform;
+            Node(Node(uiCamera, "CrossDissolve").transform, "Texture", typeof(UITexture));
+            Node(uiCamera, "Render2Texture");
+            Node(uiCamera, "GameUI");
+            Node(m_uiRoot.transform, "ModalPanels");
+            Node(m_uiRoot.transform, "NonModalPanels");
+            Node(m_uiRoot.transform, "GridCellIcons");
+            Node(Node(m_uiRoot.transform, "MessageBarNode").transform, "Label", typeof(UILabel));
+            Node(m_uiRoot.transform.Find("NonModalPanels"), "ConstructionOptionsNode", typeof(UIPanel));
+
+            // The settings are prefabs the engine loads (Resources gives no prefabs here): these
+            // are their empty copies, put where the loading code keeps them.
+            SetStatic(typeof(ClientRealm), "RealmUISettings", Node(null, "ClientRealmUISettings", typeof(ClientRealmUISetup)).GetComponent<ClientRealmUISetup>());
+            ClientRealm.RealmUISettings.SelectedCellHighlightModel = Node(null, "SelectedCellHighlight");
+            Node(ClientRealm.RealmUISettings.SelectedCellHighlightModel.transform, "RE_hex_selector_diamond");
+            ClientRealm.RealmUISettings.HeightLevelsMaterial = new Material(Shader.Find("Unlit/Transparent"));
+            SetStatic(typeof(ClientRealm), "TerrainSettings", Node(null, "ClientTerrainSettings", typeof(ClientTerrainSetup)).GetComponent<ClientTerrainSetup>());
+            ClientRealm.TerrainSettings.CellTotalWidth = 20f;
+            SetStatic(typeof(ClientRealm), "CameraSettings", Node(null, "ClientCameraSettings", typeof(ClientCameraSetup)).GetComponent<ClientCameraSetup>());
+            SetStatic(typeof(SoundEngine), "ms_soundSettings", Node(null, "ClientSoundSettings", typeof(ClientSoundSettings)).GetComponent<ClientSoundSettings>());
+            SetStatic(typeof(SoundEngine), "ms_soundEngineInstance", Node(null, "SoundEngine"));
+
+            // The realm component lives on the main camera. It is stopped before its first frame,
+            // which would connect to the realm server: these tests make the realm state themselves.
+            GameObject camera = Node(null, "Main Camera", typeof(Camera));
+            camera.tag = "MainCamera";
+            camera.transform.position = new Vector3(0f, 100f, -100f);
+            camera.transform.rotation = Quaternion.Euler(45f, 0f, 0f);
+            ClientRealm realm = camera.AddComponent<ClientRealm>();
+            realm.enabled = false;
+            // Its message queue to the realm server, as its start makes it (sending nothing yet).
+            typeof(ClientComponent).GetMethod("Initialise", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(string) }, null)
+                .Invoke(realm, new object[] { Client.ClientSettings.RealmBoxAddress });
+
+            // One open region of 8 x 8 grass cells, as the realm server would send it.
+            var regionGrid = new ClientRegionGrid(20f, 8, 8, 1, 1);
+            regionGrid.Deserialize(new StringReader("1 0"));
+            var hexGrid = new GrassGrid(regionGrid);
+            m_realmState = new ClientRealmState(realm, hexGrid, regionGrid);
+            // What the realm's first deserialization sets.
+            hexGrid.RealmState = m_realmState;
+            typeof(ClientRealm).GetProperty("ClientRealmState").SetValue(realm, m_realmState);
+            hexGrid.UpdateCellLocks();
+
+            // What the realm component's frame would do for the panels.
+            Node(null, "PanelFrames", typeof(PanelFrames)).GetComponent<PanelFrames>().Manager = Manager;
+            // The HUD strip (top, menu, cell and user panels) is not part of these scenes.
+            Manager.ExclusivePanel = 1;
+        }
+
+        public void Dispose()
+        {
+            foreach (GameObject root in m_roots)
+            {
+                UnityEngine.Object.DestroyImmediate(root);
+            }
+        }
+
+        protected GamePanelManager Manager
+        {
+            get { return m_realmState.UIManager.GamePanelManager; }
+        }
+
+        protected GameObject Node(Transform parent, string name, params Type[] components)
+        {
+            var go = new GameObject(name);
+            go.transform.parent = parent;
+            if (parent == null)
+            {
+                m_roots.Add(go);
+            }
+            foreach (Type component in components)
+            {
+                go.AddComponent(component);
+            }
+            return go;
+        }
+
+        /// <summary>
+        /// The construction popup's nodes (every selection options panel closes it).
+        /// </summary>
+        protected Transform ConstructionPopupNodes()
+        {
+            Transform popup = Node(m_uiRoot.transform.Find("NonModalPanels"), "ConstructionPopupNode", typeof(UIPanel)).transform;
+            foreach (string widget in new[] { "Background", "LeftPart", "RightPart" })
+            {
+                Node(popup, widget, typeof(UIWidget));
+            }
+            foreach (string label in new[] { "Title", "Resource1Label", "Resource2Label", "TimeLabel", "Bonuses" })
+            {
+                Node(popup, label, typeof(UILabel));
+            }
+            foreach (string sprite in new[] { "Resource1Icon", "Resource2Icon", "TimeIcon" })
+            {
+                Node(popup, sprite, typeof(UISprite));
+            }
+            Node(popup, "ActionConfirm", typeof(UIButton), typeof(UIButtonClick));
+            Node(popup, "BonusButton", typeof(UIButton), typeof(UIButtonClick));
+            Node(popup, "IconGrid", typeof(UIGridExtended));
+            return popup;
+        }
+
+        /// <summary>
+        /// Where a class keeps what it loaded from a prefab: a static property or field.
+        /// </summary>
+        protected static void SetStatic(Type owner, string member, object value)
+        {
+            const BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static;
+            PropertyInfo property = owner.GetProperty(member, flags);
+            if (property != null)
+            {
+                property.SetValue(null, value);
+            }
+            else
+            {
+                owner.GetField(member, flags).SetValue(null, value);
+            }
+        }
+
+        /// <summary>
+        /// Cells whose type the realm's deserialization would have set to grass.
+        /// </summary>
+        private class GrassGrid : ClientHexGrid
+        {
+            public GrassGrid(ClientRegionGrid regionGrid) : base(8, 8, regionGrid)
+            {
+            }
+
+            protected override GridCell CreateGridCell(int x, int y, HexGrid grid)
+            {
+                return new GrassCell(x, y, (ClientHexGrid)grid);
+            }
+        }
+
+        private class GrassCell : ClientGridCell
+        {
+            public GrassCell(int x, int y, ClientHexGrid grid) : base(x, y, grid)
+            {
+                CellType = GridCellType.Grass;
+            }
+        }
+
+        private class PanelFrames : MonoBehaviour
+        {
+            public GamePanelManager Manager;
+
+            private void Update()
+            {
+                Manager.FrameStepUpdate(Time.deltaTime);
+            }
+        }
+    }
+}
