@@ -968,9 +968,7 @@ public class QuestObjectiveHaveUnitOfRank : QuestObjective
     {
         foreach(MilitaryConfig.Unit unit in realmState.MilitaryConfig.GetAvailableUnits())
         {
-            // This compares against the unit's tier index, so TargetRank uses the same numbering
-            // as that index.
-            if(unit.TierIndex >= TargetRank)
+            if(unit.RankIndex >= TargetRank)
             {
                 state.Complete = true;
                 break;

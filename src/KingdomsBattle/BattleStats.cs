@@ -44,8 +44,7 @@ namespace KingdomsBattle
 			{
 				result.ExperienceCounts[(int) ExperienceType.EasyVictory] = clientWon && difficulty == DifficultyType.Normal ? 1 : 0;
 				result.ExperienceCounts[(int) ExperienceType.MediumVictory] = clientWon && difficulty == DifficultyType.Challenging ? 1 : 0;
-				// Also counts on Challenging, so a challenging win sets both MediumVictory and HardVictory.
-				result.ExperienceCounts[(int) ExperienceType.HardVictory] = clientWon && (int) difficulty >= (int)DifficultyType.Challenging ? 1 : 0;
+				result.ExperienceCounts[(int) ExperienceType.HardVictory] = clientWon && (int) difficulty > (int)DifficultyType.Challenging ? 1 : 0;
 				result.ExperienceCounts[(int) ExperienceType.Defeat] = clientWon ? 0 : 1;
 				result.ExperienceCounts[(int) ExperienceType.EnemyUnitKilled] = enemyDeadUnitCount;
 				result.ExperienceCounts[(int) ExperienceType.NoUnitsLost] = clientDeadUnitCount == 0 ? 1 : 0;

@@ -1287,8 +1287,7 @@ namespace KingdomsClient
                 ShowPortraits();
             }
 
-            // The crest texture is returned here, not the portrait that was just rendered.
-            return m_leftCrestRenderTexture;
+            return m_leftPortraitRenderTexture;
         }
 
         private UnityEngine.RenderTexture CreateRightPortrait()
@@ -1301,7 +1300,7 @@ namespace KingdomsClient
                 ShowPortraits();
             }
 
-            return m_rightCrestRenderTexture;
+            return m_rightPortraitRenderTexture;
         }
 
         /// <summary>

@@ -2694,9 +2694,7 @@ namespace KingdomsClient
 
                 // Set its color
                 UIFilledSprite fore = progressBar.transform.FindIncludingInactive("Foreground").GetComponent<UIFilledSprite>();
-                // Progress is passed where the colour function expects seconds, so the colour is
-                // chosen from the progress value.
-                fore.color = ProgressBarColor(ClientRealm.RealmUISettings, cellAction.Progress);
+                fore.color = ProgressBarColor(ClientRealm.RealmUISettings, cellAction.TimeRemaining);
             }
         }
 

@@ -26,9 +26,7 @@ namespace KingdomsClient
                     {
                         var cloud = new Cloud();
                         GameObject[] g = ClientRealm.ClientCloudShadowSettings.CloudShadowModels;
-                        // The upper bound of int Random.Range is exclusive, so the last model in
-                        // the list is never chosen.
-                        cloud.m_go = Object.Instantiate(g[Random.Range(0, g.Length - 1)]);
+                        cloud.m_go = Object.Instantiate(g[Random.Range(0, g.Length)]);
                         cloud.m_go.transform.parent = parent;
                         cloud.m_go.name += " " + x + " " + y;
                         cloud.m_y = y;

@@ -652,16 +652,8 @@ namespace KingdomsRealm
                     continue;
 
                 int directionFromNeighbour = neighbour.DirectionTo(this);
-                if (directionFromNeighbour >= 0)
-                {
-                    // The inner loop never uses j. Each matching neighbour adds 6 to the count,
-                    // not 1.
-                    for (int j = 0; j < 6; ++j)
-                    {
-                        if (neighbour.HasExplicitConnection(directionFromNeighbour))
-                            count++;
-                    }
-                }
+                if (directionFromNeighbour >= 0 && neighbour.HasExplicitConnection(directionFromNeighbour))
+                    count++;
             }
 
             return count;
