@@ -1,11 +1,12 @@
 /// <summary>
-/// Parsed by name (CraftingItem); None is 0 so an unset item type reads as None.
+/// Parsed by name (CraftingItem). The four item types index CraftingSetup.Crafts (CraftingManager);
+/// None, for no item, comes after them.
 /// </summary>
 public enum CraftingItemType
 {
-	None = 0,
 	Troopsequipments,
 	Medals,
 	MilitaryUnit,
 	BattleConsumable,
+	None,
 }

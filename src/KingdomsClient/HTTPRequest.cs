@@ -173,7 +173,14 @@ namespace KingdomsClient
             if (request == null)
                 return;
 
-            request.m_tcpClient.EndConnect(ar);
+            try
+            {
+                request.m_tcpClient.EndConnect(ar);
+            }
+            catch (SocketException)
+            {
+                // A refused connection throws here; it takes the not-connected path below.
+            }
 
             if(!request.m_tcpClient.Connected)
             {

@@ -1,6 +1,6 @@
 // Stand-in for the game's realm server (not the real server): acks every order; on Connect it sends
-// the small realm of Data/realm.txt (its ClientRealm, ClientTuning and ClientRealmState messages, each
-// as its own PackageMsg); getcrestsetup is answered CREST=<the realm's crest>; StartMission and Battle
+// the small realm of Data/realm.txt (its ClientRealm, ClientTuning and ClientRealmState messages, in
+// one PackageMsg: the client takes the first package's three as one realm load); getcrestsetup is answered CREST=<the realm's crest>; StartMission and Battle
 // are answered StartPvEBattle with the mission of the battle settings; StartShopTransaction gets a
 // DeveloperPayload and a store receipt ShopTransactionCompleted unpaid; DuelRequest;-1 pairs two
 // waiting players and sends each StartDuelBattle with a battle the battle stand-in opened. Message and
@@ -65,8 +65,7 @@ namespace Servers
             switch (words[0])
             {
                 case "Connect":
-                    foreach (var realmMessage in ReadRealm())
-                        channel.Send(realmMessage);
+                    channel.Send(string.Concat(ReadRealm()));
                     break;
                 case "StartMission":
                 case "Battle":

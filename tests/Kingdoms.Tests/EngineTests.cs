@@ -4,6 +4,9 @@ using UnityEngine;
 using UnityEngine.Internal;
 using Xunit;
 
+// The engine's scene and clock, the client's settings and the stand-in servers are process-wide: no test runs beside another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Kingdoms.Tests
 {
     // The engine stand-in keeps one scene and one clock for the process: these tests run on their own.

@@ -128,7 +128,7 @@ namespace Kingdoms.Tests
                 Units = new[] { new BattleSystemSetup.UnitSetup { Type = UnitType.Swordsmen, PurchaseCost = 200 } },
                 CraftingSettings = new BattleSystemSetup.CraftingSetup
                 {
-                    Crafts = new[] { Craft(CraftingItemType.None), Craft(CraftingItemType.Troopsequipments), Craft(CraftingItemType.Medals),
+                    Crafts = new[] { Craft(CraftingItemType.Troopsequipments), Craft(CraftingItemType.Medals),
                         new BattleSystemSetup.CraftingSetup.Craft { Type = CraftingItemType.MilitaryUnit, GoldCostMulitplier = 1.5f, CraftingMaterialCount = 7 } },
                     CraftingChanceValues = Entries(50, 100),
                     CraftResultBoundaries = Entries(1, 2, 3),

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using KingdomsClient;
@@ -102,6 +103,38 @@ namespace Kingdoms.Tests
                 go.AddComponent(component);
             }
             return go;
+        }
+
+        private static readonly Dictionary<char, Type[]> ms_components = new Dictionary<char, Type[]>
+        {
+            { 'L', new[] { typeof(UILabel) } }, { 'S', new[] { typeof(UISprite) } },
+            { 'B', new[] { typeof(UIButton), typeof(UIButtonClick) } }, { 'C', new[] { typeof(UISprite), typeof(UIButtonClick) } },
+            { 'G', new[] { typeof(UIGridExtended) } }, { 'W', new[] { typeof(UIWidget), typeof(UIGridExtended) } }, { 'R', new[] { typeof(UISlider) } },
+            { 'T', new[] { typeof(UIToggle), typeof(UIToggleClick) } }, { 'V', new[] { typeof(UIPanel), typeof(UIScrollView) } }, { 'H', new[] { typeof(UISlider), typeof(UISliderHandle) } },
+        };
+
+        /// <summary>
+        /// Makes the nodes a panel looks up, each "path/name" (parents made as plain nodes)
+        /// optionally followed by ":" and letters for its components (see ms_components).
+        /// </summary>
+        protected void Tree(Transform root, params string[] nodes)
+        {
+            foreach (string node in nodes)
+            {
+                string[] parts = node.Split(':');
+                Transform parent = root;
+                foreach (string name in parts[0].Split('/'))
+                {
+                    parent = parent.Find(name) ?? Node(parent, name).transform;
+                }
+                foreach (char letter in parts.Length > 1 ? parts[1] : "")
+                {
+                    foreach (Type component in ms_components[letter])
+                    {
+                        parent.gameObject.AddComponent(component);
+                    }
+                }
+            }
         }
 
         /// <summary>

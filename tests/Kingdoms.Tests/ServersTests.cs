@@ -89,10 +89,11 @@ namespace Kingdoms.Tests
             bool acked = false;
             int id;
             ack.SendMessage("Connect;Test;GooglePlay;;0;None;UNREGISTERED", out id, () => acked = true);
-            var messages = Pump(ack, m => acked && m.Count == 3);
+            var messages = Pump(ack, m => acked && m.Count == 1);
             Assert.False(ack.HasMessageInProgress);
             delivered = acked;
-            return messages;
+            // One package: the realm's three messages, each from its type's line.
+            return new List<string>(System.Text.RegularExpressions.Regex.Split(messages[0], "(?m)^(?=ClientTuning$|ClientRealmState$)"));
         }
 
         [Fact]
@@ -164,6 +165,16 @@ namespace Kingdoms.Tests
                     case "Season":
                         Enum.Parse(typeof(SeasonType), ParsingHelpers.ReadWord(state));
                         Assert.NotNull(KingdomsRealm.EventTimer.Initialise(state));
+                        break;
+                    case "LordHonorDetails":
+                        Assert.Equal(1, new ClientLordDetails(state, null).Level);
+                        break;
+                    case "MilitaryConfig":
+                        Assert.NotNull(MilitaryConfig.Deserialize(state.ReadLine()));
+                        break;
+                    case "HexGrid":
+                        // Its cells are read by the realm's grid (RealmLoopbackTests): up to the end token.
+                        while (state.ReadLine() != "Q") { }
                         break;
                     default:
                         throw new InvalidDataException("a section ClientRealmState does not read: " + section[0]);

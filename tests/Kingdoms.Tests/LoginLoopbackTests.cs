@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Threading;
+using KingdomsClient;
+using Servers;
+using UnityEngine;
+using UnityEngine.Internal;
+using Xunit;
+using WebRequest = KingdomsClient.WebRequest;
+
+namespace Kingdoms.Tests
+{
+    [Collection("Engine")]
+    public class LoginLoopbackTests : IDisposable
+    {
+        private readonly List<GameObject> m_roots = new List<GameObject>();
+        private readonly IWebProxy m_proxy = System.Net.WebRequest.DefaultWebProxy;
+        // The run's settings stay with the program (static): put back, so later scenes do not call these servers once stopped.
+        private readonly string[] m_settings = { Client.ClientSettings.SessionID, Client.ClientSettings.LoginBoxAddress, Client.ClientSettings.ServiceBoxAddress, Client.ClientSettings.RealmBoxAddress };
+
+        public void Dispose()
+        {
+            foreach (GameObject root in m_roots)
+            {
+                UnityEngine.Object.DestroyImmediate(root);
+            }
+            System.Net.WebRequest.DefaultWebProxy = m_proxy;
+            Client.ClientSettings.SessionID = m_settings[0];
+            Client.ClientSettings.LoginBoxAddress = m_settings[1];
+            Client.ClientSettings.ServiceBoxAddress = m_settings[2];
+            Client.ClientSettings.RealmBoxAddress = m_settings[3];
+            ClientProfile.LastSession = string.Empty;
+            ClientProfile.ClearTrialData();
+            WebRequest.DisconnectAll();
+            StandInServers.Stop();
+        }
+
+        [Fact]
+        public void TrialStart_FromTheStartButton_AsksForTheIntroWithTheSessionAndTrialNameKept()
+        {
+            var anyPort = new IPEndPoint(IPAddress.Loopback, 0);
+            StandInServers.Start(anyPort, anyPort, anyPort, anyPort);
+            // Login names its login host; the process's web proxy takes that host's calls to the login stand-in.
+            System.Net.WebRequest.DefaultWebProxy = new WebProxy("http://" + StandInServers.Login, true);
+            // A player who has never played opens the program: no session, no trial, no message waiting.
+            Login.InitialMessageToShow = null;
+            ClientProfile.LastSession = string.Empty;
+            ClientProfile.ClearTrialData();
+            Node(null, "Client", typeof(Client));
+
+            // The login scene's nodes.
+            Transform ui = Node(null, "UIRoot", typeof(UIRoot));
+            Node(Node(ui, "MessageBarNode"), "Label", typeof(UILabel));
+            Nodes(ui, new[] { "Foreground", "WelcomeBoxNode", "UnscaledPanels" });
+            Node(ui, "InternetAvailability", typeof(UILabel));
+            Transform start = Node(ui, "StartGameNode");
+            Nodes(start, new[] { "StartGameButton", "LoginButton", "StartGameQuery" }, typeof(UIButtonClick));
+            Nodes(start, new[] { "StartGameTitleLabel", "StartGameButtonLabel", "LoginTitleLabel", "LoginButtonLabel" }, typeof(UILabel));
+            Node(Node(ui, "SettingsButtonNode"), "Options", typeof(UIButtonClick));
+            Transform login = Node(ui, "LoginNode");
+            Nodes(login, new[] { "LoginButton", "BackButton", "LoginQuery" }, typeof(UIButtonClick));
+            Nodes(login, new[] { "UserNameInput", "PasswordInput" }, typeof(UILabel), typeof(UIInput));
+            Node(login, "RememberPasswordCheckBox", typeof(UIToggle));
+            Nodes(login, new[] { "UserNameTitleLabel", "PasswordTitleLabel", "RememberPasswordLabel", "LoginLabel" }, typeof(UILabel));
+            Node(login, "ForgotPasswordButton", typeof(UILabel), typeof(UIButtonClick));
+            Transform messageBox = Node(ui, "MessageBoxNode");
+            Node(messageBox, "OKButton", typeof(UIButtonClick));
+            Nodes(messageBox, new[] { "HeaderTitle", "MessageLabel", "OKLabel" }, typeof(UILabel));
+            Transform confirm = Node(ui, "ConfirmResolutionNode", typeof(UIWidget));
+            Nodes(confirm, new[] { "Title", "Message", "CountDown" }, typeof(UILabel));
+            Nodes(confirm, new[] { "Exit", "Confirm" }, typeof(UIButtonClick));
+            Transform verify = Node(ui, "VerifyEmailNode", typeof(UIWidget));
+            Nodes(verify, new[] { "TitleLabel", "MessageLabel", "EmailLabel" }, typeof(UILabel));
+            Node(Node(verify, "ResendButton", typeof(UIButton), typeof(UIButtonClick)), "ResendLabel", typeof(UILabel));
+            Node(verify, "BackButton", typeof(UIButtonClick));
+            Transform accept = Node(ui, "AcceptConditionsNode");
+            Node(accept, "AcceptTermsLabel", typeof(UILabel), typeof(UIButtonClick));
+            Node(accept, "AcceptButtonLabel", typeof(UILabel));
+            Nodes(accept, new[] { "AcceptButton", "ExitButton" }, typeof(UIButton), typeof(UIButtonClick));
+            Node(accept, "Background");
+            ui.gameObject.AddComponent<Login>();
+
+            // The start panel shows; the player taps Start.
+            Player.Step();
+            Assert.True(start.gameObject.activeSelf);
+            Assert.False(login.gameObject.activeSelf);
+            start.Find("StartGameButton").GetComponent<UIButtonClick>().OnClick();
+
+            int levelsBefore = Player.LevelRequests.Count;
+            for (int frame = 0; frame < 600 && Player.LevelRequests.Count == levelsBefore; frame++)
+            {
+                Player.Step();
+                // Real time for the servers' replies.
+                Thread.Sleep(5);
+            }
+
+            Assert.Equal("LoadLevel Intro", Player.LevelRequests[Player.LevelRequests.Count - 1]);
+            Assert.False(string.IsNullOrEmpty(Client.ClientSettings.SessionID));
+            Assert.Equal(Client.ClientSettings.SessionID, ClientProfile.LastSession);
+            Assert.Equal(StandInServers.Realm.ToString(), Client.ClientSettings.RealmBoxAddress);
+            Assert.StartsWith("trial_", ClientProfile.TrialUserName);
+            Assert.Equal(ClientProfile.TrialUserName, Client.Instance.UserName);
+        }
+
+        private Transform Node(Transform parent, string name, params Type[] components)
+        {
+            var go = new GameObject(name);
+            go.transform.parent = parent;
+            if (parent == null)
+            {
+                m_roots.Add(go);
+            }
+            foreach (Type component in components)
+            {
+                go.AddComponent(component);
+            }
+            return go.transform;
+        }
+
+        private Transform[] Nodes(Transform parent, string[] names, params Type[] components)
+        {
+            return Array.ConvertAll(names, name => Node(parent, name, components));
+        }
+    }
+}

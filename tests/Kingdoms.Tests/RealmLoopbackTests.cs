@@ -1,0 +1,175 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+using KingdomsClient;
+using KingdomsRealm;
+using Servers;
+using UnityEngine;
+using UnityEngine.Internal;
+using Xunit;
+using WebRequest = KingdomsClient.WebRequest;
+
+namespace Kingdoms.Tests
+{
+    [Collection("Engine")]
+    public class RealmLoopbackTests : IDisposable
+    {
+        private readonly List<GameObject> m_roots = new List<GameObject>();
+
+        public void Dispose()
+        {
+            foreach (GameObject root in m_roots)
+            {
+                UnityEngine.Object.DestroyImmediate(root);
+            }
+            // The realm's last requests (ConnectCompleted) finish before the servers go: the client's
+            // HTTPRequest lets a refused connection escape on a pool thread.
+            Thread.Sleep(500);
+            WebRequest.DisconnectAll();
+            StandInServers.Stop();
+        }
+
+        [Fact]
+        public async Task Realm_ShowsTheServersRealm()
+        {
+            var anyPort = new IPEndPoint(IPAddress.Loopback, 0);
+            StandInServers.Start(anyPort, anyPort, anyPort, anyPort);
+            Node(null, "Client", typeof(Client)).GetComponent<Client>().SetQuality(QualityType.Android4VeryLow);
+            using (var http = new HttpClient())
+            {
+                string trial = await http.GetStringAsync("http://" + StandInServers.Login + "/v2/?login.c&order=registernewtrial&version=117&username=trial");
+                Client.ClientSettings.SessionID = trial.Split('\n')[0].Substring("SESSION=".Length);
+            }
+            Client.ClientSettings.LoginBoxAddress = StandInServers.Login.ToString();
+            Client.ClientSettings.RealmBoxAddress = StandInServers.Realm.ToString();
+
+            // The realm scene's nodes.
+            Transform ui = Node(null, "UIRoot", typeof(UIRoot));
+            Transform uiCamera = Node(ui, "UICamera", typeof(Camera));
+            Node(Node(uiCamera, "CrossDissolve"), "Texture", typeof(UITexture));
+            Node(uiCamera, "Render2Texture");
+            Node(uiCamera, "GameUI");
+            Node(ui, "ModalPanels");
+            Node(Node(ui, "NonModalPanels"), "ConstructionOptionsNode", typeof(UIPanel));
+            Node(ui, "GridCellIcons");
+            // The HUD panels every realm shows: the player's info and the selected cell's info.
+            Tree(Node(ui, "UserInfoNode", typeof(UIPanel)), "AvatarBorder:C", "PortraitTexture:X", "Advisors:C", "Icon:B", "Flag0:C", "Flag1:C", "Flag2:C",
+                "Flag0Label:L", "Level:L", "Crown:S", "HonorLevel:S", "EdgeGlow:S", "GainedXP", "Pip0:S", "Pip1:S", "Pip2:S");
+            Tree(Node(ui, "TopNode", typeof(UIPanel)), "GoldLabel:L", "SilverLabel:L", "FoodLabel:L", "StoneLabel:L", "WoodLabel:L",
+                "GoldIcon:C", "SilverIcon:C", "FoodIcon:C", "StoneIcon:C", "WoodIcon:C", "SeasonsWheel:C", "SeasonsWheel/Background:S");
+            Tree(Node(ui, "RealmMenuNode", typeof(UIPanel)), "BattlesButton:B", "SetupsButton:B", "RecordsButton:B", "FinancesButton:B", "OptionsButton:B",
+                "BattleXPx3Icon:S", "BattleXPx2Icon:S");
+            var cellInfo = new List<string> { "MinimizedBackground", "MaximizedBackground:S", "01SharedName", "SharedNameLabel:L", "02Separator:S",
+                "MinimizedContent/MinimizedNameIrrigatedIcon", "MinimizedContent/MinimizedNameWetlandsIcon", "MaximizedContent:W",
+                "MaximizedContent/MaximizedNameIrrigatedIcon", "MaximizedContent/MaximizedNameWetlandsIcon",
+                "012 Title/TitleLabel:L", "012 Title/IconSprite:S", "012 Title/RankGrid:G", "012 Title/Star0:S", "012 Title/Star1:S", "012 Title/Star2:S", "013 Text/TextLabel:L",
+                "0Left/IconLeft:S", "0Left/FilterLeft:S", "1Right/IconRight:S", "1Right/FilterRight:S", "2Center/Label:L", "2Center/Icon:S", "2Center/Filter:S",
+                "3Arrow:R", "3Arrow/Background:S", "3Arrow/TimeRemaining:L", "3Arrow/ProgressLabel:L", "05WorkForce/ValueLeft:L", "05WorkForce/ValueRight:L",
+                "MaximizedTab:C", "MinimizedTab:B", "06TerrainHeight/TerrainHeightTitle:L", "06TerrainHeight/TerrainHeightText:L",
+                "07CollectionLimit", "08RecruitedUnit", "09SelectedPower", "10ResourceCapacity", "11HerdSize", "12CastleBuildings" };
+            for (int i = 1; i <= 7; i++)
+            {
+                cellInfo.AddRange(new[] { "0" + i + "0 Title/TitleLabel:L", "0" + i + "0 Title/TitleIcon:S", "0" + i + "1 Text/TextLabel:L" });
+            }
+            for (int i = 1; i <= 5; i++)
+            {
+                cellInfo.AddRange(new[] { "04Workers/Dude" + i + ":C", "Label" + i + ":L", "Slider" + i + ":R", "Slider" + i + "/Foreground:S" });
+            }
+            Tree(Node(ui.Find("NonModalPanels"), "CellInfoNode", typeof(UIPanel)), cellInfo.ToArray());
+            Node(Node(ui, "MessageBarNode"), "Label", typeof(UILabel));
+            Node(null, "ClientSettings");
+            // The season scene's cliffs, waterfalls, particles and the four season lights.
+            Transform season = Node(null, "XSeason");
+            Tree(season, "Cliffs/Cliffs_left_01/RE_cliff_large_top_02_LQ:M", "Cliffs/Cliffs_top_01/Waterfall_Particles", "Cliffs/Cliffs_top_02/Waterfall_Particles",
+                "Cliffs/Cliffs_top_03/Waterfall_Particles", "Particles Autumn:P", "Particles Winter:P");
+            season.Find("Cliffs/Cliffs_left_01/RE_cliff_large_top_02_LQ").GetComponent<Renderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
+            foreach (string name in SeasonTypeInfo.SeasonNames)
+            {
+                Node(null, "Directional light " + name, typeof(Light), typeof(CameraInfo));
+            }
+            Transform camera = Node(null, "Main Camera", typeof(Camera));
+            camera.tag = "MainCamera";
+            ClientRealm realm = camera.gameObject.AddComponent<ClientRealm>();
+
+            // Frames until the server's realm messages have built the realm, then a few more (the camera is set the frame after).
+            for (int frame = 0; frame < 400 && realm.RealmWorldRendering == null; frame++)
+            {
+                Player.Step();
+                // Real time for the server's replies.
+                Thread.Sleep(5);
+            }
+            Player.Run(5);
+
+            // What the stand-in served: the realm's size, its resources and the cells of its HexGrid section.
+            List<string> served = new List<string>(File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Data", "realm.txt")));
+            string[] size = served[4].Split(' ');
+            Assert.Equal(int.Parse(size[0]) * int.Parse(size[1]), realm.ClientHexGrid.CellCountX * realm.ClientHexGrid.CellCountY);
+            string[] resources = served[served.IndexOf("Resources") + 1].Split(' ');
+            for (int i = 0; i < resources.Length; i += 2)
+            {
+                var type = (ResourceType)Enum.Parse(typeof(ResourceType), resources[i]);
+                Assert.Equal(int.Parse(resources[i + 1]), realm.ClientRealmState.GetResourceAmount(type));
+            }
+            Assert.Equal(resources[Array.IndexOf(resources, "Gold") + 1], ui.Find("TopNode/GoldLabel").GetComponent<UILabel>().text);
+            foreach (string cell in served.GetRange(served.IndexOf("HexGrid") + 1, served.Count - served.IndexOf("HexGrid") - 2))
+            {
+                string[] words = cell.Split(' ');
+                Assert.Equal((GridCellType)int.Parse(words[3]), ((ClientGridCell)realm.ClientHexGrid.GetCell(int.Parse(words[1]), int.Parse(words[2]))).CellType);
+            }
+            // The terrain: every section mesh holds vertices.
+            MeshFilter[] terrain = Array.FindAll(Array.ConvertAll(UnityEngine.Object.FindObjectsOfType(typeof(MeshFilter)), o => (MeshFilter)o), m => m.name.StartsWith("Terrain "));
+            Assert.NotEmpty(terrain);
+            Assert.All(terrain, m => Assert.NotEmpty(m.sharedMesh.vertices));
+            // The camera looks down inside the open regions.
+            Vector3 position = Camera.main.transform.position;
+            Assert.True(realm.ClientRealmState.ClientRegionGrid.OpenWorldBounds.Contains(new Vector2(position.x, position.z)), position.ToString());
+        }
+
+        private static readonly Dictionary<char, Type[]> ms_components = new Dictionary<char, Type[]>
+        {
+            { 'L', new[] { typeof(UILabel) } }, { 'S', new[] { typeof(UISprite) } }, { 'X', new[] { typeof(UITexture) } },
+            { 'B', new[] { typeof(UIButton), typeof(UIButtonClick) } }, { 'C', new[] { typeof(UISprite), typeof(UIButtonClick) } },
+            { 'G', new[] { typeof(UIGridExtended) } }, { 'W', new[] { typeof(UIWidget), typeof(UIGridExtended) } }, { 'R', new[] { typeof(UISlider) } },
+            { 'M', new[] { typeof(MeshFilter), typeof(MeshRenderer) } }, { 'P', new[] { typeof(ParticleSystem) } },
+        };
+
+        /// <summary>
+        /// Nodes "path/name" (parents made as plain nodes), each optionally followed by ":" and letters for its components.
+        /// </summary>
+        private void Tree(Transform root, params string[] nodes)
+        {
+            foreach (string node in nodes)
+            {
+                string[] parts = node.Split(':');
+                Transform parent = root;
+                foreach (string name in parts[0].Split('/'))
+                {
+                    parent = parent.Find(name) ?? Node(parent, name);
+                }
+                foreach (char letter in parts.Length > 1 ? parts[1] : "")
+                {
+                    Array.ForEach(ms_components[letter], component => parent.gameObject.AddComponent(component));
+                }
+            }
+        }
+
+        private Transform Node(Transform parent, string name, params Type[] components)
+        {
+            var go = new GameObject(name);
+            go.transform.parent = parent;
+            if (parent == null)
+            {
+                m_roots.Add(go);
+            }
+            foreach (Type component in components)
+            {
+                go.AddComponent(component);
+            }
+            return go.transform;
+        }
+    }
+}
