@@ -88,7 +88,8 @@ namespace Kingdoms.Tests
             start.Find("StartGameButton").GetComponent<UIButtonClick>().OnClick();
 
             int levelsBefore = Player.LevelRequests.Count;
-            for (int frame = 0; frame < 600 && Player.LevelRequests.Count == levelsBefore; frame++)
+            DateTime deadline = DateTime.UtcNow.AddSeconds(30);
+            while (DateTime.UtcNow < deadline && Player.LevelRequests.Count == levelsBefore)
             {
                 Player.Step();
                 // Real time for the servers' replies.

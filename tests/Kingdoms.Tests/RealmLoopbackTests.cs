@@ -96,7 +96,8 @@ namespace Kingdoms.Tests
             ClientRealm realm = camera.gameObject.AddComponent<ClientRealm>();
 
             // Frames until the server's realm messages have built the realm, then a few more (the camera is set the frame after).
-            for (int frame = 0; frame < 400 && realm.RealmWorldRendering == null; frame++)
+            DateTime deadline = DateTime.UtcNow.AddSeconds(30);
+            while (DateTime.UtcNow < deadline && realm.RealmWorldRendering == null)
             {
                 Player.Step();
                 // Real time for the server's replies.
