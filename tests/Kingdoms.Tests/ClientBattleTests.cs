@@ -97,9 +97,8 @@ namespace Kingdoms.Tests
     /// nodes the battle scene gives (empty GameObjects with the named components).
     /// </summary>
     [Collection("Engine")]
-    public class ClientBattleLoopbackTests : IDisposable
+    public class ClientBattleLoopbackTests : SceneNodes, IDisposable
     {
-        private readonly List<GameObject> m_roots = new List<GameObject>();
 
         public void Dispose()
         {
@@ -224,26 +223,6 @@ namespace Kingdoms.Tests
         private static T Field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-        }
-
-        private Transform Node(Transform parent, string name, params Type[] components)
-        {
-            var go = new GameObject(name);
-            go.transform.parent = parent;
-            if (parent == null)
-            {
-                m_roots.Add(go);
-            }
-            foreach (Type component in components)
-            {
-                go.AddComponent(component);
-            }
-            return go.transform;
-        }
-
-        private Transform[] Nodes(Transform parent, string[] names, params Type[] components)
-        {
-            return Array.ConvertAll(names, name => Node(parent, name, components));
         }
     }
 }

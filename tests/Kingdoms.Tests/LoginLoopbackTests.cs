@@ -12,9 +12,8 @@ using WebRequest = KingdomsClient.WebRequest;
 namespace Kingdoms.Tests
 {
     [Collection("Engine")]
-    public class LoginLoopbackTests : IDisposable
+    public class LoginLoopbackTests : SceneNodes, IDisposable
     {
-        private readonly List<GameObject> m_roots = new List<GameObject>();
         private readonly IWebProxy m_proxy = System.Net.WebRequest.DefaultWebProxy;
         // The run's settings stay with the program (static): put back, so later scenes do not call these servers once stopped.
         private readonly string[] m_settings = { Client.ClientSettings.SessionID, Client.ClientSettings.LoginBoxAddress, Client.ClientSettings.ServiceBoxAddress, Client.ClientSettings.RealmBoxAddress };
@@ -102,26 +101,6 @@ namespace Kingdoms.Tests
             Assert.Equal(StandInServers.Realm.ToString(), Client.ClientSettings.RealmBoxAddress);
             Assert.StartsWith("trial_", ClientProfile.TrialUserName);
             Assert.Equal(ClientProfile.TrialUserName, Client.Instance.UserName);
-        }
-
-        private Transform Node(Transform parent, string name, params Type[] components)
-        {
-            var go = new GameObject(name);
-            go.transform.parent = parent;
-            if (parent == null)
-            {
-                m_roots.Add(go);
-            }
-            foreach (Type component in components)
-            {
-                go.AddComponent(component);
-            }
-            return go.transform;
-        }
-
-        private Transform[] Nodes(Transform parent, string[] names, params Type[] components)
-        {
-            return Array.ConvertAll(names, name => Node(parent, name, components));
         }
     }
 }

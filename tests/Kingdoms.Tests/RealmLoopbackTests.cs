@@ -16,9 +16,8 @@ using WebRequest = KingdomsClient.WebRequest;
 namespace Kingdoms.Tests
 {
     [Collection("Engine")]
-    public class RealmLoopbackTests : IDisposable
+    public class RealmLoopbackTests : SceneNodes, IDisposable
     {
-        private readonly List<GameObject> m_roots = new List<GameObject>();
 
         public void Dispose()
         {
@@ -156,21 +155,6 @@ namespace Kingdoms.Tests
                     Array.ForEach(ms_components[letter], component => parent.gameObject.AddComponent(component));
                 }
             }
-        }
-
-        private Transform Node(Transform parent, string name, params Type[] components)
-        {
-            var go = new GameObject(name);
-            go.transform.parent = parent;
-            if (parent == null)
-            {
-                m_roots.Add(go);
-            }
-            foreach (Type component in components)
-            {
-                go.AddComponent(component);
-            }
-            return go.transform;
         }
     }
 }
