@@ -113,16 +113,9 @@ namespace Kingdoms.Tests
         [Fact]
         public async Task PvEBattle_RunsFromSetupToVictory_WithTheExperienceBattleStatsComputed()
         {
-            var anyPort = new IPEndPoint(IPAddress.Loopback, 0);
-            StandInServers.Start(anyPort, anyPort, anyPort, anyPort);
             // The quality the player chose before the battle: desktop, soldiers as separate high-quality models.
             Node(null, "Client", typeof(Client)).GetComponent<Client>().SetQuality(QualityType.Windows1High);
-            using (var http = new HttpClient())
-            {
-                string trial = await http.GetStringAsync("http://" + StandInServers.Login + "/v2/?login.c&order=registernewtrial&version=117&username=trial");
-                Client.ClientSettings.SessionID = trial.Split('\n')[0].Substring("SESSION=".Length);
-            }
-            Client.ClientSettings.LoginBoxAddress = StandInServers.Login.ToString();
+            await StartServersWithTrialSession();
             Client.ClientSettings.BattleBoxAddress = StandInServers.Battle.ToString();
             Client.ClientSettings.EncryptedRealmInfo = "pve";
 

@@ -35,15 +35,8 @@ namespace Kingdoms.Tests
         [Fact(Skip = "passes alone and in a whole run of a built tree; in a run that builds first it times out before the realm is built (not yet understood)")]
         public async Task Realm_ShowsTheServersRealm()
         {
-            var anyPort = new IPEndPoint(IPAddress.Loopback, 0);
-            StandInServers.Start(anyPort, anyPort, anyPort, anyPort);
             Node(null, "Client", typeof(Client)).GetComponent<Client>().SetQuality(QualityType.Android4VeryLow);
-            using (var http = new HttpClient())
-            {
-                string trial = await http.GetStringAsync("http://" + StandInServers.Login + "/v2/?login.c&order=registernewtrial&version=117&username=trial");
-                Client.ClientSettings.SessionID = trial.Split('\n')[0].Substring("SESSION=".Length);
-            }
-            Client.ClientSettings.LoginBoxAddress = StandInServers.Login.ToString();
+            await StartServersWithTrialSession();
             Client.ClientSettings.RealmBoxAddress = StandInServers.Realm.ToString();
 
             // The realm scene's nodes.
@@ -62,23 +55,7 @@ namespace Kingdoms.Tests
                 "GoldIcon:C", "SilverIcon:C", "FoodIcon:C", "StoneIcon:C", "WoodIcon:C", "SeasonsWheel:C", "SeasonsWheel/Background:S");
             Tree(Node(ui, "RealmMenuNode", typeof(UIPanel)), "BattlesButton:B", "SetupsButton:B", "RecordsButton:B", "FinancesButton:B", "OptionsButton:B",
                 "BattleXPx3Icon:S", "BattleXPx2Icon:S");
-            var cellInfo = new List<string> { "MinimizedBackground", "MaximizedBackground:S", "01SharedName", "SharedNameLabel:L", "02Separator:S",
-                "MinimizedContent/MinimizedNameIrrigatedIcon", "MinimizedContent/MinimizedNameWetlandsIcon", "MaximizedContent:W",
-                "MaximizedContent/MaximizedNameIrrigatedIcon", "MaximizedContent/MaximizedNameWetlandsIcon",
-                "012 Title/TitleLabel:L", "012 Title/IconSprite:S", "012 Title/RankGrid:G", "012 Title/Star0:S", "012 Title/Star1:S", "012 Title/Star2:S", "013 Text/TextLabel:L",
-                "0Left/IconLeft:S", "0Left/FilterLeft:S", "1Right/IconRight:S", "1Right/FilterRight:S", "2Center/Label:L", "2Center/Icon:S", "2Center/Filter:S",
-                "3Arrow:R", "3Arrow/Background:S", "3Arrow/TimeRemaining:L", "3Arrow/ProgressLabel:L", "05WorkForce/ValueLeft:L", "05WorkForce/ValueRight:L",
-                "MaximizedTab:C", "MinimizedTab:B", "06TerrainHeight/TerrainHeightTitle:L", "06TerrainHeight/TerrainHeightText:L",
-                "07CollectionLimit", "08RecruitedUnit", "09SelectedPower", "10ResourceCapacity", "11HerdSize", "12CastleBuildings" };
-            for (int i = 1; i <= 7; i++)
-            {
-                cellInfo.AddRange(new[] { "0" + i + "0 Title/TitleLabel:L", "0" + i + "0 Title/TitleIcon:S", "0" + i + "1 Text/TextLabel:L" });
-            }
-            for (int i = 1; i <= 5; i++)
-            {
-                cellInfo.AddRange(new[] { "04Workers/Dude" + i + ":C", "Label" + i + ":L", "Slider" + i + ":R", "Slider" + i + "/Foreground:S" });
-            }
-            Tree(Node(ui.Find("NonModalPanels"), "CellInfoNode", typeof(UIPanel)), cellInfo.ToArray());
+            Tree(Node(ui.Find("NonModalPanels"), "CellInfoNode", typeof(UIPanel)), RealmScene.CellInfoNodeNames());
             Node(Node(ui, "MessageBarNode"), "Label", typeof(UILabel));
             Node(null, "ClientSettings");
             // The season scene's cliffs, waterfalls, particles and the four season lights.

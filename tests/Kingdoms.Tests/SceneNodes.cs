@@ -1,5 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
+using System.Net.Http;
+using System.Threading.Tasks;
+using KingdomsClient;
+using Servers;
 using UnityEngine;
 
 namespace Kingdoms.Tests
@@ -30,6 +35,22 @@ namespace Kingdoms.Tests
         protected Transform[] Nodes(Transform parent, string[] names, params Type[] components)
         {
             return Array.ConvertAll(names, name => Node(parent, name, components));
+        }
+
+        /// <summary>
+        /// Starts the stand-in servers on free loopback ports and takes a trial session from the
+        /// login stand-in, which the realm and battle stand-ins ask for.
+        /// </summary>
+        protected static async Task StartServersWithTrialSession()
+        {
+            var anyPort = new IPEndPoint(IPAddress.Loopback, 0);
+            StandInServers.Start(anyPort, anyPort, anyPort, anyPort);
+            using (var http = new HttpClient())
+            {
+                string trial = await http.GetStringAsync("http://" + StandInServers.Login + "/v2/?login.c&order=registernewtrial&version=117&username=trial");
+                Client.ClientSettings.SessionID = trial.Split('\n')[0].Substring("SESSION=".Length);
+            }
+            Client.ClientSettings.LoginBoxAddress = StandInServers.Login.ToString();
         }
     }
 }
