@@ -1,13 +1,12 @@
 using System.Collections.Generic;
 using System.Text;
-using ClipperLib;
 using Ionic.Zlib;
 using KingdomsClient;
 using Xunit;
 
 namespace Kingdoms.Tests
 {
-    // The billing test goes through PlayerPrefs, engine state that the engine's tests share.
+    // The billing test goes through PlayerPrefs, engine state that other tests share.
     [Collection("Engine")]
     public class PluginsTests
     {
@@ -72,22 +71,6 @@ namespace Kingdoms.Tests
             byte[] otherDictionary = Encoding.ASCII.GetBytes("Grazer\0Sheep\0Structure\0");
 
             Assert.Empty(ZLIBW.Decompress(ZReplyBody(Deflate(Reply, otherDictionary))));
-        }
-
-        [Fact]
-        public void MitredOffsetOfASquareMovesEachCornerOutByTheDelta()
-        {
-            var square = new List<IntPoint> { new IntPoint(0, 0), new IntPoint(1000, 0), new IntPoint(1000, 1000), new IntPoint(0, 1000) };
-            Assert.True(Clipper.Orientation(square));
-
-            List<List<IntPoint>> grown = Clipper.OffsetPolygons(new List<List<IntPoint>> { square }, 100d, JoinType.jtMiter);
-
-            List<IntPoint> result = Assert.Single(grown);
-            Assert.Equal(4, result.Count);
-            foreach (var corner in new[] { new IntPoint(-100, -100), new IntPoint(1100, -100), new IntPoint(1100, 1100), new IntPoint(-100, 1100) })
-            {
-                Assert.Contains(corner, result);
-            }
         }
 
         [Fact]

@@ -6,9 +6,17 @@ using System.Threading.Tasks;
 using KingdomsClient;
 using Servers;
 using UnityEngine;
+using Xunit;
+
+// The engine's scene and clock, the client's settings and the stand-in servers are process-wide: no test runs beside another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Kingdoms.Tests
 {
+    // The engine stand-in keeps one scene and one clock for the process: these tests run on their own.
+    [CollectionDefinition("Engine", DisableParallelization = true)]
+    public class EngineCollection { }
+
     /// <summary>
     /// Makes the scene nodes a job looks up, as the engine would from a scene: empty GameObjects
     /// with the named components. The roots are kept for the test's clean-up.
