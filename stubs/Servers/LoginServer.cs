@@ -49,7 +49,7 @@ namespace Servers
             {
                 case "registernewtrial":
                     player = m_players.FindTrial(m_players.NewTrial());
-                    reply = Session(player) + "SAVE_TRIAL_USERNAME=" + player.Name + "\n";
+                    reply = Session(player, true) + "SAVE_TRIAL_USERNAME=" + player.Name + "\n";
                     return null;
                 case "continuetrial":
                     player = m_players.FindTrial(request["username"]);
@@ -145,9 +145,9 @@ namespace Servers
             return request["order"] == "getlatesttnc" ? null : "NOT_FOUND";
         }
 
-        string Session(Players.Player player)
+        string Session(Players.Player player, bool newTrial = false)
         {
-            return "SESSION=" + m_players.OpenSession(player) + "\nSERVICE_BOX=" + m_ownAddress + "\n";
+            return "SESSION=" + m_players.OpenSession(player, newTrial) + "\nSERVICE_BOX=" + m_ownAddress + "\n";
         }
 
         static void Link(Players.Player player, Players.Account account)

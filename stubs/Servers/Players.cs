@@ -36,6 +36,8 @@ namespace Servers
         }
 
         readonly Dictionary<string, Player> m_sessions = new Dictionary<string, Player>();
+        /// <summary>Sessions of newly registered trials whose realm has not been connected yet.</summary>
+        readonly HashSet<string> m_newTrialSessions = new HashSet<string>();
         readonly Dictionary<string, Player> m_trials = new Dictionary<string, Player>();
         readonly Dictionary<string, Account> m_accountsByEmail = new Dictionary<string, Account>(StringComparer.OrdinalIgnoreCase);
         readonly Dictionary<string, Token> m_accessTokens = new Dictionary<string, Token>();
@@ -65,12 +67,14 @@ namespace Servers
             }
         }
 
-        public string OpenSession(Player player)
+        public string OpenSession(Player player, bool newTrial = false)
         {
             lock (this)
             {
                 var session = NewKey();
                 m_sessions.Add(session, player);
+                if (newTrial)
+                    m_newTrialSessions.Add(session);
                 return session;
             }
         }
@@ -82,6 +86,13 @@ namespace Servers
                 Player player;
                 return session != null && m_sessions.TryGetValue(session, out player) ? player : null;
             }
+        }
+
+        /// <summary>True for a new trial's session at its first realm connection only.</summary>
+        public bool TakeNewTrialSession(string session)
+        {
+            lock (this)
+                return m_newTrialSessions.Remove(session);
         }
 
         public Account FindAccount(string email)

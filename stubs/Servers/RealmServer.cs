@@ -1,6 +1,7 @@
 // Stand-in for the game's realm server (not the real server): acks every order; on Connect it sends
 // the small realm of Data/realm.txt (its ClientRealm, ClientTuning and ClientRealmState messages, in
-// one PackageMsg: the client takes the first package's three as one realm load); getcrestsetup is answered CREST=<the realm's crest>; StartMission and Battle
+// one PackageMsg: the client takes the first package's three as one realm load; a new trial's first
+// Connect gets the Tutorial section of Data/tutorial.txt in its realm state); getcrestsetup is answered CREST=<the realm's crest>; StartMission and Battle
 // are answered StartPvEBattle with the mission of the battle settings; StartShopTransaction gets a
 // DeveloperPayload and a store receipt ShopTransactionCompleted unpaid; DuelRequest;-1 pairs two
 // waiting players and sends each StartDuelBattle with a battle the battle stand-in opened. Message and
@@ -65,7 +66,12 @@ namespace Servers
             switch (words[0])
             {
                 case "Connect":
-                    channel.Send(string.Concat(ReadRealm()));
+                    var realm = ReadRealm();
+                    // A new trial's first connection: its realm state also starts the tutorial.
+                    var tutorialFile = Path.Combine(Path.GetDirectoryName(m_realmFile), "tutorial.txt");
+                    if (Players.TakeNewTrialSession(channel.Session) && File.Exists(tutorialFile))
+                        realm[realm.Count - 1] += File.ReadAllText(tutorialFile);
+                    channel.Send(string.Concat(realm));
                     break;
                 case "StartMission":
                 case "Battle":

@@ -39,7 +39,7 @@ namespace Kingdoms.Tests
 
         /// <summary>
         /// Starts the stand-in servers on free loopback ports and takes a trial session from the
-        /// login stand-in, which the realm and battle stand-ins ask for.
+        /// login stand-in (a continued trial), which the realm and battle stand-ins ask for.
         /// </summary>
         protected static async Task StartServersWithTrialSession()
         {
@@ -48,6 +48,8 @@ namespace Kingdoms.Tests
             using (var http = new HttpClient())
             {
                 string trial = await http.GetStringAsync("http://" + StandInServers.Login + "/v2/?login.c&order=registernewtrial&version=117&username=trial");
+                // The trial continued: a new trial's first realm connection would start the tutorial.
+                trial = await http.GetStringAsync("http://" + StandInServers.Login + "/v2/?login.c&order=continuetrial&version=117&username=" + trial.Split('\n')[2].Substring("SAVE_TRIAL_USERNAME=".Length));
                 Client.ClientSettings.SessionID = trial.Split('\n')[0].Substring("SESSION=".Length);
             }
             Client.ClientSettings.LoginBoxAddress = StandInServers.Login.ToString();

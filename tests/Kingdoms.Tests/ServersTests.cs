@@ -34,6 +34,8 @@ namespace Kingdoms.Tests
             using (var http = new HttpClient())
             {
                 string trial = http.GetStringAsync("http://" + StandInServers.Login + "/v2/?login.c&order=registernewtrial&version=117&username=trial").Result;
+                // The trial continued: a new trial's first realm connection would start the tutorial.
+                trial = http.GetStringAsync("http://" + StandInServers.Login + "/v2/?login.c&order=continuetrial&version=117&username=" + trial.Split('\n')[2].Substring("SAVE_TRIAL_USERNAME=".Length)).Result;
                 m_session = trial.Split('\n')[0].Substring("SESSION=".Length);
             }
         }
