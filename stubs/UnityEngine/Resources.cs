@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine (not the real engine): Resources. Load looks in the "Resources" folder beside
 // the program (or the folder the host sets): a text file under the path gives a TextAsset; a shipped prefab
-// `<path>.prefab` gives a prefab asset GameObject; anything else (textures, materials, models are engine assets)
-// gives null. Every path asked for is recorded in Player.ResourceRequests.
+// `<path>.prefab` gives a prefab asset GameObject; a shipped material `<path>.mat` (one line, its shader's name)
+// gives a new Material of that shader; anything else (textures, models are engine assets) gives null. Every
+// path asked for is recorded in Player.ResourceRequests.
 // The prefab form is plain text, one line each (`#` starts a comment):
 //   <child path or .>: <Component>[, <Component>...]       components on the root (.) or on a child ("a/b", made as needed)
 //   <child path or .>: <Component>.<field> = <value>       an int / float / bool / string / enum field (or property) of that component,
@@ -36,6 +37,8 @@ namespace UnityEngine
             Player.ResourceRequests.Add(path);
             if (systemTypeInstance.IsAssignableFrom(typeof(GameObject)) && File.Exists(Path.Combine(Folder, path + ".prefab")))
                 return LoadPrefab(path);
+            if (systemTypeInstance.IsAssignableFrom(typeof(Material)) && File.Exists(Path.Combine(Folder, path + ".mat")))
+                return new Material(Shader.Find(File.ReadAllText(Path.Combine(Folder, path + ".mat")).Trim())) { name = Path.GetFileName(path) };
             if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return null;
             foreach (string ext in s_textExtensions)
             {

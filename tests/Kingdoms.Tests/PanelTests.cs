@@ -78,5 +78,54 @@ namespace Kingdoms.Tests
             Assert.False(page.transform.Find("Houses").GetComponent<UIButton>().isEnabled);
             Assert.Equal("0CityTab", panel.GetActiveTabName());
         }
+
+        [Fact]
+        public void NameSetup_ShowsThePortraitRefusesAnEmptyNameAndBackReturnsToThePortraitTab()
+        {
+            Transform name = Node(m_uiRoot.transform.Find("ModalPanels"), "NameSetupNode", typeof(UIPanel)).transform;
+            Tree(name, "NameSetupPanel", "CompositeImage", "Title:L", "Message:L", "Back:B", "Confirm:B", "BackgroundMessage:L", "NamePlate/Label:L");
+            name.Find("NameSetupPanel").gameObject.AddComponent<NameSetupPanelBehaviour>();
+            name.Find("CompositeImage").gameObject.AddComponent<UITexture>();
+            name.Find("NamePlate").gameObject.AddComponent<UIInput>().label = name.Find("NamePlate/Label").GetComponent<UILabel>();
+            Transform bar = m_uiRoot.transform.Find("MessageBarNode");
+            typeof(ClientComponent).GetProperty("MessageBar").SetValue(Camera.main.GetComponent<ClientRealm>(), new MessageBar(bar.gameObject));
+            // The setups group's portrait tab, where Back returns.
+            Transform group = Node(m_uiRoot.transform.Find("ModalPanels"), "SetupsPanelGroupNode", typeof(UIPanel)).transform;
+            Tree(group, "TabPanel:G");
+            for (int i = 0; i < 5; i++)
+            {
+                Tree(group, "Tab" + i + "/Icon:BS", "Tab" + i + "/Background:S", "Tab" + i + "/Lock");
+            }
+            Transform portraitSetup = Node(group, "PortraitSetupNode", typeof(UIPanel)).transform;
+            Tree(portraitSetup, "Title:L", "Apply:B");
+            Node(portraitSetup, "Portrait", typeof(UITexture));
+            for (var attribute = PortraitAttributeType.Gender; attribute < PortraitAttributeType.Count; ++attribute)
+            {
+                Tree(portraitSetup, attribute + "/Next:B", attribute + "/Previous:B", attribute + "/Value:L");
+            }
+            // The player's portrait, applied just before in the portrait setup.
+            PortraitConfig before = ClientRealm.AvatarPortraitConfig;
+            ClientRealm.AvatarPortraitConfig = PortraitConfig.CreateDefaultSetup();
+            typeof(PortraitSetupPanel).GetProperty("LastAppliedSettings").SetValue(null, ClientRealm.AvatarPortraitConfig);
+
+            Assert.True(Manager.TryShowNameSetupPanel());
+            Player.Step();
+
+            Assert.Equal(GamePanelType.NameSetupPanel, Manager.ActivePanelType);
+            // The portrait is composited through its own copy of the shipped composite material.
+            var portrait = name.Find("CompositeImage").GetComponent<UITexture>();
+            Assert.Equal("Unlit/Transparent", portrait.material.shader.name);
+            Assert.IsType<RenderTexture>(portrait.mainTexture);
+            // With no name typed Confirm is disabled, and a tap on it says why.
+            Assert.False(name.Find("Confirm").GetComponent<UIButton>().isEnabled);
+            name.Find("Confirm").GetComponent<UIButtonClick>().Execute();
+            Assert.Equal(m_realmState.UIManager.LanguageManager.GetLocalizedString(LocalizedStringID.NameEntry_Message_EnterName), bar.Find("Label").GetComponent<UILabel>().text);
+
+            name.Find("Back").GetComponent<UIButtonClick>().Execute();
+            Player.Step();
+            Assert.Equal(GamePanelType.SetupsPanelGroupPanel, Manager.ActivePanelType);
+            Assert.False(name.gameObject.activeSelf);
+            ClientRealm.AvatarPortraitConfig = before;
+        }
     }
 }
