@@ -127,5 +127,37 @@ namespace Kingdoms.Tests
             Assert.False(name.gameObject.activeSelf);
             ClientRealm.AvatarPortraitConfig = before;
         }
+
+        [Fact]
+        public void Celebration_AfterADuelWinShowsTheNewMedalAndClosesWithConfirm()
+        {
+            Transform node = Node(m_uiRoot.transform.Find("ModalPanels"), "CelebrationNode", typeof(UIPanel)).transform;
+            Tree(node, "CelebrationPanel:C", "Confirm:B", "RE_celebration_glow", "Prizes", "ContentTitleBackground", "ContentTitleBackgroundLevelUp", "PanelTitle:L",
+                "ContentTitleLevelUp:L", "Desc/ContentTitle:L", "Desc/Description:L", "Desc/DescriptionPVP:L", "Desc/BulletPoints");
+            node.Find("Desc").gameObject.AddComponent<UIPanel>();
+            // The celebration settings' stained glass number slots and digits.
+            SetStatic(typeof(ClientRealm), "CelebrationSettings", Node(null, "ClientCelebrationSettings", typeof(ClientCelebrationSetup)).GetComponent<ClientCelebrationSetup>());
+            ClientRealm.CelebrationSettings.StainedNumberSlots = new[] { new Material(Shader.Find("Diffuse")), new Material(Shader.Find("Diffuse")), new Material(Shader.Find("Diffuse")) };
+            ClientRealm.CelebrationSettings.StainedNumbers = new Texture[11];
+            // A duel won on the bronze medal of rank 20 earns the silver.
+            m_realmState.PVPRank = new PVPRank(20, 0);
+            m_realmState.PVPRank.Modify(true, false);
+
+            Assert.True(Manager.TryShowCelebrationPanel(CelebrationType.PVP));
+            Player.Step();
+            Player.Step();
+
+            Assert.Equal(GamePanelType.CelebrationPanel, Manager.ActivePanelType);
+            LanguageManager language = m_realmState.UIManager.LanguageManager;
+            Assert.Equal(string.Format(language.GetLocalizedString(LocalizedStringID.Unlock_Header_DuelRank), 20), node.Find("ContentTitleLevelUp").GetComponent<UILabel>().text);
+            // The shipped duel rank prize, with the bronze medal lit and the gold one not.
+            Transform prize = node.Find("Prizes/RE_pvp_rank");
+            Assert.True(prize.gameObject.activeSelf);
+            Assert.NotEqual(prize.Find("RE_pvp_bronze").GetComponent<Renderer>().material.color, prize.Find("RE_pvp_gold").GetComponent<Renderer>().material.color);
+
+            node.Find("Confirm").GetComponent<UIButtonClick>().Execute();
+            Player.Step();
+            Assert.Equal(GamePanelType.None, Manager.ActivePanelType);
+        }
     }
 }
