@@ -43,6 +43,7 @@ namespace KingdomsClient
 
         private void OnExitClicked(GameObject button)
         {
+            m_panelManager.HideCurrentPanel();
             m_panelManager.ShowGameOptionsPanel();
         }
     }

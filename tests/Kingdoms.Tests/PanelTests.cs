@@ -159,5 +159,29 @@ namespace Kingdoms.Tests
             Player.Step();
             Assert.Equal(GamePanelType.None, Manager.ActivePanelType);
         }
+
+        [Fact]
+        public void Credits_ExitHidesTheCreditsAndShowsTheOptions()
+        {
+            Transform options = Node(m_uiRoot.transform.Find("ModalPanels"), "GameOptionsNode", typeof(UIPanel)).transform;
+            Tree(options, "Title:L", "FullScreenTitle:L", "FullScreenToggle:T", "VSyncTitle:L", "VSyncToggle:T", "Grid:G", "Resolution:L", "Resolution/Title:L",
+                "Resolution/Next:B", "Resolution/Previous:B", "Quality:L", "Quality/Title:L", "Quality/Next:B", "Quality/Previous:B", "MusicVolumeSlider:H",
+                "MusicVolumeSlider/Title:L", "MusicVolumeSlider/Value:L", "SFXVolumeSlider:H", "SFXVolumeSlider/Title:L", "SFXVolumeSlider/Value:L",
+                "EULA:B", "Back:B", "Credits:B", "Apply:B");
+            Transform credits = Node(m_uiRoot.transform.Find("ModalPanels"), "GameCreditsNode", typeof(UIPanel)).transform;
+            Tree(credits, "Title:L", "CreditsLabel:L", "Exit:B");
+
+            Manager.ShowGameOptionsPanel();
+            Player.Step();
+            options.Find("Credits").GetComponent<UIButtonClick>().Execute();
+            Player.Step();
+            Assert.Equal(GamePanelType.GameCreditsPanel, Manager.ActivePanelType);
+
+            credits.Find("Exit").GetComponent<UIButtonClick>().Execute();
+            Player.Step();
+            Assert.Equal(GamePanelType.GameOptionsPanel, Manager.ActivePanelType);
+            Assert.True(options.gameObject.activeSelf);
+            Assert.False(credits.gameObject.activeSelf);
+        }
     }
 }
