@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
 using KingdomsClient;
 using KingdomsRealm;
 using UnityEngine;
@@ -77,6 +80,147 @@ namespace Kingdoms.Tests
             Assert.True(page.transform.Find("Farm").GetComponent<UIButton>().isEnabled);
             Assert.False(page.transform.Find("Houses").GetComponent<UIButton>().isEnabled);
             Assert.Equal("0CityTab", panel.GetActiveTabName());
+        }
+
+        [Fact]
+        public void NameSetup_ShowsThePortraitRefusesAnEmptyNameAndBackReturnsToThePortraitTab()
+        {
+            Transform name = Node(m_uiRoot.transform.Find("ModalPanels"), "NameSetupNode", typeof(UIPanel)).transform;
+            Tree(name, "NameSetupPanel", "CompositeImage", "Title:L", "Message:L", "Back:B", "Confirm:B", "BackgroundMessage:L", "NamePlate/Label:L");
+            name.Find("NameSetupPanel").gameObject.AddComponent<NameSetupPanelBehaviour>();
+            name.Find("CompositeImage").gameObject.AddComponent<UITexture>();
+            name.Find("NamePlate").gameObject.AddComponent<UIInput>().label = name.Find("NamePlate/Label").GetComponent<UILabel>();
+            Transform bar = m_uiRoot.transform.Find("MessageBarNode");
+            typeof(ClientComponent).GetProperty("MessageBar").SetValue(Camera.main.GetComponent<ClientRealm>(), new MessageBar(bar.gameObject));
+            // The setups group's portrait tab, where Back returns.
+            Transform group = Node(m_uiRoot.transform.Find("ModalPanels"), "SetupsPanelGroupNode", typeof(UIPanel)).transform;
+            Tree(group, "TabPanel:G");
+            for (int i = 0; i < 5; i++)
+            {
+                Tree(group, "Tab" + i + "/Icon:BS", "Tab" + i + "/Background:S", "Tab" + i + "/Lock");
+            }
+            Transform portraitSetup = Node(group, "PortraitSetupNode", typeof(UIPanel)).transform;
+            Tree(portraitSetup, "Title:L", "Apply:B");
+            Node(portraitSetup, "Portrait", typeof(UITexture));
+            for (var attribute = PortraitAttributeType.Gender; attribute < PortraitAttributeType.Count; ++attribute)
+            {
+                Tree(portraitSetup, attribute + "/Next:B", attribute + "/Previous:B", attribute + "/Value:L");
+            }
+            // The player's portrait, applied just before in the portrait setup.
+            PortraitConfig before = ClientRealm.AvatarPortraitConfig;
+            ClientRealm.AvatarPortraitConfig = PortraitConfig.CreateDefaultSetup();
+            typeof(PortraitSetupPanel).GetProperty("LastAppliedSettings").SetValue(null, ClientRealm.AvatarPortraitConfig);
+
+            Assert.True(Manager.TryShowNameSetupPanel());
+            Player.Step();
+
+            Assert.Equal(GamePanelType.NameSetupPanel, Manager.ActivePanelType);
+            // The portrait is composited through its own copy of the shipped composite material.
+            var portrait = name.Find("CompositeImage").GetComponent<UITexture>();
+            Assert.Equal("Unlit/Transparent", portrait.material.shader.name);
+            Assert.IsType<RenderTexture>(portrait.mainTexture);
+            // With no name typed Confirm is disabled, and a tap on it says why.
+            Assert.False(name.Find("Confirm").GetComponent<UIButton>().isEnabled);
+            name.Find("Confirm").GetComponent<UIButtonClick>().Execute();
+            Assert.Equal(m_realmState.UIManager.LanguageManager.GetLocalizedString(LocalizedStringID.NameEntry_Message_EnterName), bar.Find("Label").GetComponent<UILabel>().text);
+
+            name.Find("Back").GetComponent<UIButtonClick>().Execute();
+            Player.Step();
+            Assert.Equal(GamePanelType.SetupsPanelGroupPanel, Manager.ActivePanelType);
+            Assert.False(name.gameObject.activeSelf);
+            ClientRealm.AvatarPortraitConfig = before;
+        }
+
+        [Fact]
+        public void Celebration_AfterADuelWinShowsTheNewMedalAndClosesWithConfirm()
+        {
+            Transform node = Node(m_uiRoot.transform.Find("ModalPanels"), "CelebrationNode", typeof(UIPanel)).transform;
+            Tree(node, "CelebrationPanel:C", "Confirm:B", "RE_celebration_glow", "Prizes", "ContentTitleBackground", "ContentTitleBackgroundLevelUp", "PanelTitle:L",
+                "ContentTitleLevelUp:L", "Desc/ContentTitle:L", "Desc/Description:L", "Desc/DescriptionPVP:L", "Desc/BulletPoints");
+            node.Find("Desc").gameObject.AddComponent<UIPanel>();
+            // The celebration settings' stained glass number slots and digits.
+            SetStatic(typeof(ClientRealm), "CelebrationSettings", Node(null, "ClientCelebrationSettings", typeof(ClientCelebrationSetup)).GetComponent<ClientCelebrationSetup>());
+            ClientRealm.CelebrationSettings.StainedNumberSlots = new[] { new Material(Shader.Find("Diffuse")), new Material(Shader.Find("Diffuse")), new Material(Shader.Find("Diffuse")) };
+            ClientRealm.CelebrationSettings.StainedNumbers = new Texture[11];
+            // A duel won on the bronze medal of rank 20 earns the silver.
+            m_realmState.PVPRank = new PVPRank(20, 0);
+            m_realmState.PVPRank.Modify(true, false);
+
+            Assert.True(Manager.TryShowCelebrationPanel(CelebrationType.PVP));
+            Player.Step();
+            Player.Step();
+
+            Assert.Equal(GamePanelType.CelebrationPanel, Manager.ActivePanelType);
+            LanguageManager language = m_realmState.UIManager.LanguageManager;
+            Assert.Equal(string.Format(language.GetLocalizedString(LocalizedStringID.Unlock_Header_DuelRank), 20), node.Find("ContentTitleLevelUp").GetComponent<UILabel>().text);
+            // The shipped duel rank prize, with the bronze medal lit and the gold one not.
+            Transform prize = node.Find("Prizes/RE_pvp_rank");
+            Assert.True(prize.gameObject.activeSelf);
+            Assert.NotEqual(prize.Find("RE_pvp_bronze").GetComponent<Renderer>().material.color, prize.Find("RE_pvp_gold").GetComponent<Renderer>().material.color);
+
+            node.Find("Confirm").GetComponent<UIButtonClick>().Execute();
+            Player.Step();
+            Assert.Equal(GamePanelType.None, Manager.ActivePanelType);
+        }
+
+        [Fact]
+        public void Credits_ExitHidesTheCreditsAndShowsTheOptions()
+        {
+            Transform options = Node(m_uiRoot.transform.Find("ModalPanels"), "GameOptionsNode", typeof(UIPanel)).transform;
+            Tree(options, "Title:L", "FullScreenTitle:L", "FullScreenToggle:T", "VSyncTitle:L", "VSyncToggle:T", "Grid:G", "Resolution:L", "Resolution/Title:L",
+                "Resolution/Next:B", "Resolution/Previous:B", "Quality:L", "Quality/Title:L", "Quality/Next:B", "Quality/Previous:B", "MusicVolumeSlider:H",
+                "MusicVolumeSlider/Title:L", "MusicVolumeSlider/Value:L", "SFXVolumeSlider:H", "SFXVolumeSlider/Title:L", "SFXVolumeSlider/Value:L",
+                "EULA:B", "Back:B", "Credits:B", "Apply:B");
+            Transform credits = Node(m_uiRoot.transform.Find("ModalPanels"), "GameCreditsNode", typeof(UIPanel)).transform;
+            Tree(credits, "Title:L", "CreditsLabel:L", "Exit:B");
+
+            Manager.ShowGameOptionsPanel();
+            Player.Step();
+            options.Find("Credits").GetComponent<UIButtonClick>().Execute();
+            Player.Step();
+            Assert.Equal(GamePanelType.GameCreditsPanel, Manager.ActivePanelType);
+
+            credits.Find("Exit").GetComponent<UIButtonClick>().Execute();
+            Player.Step();
+            Assert.Equal(GamePanelType.GameOptionsPanel, Manager.ActivePanelType);
+            Assert.True(options.gameObject.activeSelf);
+            Assert.False(credits.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void CellInfo_AFarmSelectedAfterGrassShowsTheFarmsName()
+        {
+            Transform info = Node(m_uiRoot.transform.Find("NonModalPanels"), "CellInfoNode", typeof(UIPanel)).transform;
+            // The panel's nodes, with the collection limit that a farm's minimised info shows.
+            Tree(info, CellInfoNodeNames());
+            Tree(info, "07CollectionLimit/CollectionLimitTitle:L", "07CollectionLimit/CollectionLimitText:L");
+            ConstructionPopupNodes();
+            Tree(Node(m_uiRoot.transform.Find("NonModalPanels"), "StructureOptionsNode", typeof(UIPanel)).transform, "StructureOptionsPanel:G", "StructureOptionsPanel/0:BS");
+            typeof(ClientRealm).GetProperty("BattleSystemSettings").SetValue(Camera.main.GetComponent<ClientRealm>(), BattleSystemSetup.Deserialize(BattleTests.ms_setup[4]));
+            SetStatic(typeof(ClientRealm), "CellLevelColorsSettings", Node(null, "ClientCellLevelColorsSettings", typeof(ClientCellLevelColorsSetup)).GetComponent<ClientCellLevelColorsSetup>());
+            ClientRealm.CellLevelColorsSettings.Colors = new[] { Color.green };
+            // The realm's setups of grass and of the farm's crops (600 s to grow, 60 s rushed).
+            ClientSystemManagersSetup.DeserializeSystemManagerSetups(new StringReader("1 Grass 0 0 0 0 0 0 0 0 0"));
+            ClientStructuresSetup.DeserializeStructureSetups(new StringReader("1 Crop 0 0 0 Food None 0 Food 600 60 0 0 None 0 0 0 0 0 0 2 "
+                + string.Join(" ", Enumerable.Repeat("0", 19)) + " 5 6 7 10 12 14 " + string.Join(" ", Enumerable.Repeat("0", 44))));
+            var grass = (ClientGridCell)m_realmState.HexGrid.GetCell(3, 4);
+            var farm = (ClientGridCell)m_realmState.HexGrid.GetCell(3, 3);
+            grass.Level = farm.Level = 0;
+            // What the realm's cell line "Farm" makes of the cell.
+            typeof(ClientGridCell).GetMethod("SetType", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(farm, new object[] { GridCellType.Farm, m_realmState, false });
+
+            Assert.True(m_realmState.TryChangeSelection(new CellSelection(grass, m_realmState)));
+            // What the panel manager's frame does for the cell info when the HUD is up.
+            Manager.CellInfoPanel.PanelFrameStepUpdate(0f);
+            UILabel name = info.Find("SharedNameLabel").GetComponent<UILabel>();
+            Assert.Equal(new CellSelection(grass, m_realmState).Name, name.text);
+            Assert.True(m_realmState.TryChangeSelection(new CellSelection(farm, m_realmState)));
+            Manager.CellInfoPanel.PanelFrameStepUpdate(0f);
+            Assert.Equal(GamePanelType.StructureOptionsPanel, Manager.ActiveOptionsPanel.PanelType);
+
+            Assert.StartsWith(m_realmState.UIManager.LanguageManager.GetLocalizedString(LocalizedStringID.Farm_Name), name.text);
+            ClientSystemManagersSetup.DeserializeSystemManagerSetups(new StringReader("0"));
+            ClientStructuresSetup.DeserializeStructureSetups(new StringReader("0"));
         }
     }
 }
