@@ -606,7 +606,7 @@ namespace KingdomsBattle
 			if (arrived) step = distance - stopDistance;
 			Vector2D move = delta * step / distance;
 			s.FrontPosition += move;
-			s.MarchedDistance += Army.ForwardX * move.x;
+			if (!s.InSlotChange) s.MarchedDistance += Army.ForwardX * move.x;
 			return arrived;
 		}
 

@@ -175,5 +175,20 @@ namespace Kingdoms.Tests
             Assert.Equal(1500, late.TimestepIndex);
             Assert.Equal(Fingerprint(inTime), Fingerprint(late));
         }
+
+        [Fact]
+        public void ChangeSlot_PutsTheUnitsOnTheirNewSlotsFronts()
+        {
+            BattleSimulation simulation = CreateSimulation(5, false, false);
+            ArmyModel left = simulation.Battlefield.LeftArmy;
+            UnitModel swordsmen = left.GetUnit(1), hunters = left.GetUnit(3);
+
+            simulation.ExecuteOrder("ChangeSlot 1 1 0", true);
+            while (swordsmen.CurrentState.InSlotChange && simulation.TimestepIndex < 1000) simulation.Update(simulation.TimestepIndex + 1);
+
+            Assert.False(hunters.CurrentState.InSlotChange);
+            Assert.True((left.GetSlotFrontPosition(1, 0) - swordsmen.CurrentState.FrontPosition).Magnitude < (Fixed32)0.01f);
+            Assert.True((left.GetSlotFrontPosition(0, 1) - hunters.CurrentState.FrontPosition).Magnitude < (Fixed32)0.01f);
+        }
     }
 }
