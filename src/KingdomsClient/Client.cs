@@ -154,6 +154,9 @@ namespace KingdomsClient
                 PlayerPrefs.GetInt("Options.SoundPercent", 100),
                 PlayerPrefs.GetInt("Options.FullScreen", Screen.fullScreen ? 1 : 0) != 0,
                 PlayerPrefs.GetInt("Options.VSync", 1) != 0);
+            SoundEngine.SetListenerMusicPercent(m_optionsSettings.MusicPercent);
+            SoundEngine.SetListenerSoundPercent(m_optionsSettings.SoundPercent);
+            QualitySettings.vSyncCount = m_optionsSettings.VSync ? 1 : 0;
         }
 
         /// <summary>

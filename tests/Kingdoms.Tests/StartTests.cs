@@ -294,5 +294,31 @@ namespace Kingdoms.Tests
                 loginServer.Stop();
             }
         }
+
+        [Fact]
+        public void ASecondStartAppliesTheSavedVolumesAndVSyncBeforeAnyPanelOpens()
+        {
+            GameObject first = new GameObject("Client");
+            Client client = first.AddComponent<Client>();
+            OptionsSettings options = client.OptionsSettings;
+            options.MusicPercent = 30;
+            options.SoundPercent = 45;
+            options.VSync = false;
+            client.OptionsSettings = options;
+            PlayerPrefs.Save();
+            UnityEngine.Object.DestroyImmediate(first);
+
+            // A new run: the sound engine at its defaults, PlayerPrefs read again from their file.
+            AkSoundEngine.RTPCValues.Clear();
+            QualitySettings.vSyncCount = 1;
+            Application.persistentDataPath = Application.persistentDataPath;
+            GameObject second = new GameObject("Client");
+            second.AddComponent<Client>();
+
+            Assert.Equal(30, AkSoundEngine.RTPCValues["global_music_volume"]);
+            Assert.Equal(45, AkSoundEngine.RTPCValues["global_sfx_volume"]);
+            Assert.Equal(0, QualitySettings.vSyncCount);
+            UnityEngine.Object.DestroyImmediate(second);
+        }
     }
 }
