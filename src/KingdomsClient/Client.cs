@@ -72,7 +72,7 @@ namespace KingdomsClient
 
         public ClientComponent ActiveComponent { get; set; }
 
-        public bool IsTrialUser { get; set; }
+        public bool IsTrialUser { get { return ClientProfile.IsTrialUser; } set { ClientProfile.IsTrialUser = value; } }
 
         public string UserName { get { return IsTrialUser ? ClientProfile.TrialUserName : ClientProfile.RegisteredUserName; } }
 

@@ -22,6 +22,12 @@ namespace KingdomsClient
             set { PlayerPrefs.SetString("Profile.TrialUserName", value); }
         }
 
+        public static bool IsTrialUser
+        {
+            get { return PlayerPrefs.GetInt("Profile.IsTrialUser", 0) != 0; }
+            set { PlayerPrefs.SetInt("Profile.IsTrialUser", value ? 1 : 0); }
+        }
+
         public static string TrialUserLordName
         {
             get { return PlayerPrefs.GetString("Profile.TrialUserLordName", string.Empty); }
@@ -119,6 +125,7 @@ namespace KingdomsClient
         {
             TrialUserName = string.Empty;
             TrialUserLordName = string.Empty;
+            IsTrialUser = false;
         }
 
         public static bool GetHasSeenIntro(string userName)

@@ -86,21 +86,40 @@ namespace Kingdoms.Tests
             Assert.False(login.gameObject.activeSelf);
             start.Find("StartGameButton").GetComponent<UIButtonClick>().OnClick();
 
-            int levelsBefore = Player.LevelRequests.Count;
-            DateTime deadline = DateTime.UtcNow.AddSeconds(30);
-            while (DateTime.UtcNow < deadline && Player.LevelRequests.Count == levelsBefore)
-            {
-                Player.Step();
-                // Real time for the servers' replies.
-                Thread.Sleep(5);
-            }
-
-            Assert.Equal("LoadLevel Intro", Player.LevelRequests[Player.LevelRequests.Count - 1]);
+            Assert.Equal("LoadLevel Intro", NextLevel());
             Assert.False(string.IsNullOrEmpty(Client.ClientSettings.SessionID));
             Assert.Equal(Client.ClientSettings.SessionID, ClientProfile.LastSession);
             Assert.Equal(StandInServers.Realm.ToString(), Client.ClientSettings.RealmBoxAddress);
             Assert.StartsWith("trial_", ClientProfile.TrialUserName);
             Assert.Equal(ClientProfile.TrialUserName, Client.Instance.UserName);
+
+            // The program opens again (PlayerPrefs read from their file): the saved session is
+            // refreshed without the buttons and the trial player, who has seen the intro, goes on.
+            PlayerPrefs.Save();
+            Application.persistentDataPath = Application.persistentDataPath;
+            UnityEngine.Object.DestroyImmediate(Client.Instance.gameObject);
+            UnityEngine.Object.DestroyImmediate(ui.GetComponent<Login>());
+            Node(null, "Client", typeof(Client));
+            ui.gameObject.AddComponent<Login>();
+            Player.Step();
+
+            Assert.Equal("LoadLevel Realm", NextLevel());
+            Assert.StartsWith("trial_", Client.Instance.UserName);
+        }
+
+        /// <summary>
+        /// Steps the player, in real time for the servers' replies, until a level is asked for.
+        /// </summary>
+        private static string NextLevel()
+        {
+            int levelsBefore = Player.LevelRequests.Count;
+            DateTime deadline = DateTime.UtcNow.AddSeconds(30);
+            while (DateTime.UtcNow < deadline && Player.LevelRequests.Count == levelsBefore)
+            {
+                Player.Step();
+                Thread.Sleep(5);
+            }
+            return Player.LevelRequests[Player.LevelRequests.Count - 1];
         }
     }
 }
