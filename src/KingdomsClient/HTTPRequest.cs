@@ -108,7 +108,12 @@ namespace KingdomsClient
             this.m_host = host;
             this.m_port = port;
 
-            
+            // The timer runs before the connect starts: a connect that completes at once stops it.
+            m_connectionTimeoutTimer = new System.Timers.Timer();
+            m_connectionTimeoutTimer.Interval = m_connectionTimeoutInMSec;
+            m_connectionTimeoutTimer.Elapsed += new ElapsedEventHandler(m_connectionTimeoutTimer_Elapsed);
+            m_connectionTimeoutTimer.Enabled = true;
+            m_connectionTimeoutTimer.Start();            
 
             try
             {
@@ -117,12 +122,7 @@ namespace KingdomsClient
             }
             catch (Exception e)
             {
-                if (m_tcpClient != null)
-                {
-                    m_tcpClient.Close();
-                    m_tcpClient = null;
-                }
-                this.m_connectionState = ConnectionState.Disconnected;
+                ResetNetworkConnectionState();
                 if (OnError != null)
                 {
                     OnError("General_Message_Disconnected", HTTPResponse.CreateResponse(500, "General_Message_Disconnected", 0));
@@ -130,12 +130,6 @@ namespace KingdomsClient
 
                 return;
             }
-
-            m_connectionTimeoutTimer = new System.Timers.Timer();
-            m_connectionTimeoutTimer.Interval = m_connectionTimeoutInMSec;
-            m_connectionTimeoutTimer.Elapsed += new ElapsedEventHandler(m_connectionTimeoutTimer_Elapsed);
-            m_connectionTimeoutTimer.Enabled = true;
-            m_connectionTimeoutTimer.Start();            
         }
 
         private void m_connectionTimeoutTimer_Elapsed(object sender, ElapsedEventArgs e)
@@ -252,14 +246,16 @@ namespace KingdomsClient
                 }
             }
 
-            lock (m_connectionStateLock)
-            {
-                this.m_connectionState = ConnectionState.Connected;
-            }
-
-            StartReading();
+            // Connected and the queue's sending are one step for SendQuery, so no query is queued
+            // after the queue was sent.
             lock(m_storedQueriesQueueLock)
             {
+                lock (m_connectionStateLock)
+                {
+                    this.m_connectionState = ConnectionState.Connected;
+                }
+
+                StartReading();
 
                 int queriesToSend = m_storedQueries.Count;
                 int sentQueries = 0;
@@ -279,13 +275,13 @@ namespace KingdomsClient
 
         public void SendQuery(string query)
         {
-            if (!IsInState(ConnectionState.Connected))
+            lock(m_storedQueriesQueueLock)
             {
-                lock(m_storedQueriesQueueLock)
+                if (!IsInState(ConnectionState.Connected))
                 {
                     m_storedQueries.Enqueue(query);
+                    return;
                 }
-                return;
             }
 
 

@@ -32,7 +32,7 @@ namespace Kingdoms.Tests
             StandInServers.Stop();
         }
 
-        [Fact(Skip = "passes alone and in a whole run of a built tree; in a run that builds first it times out before the realm is built (not yet understood)")]
+        [Fact]
         public async Task Realm_ShowsTheServersRealm()
         {
             Node(null, "Client", typeof(Client)).GetComponent<Client>().SetQuality(QualityType.Android4VeryLow);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using KingdomsClient;
 using Servers;
@@ -319,6 +320,16 @@ namespace Kingdoms.Tests
             Assert.Equal(45, AkSoundEngine.RTPCValues["global_sfx_volume"]);
             Assert.Equal(0, QualitySettings.vSyncCount);
             UnityEngine.Object.DestroyImmediate(second);
+        }
+
+        /// <summary>
+        /// The tests keep their PlayerPrefs in a fresh folder of their own, not in the one that the
+        /// program's other runs share.
+        /// </summary>
+        [ModuleInitializer]
+        internal static void UseAPersistentDataFolderOfTheirOwn()
+        {
+            Application.persistentDataPath = Directory.CreateTempSubdirectory("Kingdoms.Tests.").FullName;
         }
     }
 }
