@@ -11,7 +11,7 @@ namespace Kingdoms.Tests
 {
     /// <summary>
     /// The realm scene the panel tests run in: the nodes the engine would make from the realm
-    /// scene (empty GameObjects with the named components), the settings prefabs' empty copies,
+    /// scene (empty GameObjects with the named components), the shipped settings prefabs,
     /// and a realm state over one open region of grass, stepped frame by frame through the
     /// engine stand-in's player.
     /// </summary>
@@ -37,17 +37,10 @@ namespace Kingdoms.Tests
             Node(Node(m_uiRoot.transform, "MessageBarNode").transform, "Label", typeof(UILabel));
             Node(m_uiRoot.transform.Find("NonModalPanels"), "ConstructionOptionsNode", typeof(UIPanel));
 
-            // The settings are prefabs the engine loads (Resources gives no prefabs here): these
-            // are their empty copies, put where the loading code keeps them.
-            SetStatic(typeof(ClientRealm), "RealmUISettings", Node(null, "ClientRealmUISettings", typeof(ClientRealmUISetup)).GetComponent<ClientRealmUISetup>());
-            ClientRealm.RealmUISettings.SelectedCellHighlightModel = Node(null, "SelectedCellHighlight");
-            Node(ClientRealm.RealmUISettings.SelectedCellHighlightModel.transform, "RE_hex_selector_diamond");
-            ClientRealm.RealmUISettings.HeightLevelsMaterial = new Material(Shader.Find("Unlit/Transparent"));
-            SetStatic(typeof(ClientRealm), "TerrainSettings", Node(null, "ClientTerrainSettings", typeof(ClientTerrainSetup)).GetComponent<ClientTerrainSetup>());
-            ClientRealm.TerrainSettings.CellTotalWidth = 20f;
-            SetStatic(typeof(ClientRealm), "CameraSettings", Node(null, "ClientCameraSettings", typeof(ClientCameraSetup)).GetComponent<ClientCameraSetup>());
-            SetStatic(typeof(SoundEngine), "ms_soundSettings", Node(null, "ClientSoundSettings", typeof(ClientSoundSettings)).GetComponent<ClientSoundSettings>());
-            SetStatic(typeof(SoundEngine), "ms_soundEngineInstance", Node(null, "SoundEngine"));
+            // The settings prefabs, loaded from the shipped files as the realm's start loads them.
+            Node(null, "ClientSettings");
+            ClientRealm.CreateSetup();
+            SoundEngine.Initialise();
 
             // The realm component lives on the main camera. It is stopped before its first frame,
             // which would connect to the realm server: these tests make the realm state themselves.
