@@ -110,8 +110,10 @@ namespace Kingdoms.Tests
             StandInServers.Stop();
         }
 
-        [Fact]
-        public async Task PvEBattle_RunsFromSetupToVictory_WithTheExperienceBattleStatsComputed()
+        [Theory]
+        [InlineData("SkipButton")]
+        [InlineData("Consumable1")] // Flaming Arrows: the archers' projectiles change
+        public async Task PvEBattle_RunsFromSetupToVictory_WithTheExperienceBattleStatsComputed(string consumable)
         {
             // The quality the player chose before the battle: desktop, soldiers as separate high-quality models.
             Node(null, "Client", typeof(Client)).GetComponent<Client>().SetQuality(QualityType.Windows1High);
@@ -168,15 +170,19 @@ namespace Kingdoms.Tests
             camera.tag = "MainCamera";
             ClientBattle battle = camera.gameObject.AddComponent<ClientBattle>();
 
-            // Frames until the victory phase holds the experience of the server's StartVictory.
+            // Frames until the victory phase holds the experience of the server's StartVictory; the
+            // engine stand-in writes what a frame throws to the error console.
+            TextWriter console = Console.Error;
+            var thrown = new StringWriter();
+            Console.SetError(thrown);
             ArmyExperience computed = null;
             for (int frame = 0; frame < 20000 && (computed == null || Field<ArmyExperience>(Phase(battle), "m_experience") == computed); frame++)
             {
                 Player.Step();
                 if (Phase(battle) is ClientBattleConsumablesPhase)
                 {
-                    // The player goes without a consumable, then taps the zoom button to start.
-                    ClickIfShown(ui.Find("ConsumablesPanel/SkipButton"));
+                    // The player chooses a consumable or goes without, then taps the zoom button to start.
+                    ClickIfShown(ui.Find("ConsumablesPanel/" + consumable));
                     ClickIfShown(ui.Find("ZoomPanel/ZoomButton"));
                 }
                 if (computed == null && Phase(battle) is ClientBattleVictoryPhase)
@@ -188,6 +194,8 @@ namespace Kingdoms.Tests
                 Thread.Sleep(5);
             }
 
+            Console.SetError(console);
+            Assert.DoesNotContain("Exception", thrown.ToString());
             object victory = Phase(battle);
             Assert.IsType<ClientBattleVictoryPhase>(victory);
             bool won = battle.EnemyArmyModel.IsFinished;

@@ -32,11 +32,25 @@ namespace Kingdoms.Tests
             StandInServers.Stop();
         }
 
-        [Fact(Skip = "passes alone and in a whole run of a built tree; in a run that builds first it times out before the realm is built (not yet understood)")]
-        public async Task Realm_ShowsTheServersRealm()
+        [Theory(Skip = "passes alone and in a whole run of a built tree; in a run that builds first it times out before the realm is built (not yet understood)")]
+        [InlineData(QualityType.Android4VeryLow, "Winter", "")]
+        [InlineData(QualityType.Android2Middle, "Summer", "Autumn Spring Summer Winter")]
+        [InlineData(QualityType.Windows1High, "Summer", "Autumn Spring Summer Winter")]
+        public async Task Realm_ShowsTheServersRealm(QualityType quality, string servedSeason, string seasonChanges)
         {
-            Node(null, "Client", typeof(Client)).GetComponent<Client>().SetQuality(QualityType.Android4VeryLow);
-            await StartServersWithTrialSession();
+            // The served data with the season given and a cell of water.
+            string data = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "RealmLoopbackData")).FullName;
+            foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Data")))
+            {
+                File.Copy(file, Path.Combine(data, Path.GetFileName(file)), true);
+            }
+            List<string> served = new List<string>(File.ReadAllLines(Path.Combine(data, "realm.txt")));
+            int seasonLine = served.IndexOf("Season") + 1;
+            served[seasonLine] = servedSeason + served[seasonLine].Substring(served[seasonLine].IndexOf(' '));
+            served.Insert(served.IndexOf("HexGrid") + 1, "B 6 6 9 1 0 0 3 T 2 0");
+            File.WriteAllLines(Path.Combine(data, "realm.txt"), served);
+            Node(null, "Client", typeof(Client)).GetComponent<Client>().SetQuality(quality);
+            await StartServersWithTrialSession(data);
             Client.ClientSettings.RealmBoxAddress = StandInServers.Realm.ToString();
 
             // The realm scene's nodes.
@@ -81,8 +95,8 @@ namespace Kingdoms.Tests
             }
             Player.Run(5);
 
-            // What the stand-in served: the realm's size, its resources and the cells of its HexGrid section.
-            List<string> served = new List<string>(File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Data", "realm.txt")));
+            // What the stand-in served: the realm's size, its season, its resources and the cells of its HexGrid section.
+            Assert.Equal(servedSeason, realm.ClientRealmState.Season.ToString());
             string[] size = served[4].Split(' ');
             Assert.Equal(int.Parse(size[0]) * int.Parse(size[1]), realm.ClientHexGrid.CellCountX * realm.ClientHexGrid.CellCountY);
             string[] resources = served[served.IndexOf("Resources") + 1].Split(' ');
@@ -104,6 +118,18 @@ namespace Kingdoms.Tests
             // The camera looks down inside the open regions.
             Vector3 position = Camera.main.transform.position;
             Assert.True(realm.ClientRealmState.ClientRegionGrid.OpenWorldBounds.Contains(new Vector2(position.x, position.z)), position.ToString());
+            // The water, with the material of the season's water settings.
+            Assert.Contains(Array.ConvertAll(UnityEngine.Object.FindObjectsOfType(typeof(MeshRenderer)), o => (MeshRenderer)o), r => r.name.StartsWith("Water ") && r.sharedMaterial != null);
+
+            // Season changes, each built by the next frame with the new season's light on. (A change
+            // out of winter is not tried: the waterfalls that winter hid are not found again.)
+            foreach (string next in seasonChanges.Split(' ', StringSplitOptions.RemoveEmptyEntries))
+            {
+                realm.SetSeason((SeasonType)Enum.Parse(typeof(SeasonType), next));
+                Player.Run(3);
+                Assert.Equal(next, realm.ClientRealmState.Season.ToString());
+                Assert.True(GameObject.Find("Directional light " + next.ToLower()).GetComponent<Light>().enabled);
+            }
         }
 
         private static readonly Dictionary<char, Type[]> ms_components = new Dictionary<char, Type[]>

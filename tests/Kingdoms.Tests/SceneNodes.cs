@@ -41,10 +41,10 @@ namespace Kingdoms.Tests
         /// Starts the stand-in servers on free loopback ports and takes a trial session from the
         /// login stand-in, which the realm and battle stand-ins ask for.
         /// </summary>
-        protected static async Task StartServersWithTrialSession()
+        protected static async Task StartServersWithTrialSession(string dataDirectory = null)
         {
             var anyPort = new IPEndPoint(IPAddress.Loopback, 0);
-            StandInServers.Start(anyPort, anyPort, anyPort, anyPort);
+            StandInServers.Start(anyPort, anyPort, anyPort, anyPort, dataDirectory);
             using (var http = new HttpClient())
             {
                 string trial = await http.GetStringAsync("http://" + StandInServers.Login + "/v2/?login.c&order=registernewtrial&version=117&username=trial");
