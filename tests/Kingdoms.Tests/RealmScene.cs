@@ -23,7 +23,8 @@ namespace Kingdoms.Tests
 
         protected RealmScene()
         {
-            Node(null, "Client", typeof(Client));
+            // The quality as Login sets it on a first start: the platform's default.
+            Node(null, "Client", typeof(Client)).GetComponent<Client>().SetQuality(QualityType.Default);
 
             // The realm scene's interface root and the nodes the realm component looks up.
             m_uiRoot = Node(null, "UIRoot", typeof(UIRoot));

@@ -294,5 +294,33 @@ namespace Kingdoms.Tests
                 loginServer.Stop();
             }
         }
+
+        [Fact]
+        public void BenchmarkLevel_PicksAnAndroidQualityFromTheFramesItMeasured()
+        {
+            // The Benchmark level's camera, with its scene's values (here a one-second run).
+            var camera = new GameObject("Benchmark Camera");
+            camera.SetActive(false);
+            camera.tag = "MainCamera";
+            camera.AddComponent<Camera>();
+            var benchmark = camera.AddComponent<Benchmark>();
+            benchmark.BenchmarkTime = 1f;
+            benchmark.TerrainMaterial = benchmark.WaterLQ = new Material(Shader.Find("Diffuse"));
+            camera.SetActive(true);
+            Assert.Equal(400, Array.FindAll(UnityEngine.Object.FindObjectsOfType(typeof(Animation)), a => a.name.StartsWith("BA_gaknight")).Length);
+
+            var clock = Stopwatch.StartNew();
+            while (!benchmark.IsDone && clock.Elapsed.TotalSeconds < 10)
+            {
+                UnityEngine.Internal.Player.Step();
+                Thread.Sleep(5);
+            }
+
+            Assert.True(benchmark.FramesPerSecond > 0);
+            Assert.InRange(benchmark.QualityType, QualityType.Android0VeryHigh, QualityType.Android3Low);
+            UnityEngine.Internal.Player.Step();
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType(typeof(Animation)));
+            UnityEngine.Object.DestroyImmediate(camera);
+        }
     }
 }
