@@ -38,7 +38,7 @@ namespace Kingdoms.Tests
         [InlineData(QualityType.Windows1High, "Summer", "Autumn Spring Summer Winter")]
         public async Task Realm_ShowsTheServersRealm(QualityType quality, string servedSeason, string seasonChanges)
         {
-            // The served data with the season given and a cell of water.
+            // The served data with the season given, a cell of water and a barren one.
             string data = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "RealmLoopbackData")).FullName;
             foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Data")))
             {
@@ -47,7 +47,7 @@ namespace Kingdoms.Tests
             List<string> served = new List<string>(File.ReadAllLines(Path.Combine(data, "realm.txt")));
             int seasonLine = served.IndexOf("Season") + 1;
             served[seasonLine] = servedSeason + served[seasonLine].Substring(served[seasonLine].IndexOf(' '));
-            served.Insert(served.IndexOf("HexGrid") + 1, "B 6 6 9 1 0 0 3 T 2 0");
+            served.InsertRange(served.IndexOf("HexGrid") + 1, new[] { "B 6 6 9 1 0 0 3 T 2 0", "B 6 5 8 1 0 5 0 T 2 0" });
             File.WriteAllLines(Path.Combine(data, "realm.txt"), served);
             Node(null, "Client", typeof(Client)).GetComponent<Client>().SetQuality(quality);
             await StartServersWithTrialSession(data);
@@ -118,8 +118,9 @@ namespace Kingdoms.Tests
             // The camera looks down inside the open regions.
             Vector3 position = Camera.main.transform.position;
             Assert.True(realm.ClientRealmState.ClientRegionGrid.OpenWorldBounds.Contains(new Vector2(position.x, position.z)), position.ToString());
-            // The water, with the material of the season's water settings.
+            // The water, with the material of the season's water settings, and the barren cell's plants.
             Assert.Contains(Array.ConvertAll(UnityEngine.Object.FindObjectsOfType(typeof(MeshRenderer)), o => (MeshRenderer)o), r => r.name.StartsWith("Water ") && r.sharedMaterial != null);
+            Assert.NotEmpty(((ClientGridCell)realm.ClientHexGrid.GetCell(6, 5)).VegetationPoints);
 
             // Season changes, each built by the next frame with the new season's light on. (A change
             // out of winter is not tried: the waterfalls that winter hid are not found again.)
