@@ -262,10 +262,11 @@ namespace Servers
 
             public bool IsClosed { get; private set; }
 
-            public void Reply(int status, string body, string contentType = "text/plain")
+            /// <summary>The reason text of the status line is the status's name unless given.</summary>
+            public void Reply(int status, string body, string contentType = "text/plain", string reason = null)
             {
                 var bytes = Encoding.UTF8.GetBytes(body);
-                Write("HTTP/1.1 " + status + " " + (HttpStatusCode)status + "\r\nContent-Type: " + contentType + "; charset=utf-8\r\nContent-Length: " + bytes.Length + "\r\n\r\n", bytes, string.Empty);
+                Write("HTTP/1.1 " + status + " " + (reason ?? ((HttpStatusCode)status).ToString()) + "\r\nContent-Type: " + contentType + "; charset=utf-8\r\nContent-Length: " + bytes.Length + "\r\n\r\n", bytes, string.Empty);
             }
 
             public void Push(string body)

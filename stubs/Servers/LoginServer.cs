@@ -74,9 +74,10 @@ namespace Servers
                     reply = Session(account.Player) + "GUID=" + account.Guid + "\n";
                     return null;
                 case "refreshsession":
-                    if (m_players.FindSession(session) == null)
+                    player = m_players.FindSession(session);
+                    if (player == null)
                         return "SESSION_TIMEOUT";
-                    reply = "SESSION=" + session + "\nREALM_BOX=" + m_realmAddress + "\n";
+                    reply = "SESSION=" + session + "\nREALM_BOX=" + m_realmAddress + "\n" + RealmId(player);
                     return null;
                 case "getrealmbox":
                 case "getbattlebox":
@@ -147,7 +148,13 @@ namespace Servers
 
         string Session(Players.Player player)
         {
-            return "SESSION=" + m_players.OpenSession(player) + "\nSERVICE_BOX=" + m_ownAddress + "\n";
+            return "SESSION=" + m_players.OpenSession(player) + "\nSERVICE_BOX=" + m_ownAddress + "\n" + RealmId(player);
+        }
+
+        /// <summary>For a player with an account, its guid: Login asks for the terms under it (as accepttnc keeps them).</summary>
+        static string RealmId(Players.Player player)
+        {
+            return player.Account != null ? "REALMID=" + player.Account.Guid + "\n" : string.Empty;
         }
 
         static void Link(Players.Player player, Players.Account account)

@@ -79,7 +79,8 @@ namespace Servers
             var order = request["order"];
             if (request["send.c"] == null || player == null || order == null)
             {
-                connection.Reply(403, "<errors>SESSION_TIMEOUT</errors>", "application/xml");
+                // The client hands the status line's reason text to its error path.
+                connection.Reply(403, "<errors>SESSION_TIMEOUT</errors>", "application/xml", "SESSION_TIMEOUT");
                 connection.Close();
                 return;
             }

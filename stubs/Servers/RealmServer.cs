@@ -2,7 +2,8 @@
 // the small realm of Data/realm.txt (its ClientRealm, ClientTuning and ClientRealmState messages, in
 // one PackageMsg: the client takes the first package's three as one realm load); getcrestsetup is answered CREST=<the realm's crest>; StartMission and Battle
 // are answered StartPvEBattle with the mission of the battle settings; StartShopTransaction gets a
-// DeveloperPayload and a store receipt ShopTransactionCompleted unpaid; DuelRequest;-1 pairs two
+// DeveloperPayload and a store receipt ShopTransactionCompleted unpaid; every voucher code is
+// answered RedeemVoucherError ErrorInvalid; DuelRequest;-1 pairs two
 // waiting players and sends each StartDuelBattle with a battle the battle stand-in opened. Message and
 // order names are those of RealmServerMessageType / RealmClientOrderType (KingdomsRealm.cs).
 using System;
@@ -79,6 +80,10 @@ namespace Servers
                     // No purchase is paid here: the stand-in does not verify a store's receipt, so it
                     // refuses it (succeeded,item,amount,message).
                     channel.Send("ShopTransactionCompleted\nFalse,None,0,unpaid");
+                    break;
+                case "RedeemVoucherCode":
+                    // The stand-in holds no vouchers.
+                    channel.Send("RedeemVoucherError\nErrorInvalid");
                     break;
                 case "DuelRequest":
                     if (words.Length < 2 || words[1] != "-1" || m_waitingForDuel == channel)

@@ -172,6 +172,10 @@ namespace Kingdoms.Tests
                     case "MilitaryConfig":
                         Assert.NotNull(MilitaryConfig.Deserialize(state.ReadLine()));
                         break;
+                    case "RealmQuestSystem":
+                        // Read by the quests panel (ServedRealmTests).
+                        state.ReadLine();
+                        break;
                     case "HexGrid":
                         // Its cells are read by the realm's grid (RealmLoopbackTests): up to the end token.
                         while (state.ReadLine() != "Q") { }
