@@ -37,6 +37,15 @@ namespace KingdomsClient
         {
             base.PanelFrameStepUpdate(deltaTime);
 
+            // The rate tables start at one market: with none there is no rate and no exchange
+            // (as the evaluator's exchange needs an active market).
+            if (ClientRealmState.ActiveMarkets.Count == 0)
+            {
+                Transform.FindIncludingInactive("InfoLabel").GetComponent<UILabel>().text = LanguageManager.GetLocalizedString(LocalizedStringID.Market_Message_NoActiveMarkets);
+                Transform.FindIncludingInactive("ExchangeButton").GetComponent<UIButton>().isEnabled = false;
+                return;
+            }
+
             int ratePercent = ClientRealmState.MarketCountExchangeRatePercentage(ClientRealmState.ActiveMarkets, ResourceType.Gold, false);
             m_exchangeLayout.FrameStepUpdate("<BULLET> " + string.Format(LanguageManager.GetLocalizedString(LocalizedStringID.Exchange_MarketNumber), ratePercent, ClientRealmState.ActiveMarkets.Count));
         }

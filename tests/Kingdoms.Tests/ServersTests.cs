@@ -7,8 +7,13 @@ using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading;
+using System.Linq;
+using System.Threading.Tasks;
 using KingdomsClient;
+using KingdomsRealm;
 using Servers;
+using UnityEngine;
+using UnityEngine.Internal;
 using Xunit;
 using WebRequest = KingdomsClient.WebRequest;
 
@@ -199,6 +204,216 @@ namespace Kingdoms.Tests
 
             Assert.True(delivered);
             Assert.Equal(2, m_packagesSent);
+        }
+    }
+}
+
+namespace Kingdoms.Tests
+{
+    /// <summary>
+    /// The realm client's jobs on the realm that the stand-in serves: ClientRealm connects to the
+    /// realm stand-in and builds the served realm, then a panel is used as the player would.
+    /// </summary>
+    [Collection("Engine")]
+    public class ServedRealmTests : SceneNodes, IDisposable
+    {
+        private Transform m_ui;
+        private ClientRealm m_realm;
+
+        public void Dispose()
+        {
+            foreach (GameObject root in m_roots)
+            {
+                UnityEngine.Object.DestroyImmediate(root);
+            }
+            Time.timeScale = 1f;
+            Thread.Sleep(500);
+            WebRequest.DisconnectAll();
+            StandInServers.Stop();
+        }
+
+        private GamePanelManager Manager
+        {
+            get { return m_realm.ClientRealmState.UIManager.GamePanelManager; }
+        }
+
+        /// <summary>
+        /// Nodes "path/name" under root (parents made as plain nodes), each optionally followed by
+        /// ":" and letters for its components.
+        /// </summary>
+        private void Tree(Transform root, params string[] nodes)
+        {
+            var components = new Dictionary<char, Type[]>
+            {
+                { 'L', new[] { typeof(UILabel) } }, { 'S', new[] { typeof(UISprite) } }, { 'X', new[] { typeof(UITexture) } }, { 'P', new[] { typeof(UIPanel) } },
+                { 'B', new[] { typeof(UIButton), typeof(UIButtonClick) } }, { 'C', new[] { typeof(UISprite), typeof(UIButtonClick) } }, { 'I', new[] { typeof(UIInput) } },
+                { 'G', new[] { typeof(UIGridExtended) } }, { 'W', new[] { typeof(UIWidget), typeof(UIGridExtended) } }, { 'R', new[] { typeof(UISlider) } },
+                { 'V', new[] { typeof(UIPanel), typeof(UIScrollView) } }, { 'U', new[] { typeof(UIWidget) } },
+            };
+            foreach (string node in nodes)
+            {
+                string[] parts = node.Split(':');
+                Transform parent = root;
+                foreach (string name in parts[0].Split('/'))
+                {
+                    parent = parent.Find(name) ?? Node(parent, name);
+                }
+                foreach (char letter in parts.Length > 1 ? parts[1] : "")
+                {
+                    Array.ForEach(components[letter], component => parent.gameObject.AddComponent(component));
+                }
+            }
+        }
+
+        /// <summary>Frames (with real time for the servers) until done() holds, at most ten seconds.</summary>
+        private static void StepUntil(Func<bool> done)
+        {
+            DateTime deadline = DateTime.UtcNow.AddSeconds(10);
+            while (DateTime.UtcNow < deadline && !done())
+            {
+                Player.Step();
+                Thread.Sleep(5);
+            }
+        }
+
+        /// <summary>The realm scene's nodes, and the realm that ClientRealm builds from the stand-in's.</summary>
+        private async Task LoadServedRealm()
+        {
+            Node(null, "Client", typeof(Client)).GetComponent<Client>().SetQuality(QualityType.Android4VeryLow);
+            await StartServersWithTrialSession();
+            Client.ClientSettings.RealmBoxAddress = StandInServers.Realm.ToString();
+            m_ui = Node(null, "UIRoot", typeof(UIRoot));
+            Tree(m_ui, "UICamera/CrossDissolve/Texture:X", "UICamera/Render2Texture", "UICamera/GameUI", "ModalPanels", "NonModalPanels/ConstructionOptionsNode:P", "GridCellIcons",
+                "MessageBarNode/Label:L");
+            m_ui.Find("UICamera").gameObject.AddComponent<Camera>();
+            Tree(Node(m_ui, "UserInfoNode", typeof(UIPanel)), "AvatarBorder:C", "PortraitTexture:X", "Advisors:C", "Icon:B", "Flag0:C", "Flag1:C", "Flag2:C",
+                "Flag0Label:L", "Level:L", "Crown:S", "HonorLevel:S", "EdgeGlow:S", "GainedXP", "Pip0:S", "Pip1:S", "Pip2:S");
+            Tree(Node(m_ui, "TopNode", typeof(UIPanel)), "GoldLabel:L", "SilverLabel:L", "FoodLabel:L", "StoneLabel:L", "WoodLabel:L",
+                "GoldIcon:C", "SilverIcon:C", "FoodIcon:C", "StoneIcon:C", "WoodIcon:C", "SeasonsWheel:C", "SeasonsWheel/Background:S");
+            Tree(Node(m_ui, "RealmMenuNode", typeof(UIPanel)), "BattlesButton:B", "SetupsButton:B", "RecordsButton:B", "FinancesButton:B", "OptionsButton:B",
+                "BattleXPx3Icon:S", "BattleXPx2Icon:S");
+            Tree(Node(m_ui.Find("NonModalPanels"), "CellInfoNode", typeof(UIPanel)), RealmScene.CellInfoNodeNames());
+            Tree(m_ui.Find("NonModalPanels/ConstructionOptionsNode"), "0CityTab:B", "0CityPage/Farm:B", "0CityPage/WoodCutter:B");
+            // The quests panel shows the served quest.
+            Transform quests = Node(m_ui.Find("NonModalPanels"), "QuestsInfoNode", typeof(UIPanel));
+            Tree(quests, "Title:L", "Tabs:G", "RealmQuestsPage/Container:V", "RealmQuestsPage/RealmQuestGrid:G", "RealmQuestsPage/RealmQuestGrid/Item:C",
+                "RealmQuestsPage/RealmQuestGrid/Item/Instruction:L", "RealmQuestsPage/RealmQuestGrid/Item/Icon:S", "RealmQuestsPage/RealmQuestGrid/Item/GoldBackground",
+                "RealmQuestsPage/RealmQuestGrid/Item/Count:L");
+            foreach (string page in new[] { "BattleQuest", "MasterQuest" })
+            {
+                Tree(quests, page + "Page/" + page + "Button:B", page + "Page/" + page + "Button/Label:L", page + "Page/Title:L", page + "Page/Objective");
+            }
+            foreach (string tab in new[] { "RealmQuestsTab", "BattleQuestsTab", "MasterQuestsTab" })
+            {
+                Tree(quests, tab + ":C", tab + "/Foreground:S");
+            }
+            Node(null, "ClientSettings");
+            Transform season = Node(null, "XSeason");
+            Tree(season, "Cliffs/Cliffs_left_01/RE_cliff_large_top_02_LQ", "Cliffs/Cliffs_top_01/Waterfall_Particles", "Cliffs/Cliffs_top_02/Waterfall_Particles",
+                "Cliffs/Cliffs_top_03/Waterfall_Particles");
+            season.Find("Cliffs/Cliffs_left_01/RE_cliff_large_top_02_LQ").gameObject.AddComponent<MeshFilter>();
+            season.Find("Cliffs/Cliffs_left_01/RE_cliff_large_top_02_LQ").gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
+            Node(season, "Particles Autumn", typeof(ParticleSystem));
+            Node(season, "Particles Winter", typeof(ParticleSystem));
+            foreach (string name in SeasonTypeInfo.SeasonNames)
+            {
+                Node(null, "Directional light " + name, typeof(Light), typeof(CameraInfo));
+            }
+            Transform camera = Node(null, "Main Camera", typeof(Camera));
+            camera.tag = "MainCamera";
+            m_realm = camera.gameObject.AddComponent<ClientRealm>();
+            StepUntil(() => m_realm.RealmWorldRendering != null);
+            Player.Run(5);
+        }
+
+        [Fact]
+        public async Task Construction_ShowsTheFarmsServedCostAndRefusesTheDearerWoodCutterWithItsReason()
+        {
+            await LoadServedRealm();
+            Transform popup = Node(m_ui.Find("NonModalPanels"), "ConstructionPopupNode", typeof(UIPanel));
+            Tree(popup, "Background:U", "LeftPart:U", "RightPart:U", "Title:L", "Resource1Label:L", "Resource2Label:L", "TimeLabel:L", "Bonuses:L",
+                "Resource1Icon:S", "Resource2Icon:S", "TimeIcon:S", "ActionConfirm:B", "ActionConfirm/Label:L", "BonusButton:B", "BonusButton/Arrow:S", "IconGrid:G");
+            ClientRealmState state = m_realm.ClientRealmState;
+            var cell = (ClientGridCell)state.HexGrid.Cells.Cast<GridCell>().First(c => c.CellType == GridCellType.Grass && c.LockType == GridCellLockingType.Unlocked);
+            Transform page = m_ui.Find("NonModalPanels/ConstructionOptionsNode/0CityPage");
+
+            // The player taps an open grass cell: the options offer a farm, not the woodcutter.
+            Assert.True(state.TryChangeSelection(new CellSelection(cell, state)));
+            Player.Step();
+            Assert.True(page.Find("Farm").GetComponent<UIButton>().isEnabled);
+            Assert.False(page.Find("WoodCutter").GetComponent<UIButton>().isEnabled);
+
+            // The farm's served cost (Farm 0 20 0 0 50: 20 silver, 50 wood) and build time.
+            page.Find("Farm").GetComponent<UIButtonClick>().Execute();
+            Assert.Equal(new[] { "20", "50" }, new[] { "Resource1Label", "Resource2Label" }.Select(name => popup.Find(name).GetComponent<UILabel>().text));
+            Assert.True(popup.Find("TimeLabel").gameObject.activeSelf);
+
+            // The woodcutter's 400 wood is more than the served 300: refused with that reason.
+            page.Find("WoodCutter").GetComponent<UIButtonClick>().Execute();
+            string reason = PlayerActionEvaluator.EvaluateConstructionAction(state, cell, GridCellType.WoodCutter).FirstError;
+            Assert.Contains("400", reason);
+            Assert.Equal(reason, m_ui.Find("MessageBarNode/Label").GetComponent<UILabel>().text);
+        }
+
+        [Fact]
+        public async Task Voucher_ACodeTheServerDoesNotHoldShowsTheInvalidCodeMessage()
+        {
+            await LoadServedRealm();
+            Transform voucher = Node(m_ui.Find("ModalPanels"), "ShopVoucherNode", typeof(UIPanel));
+            Tree(voucher, "Body", "UnavailableLabel", "Exit:B", "BackgroundMessage:L", "CodeEntry:I", "RedeemCodeButton:B", "RedeemCodeButton/Label:L", "Title:L", "Message:L");
+            GamePanel panel = Manager.GetPanel(GamePanelType.ShopVoucherPanel);
+            panel.Show();
+            voucher.Find("CodeEntry").GetComponent<UIInput>().value = "ABCDE-12345";
+            UILabel bar = m_ui.Find("MessageBarNode/Label").GetComponent<UILabel>();
+            string invalid = m_realm.ClientRealmState.UIManager.LanguageManager.GetLocalizedString(LocalizedStringID.RedeemCode_Message_InvalidCode);
+
+            voucher.Find("RedeemCodeButton").GetComponent<UIButtonClick>().Execute();
+            Assert.NotEqual(invalid, bar.text);
+            StepUntil(() => bar.text == invalid);
+
+            Assert.Equal(invalid, bar.text);
+        }
+
+        [Fact]
+        public async Task GoldExchange_OpensWithoutAMarketOfferingNoExchange()
+        {
+            await LoadServedRealm();
+            Transform gold = Node(m_ui.Find("ModalPanels"), "GoldPurchaseNode", typeof(UIPanel));
+            Tree(gold, "Title:L", "Exit:B", "SourceGold:B", "TargetSilver:B", "TargetFood:B", "TargetStone:B", "TargetWood:B", "HeaderLabel:L", "AmountSlider:R",
+                "SourceAmountLabel:L", "TargetAmountLabel:L", "InfoLabel:L", "ExchangeButton:B");
+            LanguageManager language = m_realm.ClientRealmState.UIManager.LanguageManager;
+            GamePanel panel = Manager.GetPanel(GamePanelType.GoldPurchasePanel);
+            panel.Show();
+
+            // The served realm has no market: no rate, no exchange.
+            panel.PanelFrameStepUpdate(0f);
+            Assert.Equal(language.GetLocalizedString(LocalizedStringID.Market_Message_NoActiveMarkets), gold.Find("InfoLabel").GetComponent<UILabel>().text);
+            Assert.False(gold.Find("ExchangeButton").GetComponent<UIButton>().isEnabled);
+        }
+
+        [Fact]
+        public async Task Quests_ThePanelListsTheServedQuestWithItsProgress()
+        {
+            await LoadServedRealm();
+
+            Transform item = m_ui.Find("NonModalPanels/QuestsInfoNode/RealmQuestsPage/RealmQuestGrid").GetChild(0);
+            Assert.True(Manager.IsPanelVisible(GamePanelType.QuestsInfoPanel));
+            Assert.Equal("Quest_000:Realm_Level4_Quest2", item.name);
+            Assert.Equal("20/60", item.Find("Count").GetComponent<UILabel>().text);
+        }
+
+        [Fact]
+        public async Task SessionTimeout_AnOrderOnASessionTheServerDoesNotKnowShowsTheDisconnectPanel()
+        {
+            await LoadServedRealm();
+            Tree(Node(m_ui.Find("ModalPanels"), "DisconnectNode", typeof(UIPanel)), "ConfirmReconnect:B", "ConfirmReconnect/Label:L");
+
+            Client.ClientSettings.SessionID = "unknown";
+            m_realm.SendClientMessage(RealmClientOrderType.Ping.ToString());
+            StepUntil(() => Manager.ActivePanelType == GamePanelType.DisconnectPanel);
+
+            Assert.Equal(GamePanelType.DisconnectPanel, Manager.ActivePanelType);
+            Assert.Empty(Player.LevelRequests.FindAll(level => level.Contains("Login")));
         }
     }
 }
