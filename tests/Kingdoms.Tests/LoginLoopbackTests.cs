@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
+using System.Net.Http;
 using System.Threading;
+using System.Threading.Tasks;
 using KingdomsClient;
 using Servers;
 using UnityEngine;
@@ -35,20 +37,20 @@ namespace Kingdoms.Tests
             StandInServers.Stop();
         }
 
-        [Fact]
-        public void TrialStart_FromTheStartButton_AsksForTheIntroWithTheSessionAndTrialNameKept()
+        /// <summary>Frames until done() holds, at most 30 seconds, with real time for the servers' replies.</summary>
+        internal static void StepUntil(Func<bool> done)
         {
-            var anyPort = new IPEndPoint(IPAddress.Loopback, 0);
-            StandInServers.Start(anyPort, anyPort, anyPort, anyPort);
-            // Login names its login host; the process's web proxy takes that host's calls to the login stand-in.
-            System.Net.WebRequest.DefaultWebProxy = new WebProxy("http://" + StandInServers.Login, true);
-            // A player who has never played opens the program: no session, no trial, no message waiting.
-            Login.InitialMessageToShow = null;
-            ClientProfile.LastSession = string.Empty;
-            ClientProfile.ClearTrialData();
-            Node(null, "Client", typeof(Client));
+            DateTime deadline = DateTime.UtcNow.AddSeconds(30);
+            while (DateTime.UtcNow < deadline && !done())
+            {
+                Player.Step();
+                Thread.Sleep(5);
+            }
+        }
 
-            // The login scene's nodes.
+        /// <summary>The login scene's nodes, under its UIRoot, with the Login component added.</summary>
+        private Transform LoginScene()
+        {
             Transform ui = Node(null, "UIRoot", typeof(UIRoot));
             Node(Node(ui, "MessageBarNode"), "Label", typeof(UILabel));
             Nodes(ui, new[] { "Foreground", "WelcomeBoxNode", "UnscaledPanels" });
@@ -78,7 +80,28 @@ namespace Kingdoms.Tests
             Node(accept, "AcceptButtonLabel", typeof(UILabel));
             Nodes(accept, new[] { "AcceptButton", "ExitButton" }, typeof(UIButton), typeof(UIButtonClick));
             Node(accept, "Background");
+            // The terms panel is hidden until Login shows it.
+            accept.gameObject.SetActive(false);
             ui.gameObject.AddComponent<Login>();
+            return ui;
+        }
+
+        [Fact]
+        public void TrialStart_FromTheStartButton_AsksForTheIntroWithTheSessionAndTrialNameKept()
+        {
+            var anyPort = new IPEndPoint(IPAddress.Loopback, 0);
+            StandInServers.Start(anyPort, anyPort, anyPort, anyPort);
+            // Login names its login host; the process's web proxy takes that host's calls to the login stand-in.
+            System.Net.WebRequest.DefaultWebProxy = new WebProxy("http://" + StandInServers.Login, true);
+            // A player who has never played opens the program: no session, no trial, no message waiting.
+            Login.InitialMessageToShow = null;
+            ClientProfile.LastSession = string.Empty;
+            ClientProfile.ClearTrialData();
+            Node(null, "Client", typeof(Client));
+
+            Transform ui = LoginScene();
+            Transform start = ui.Find("StartGameNode");
+            Transform login = ui.Find("LoginNode");
 
             // The start panel shows; the player taps Start.
             Player.Step();
@@ -87,13 +110,7 @@ namespace Kingdoms.Tests
             start.Find("StartGameButton").GetComponent<UIButtonClick>().OnClick();
 
             int levelsBefore = Player.LevelRequests.Count;
-            DateTime deadline = DateTime.UtcNow.AddSeconds(30);
-            while (DateTime.UtcNow < deadline && Player.LevelRequests.Count == levelsBefore)
-            {
-                Player.Step();
-                // Real time for the servers' replies.
-                Thread.Sleep(5);
-            }
+            StepUntil(() => Player.LevelRequests.Count > levelsBefore);
 
             Assert.Equal("LoadLevel Intro", Player.LevelRequests[Player.LevelRequests.Count - 1]);
             Assert.False(string.IsNullOrEmpty(Client.ClientSettings.SessionID));
@@ -101,6 +118,57 @@ namespace Kingdoms.Tests
             Assert.Equal(StandInServers.Realm.ToString(), Client.ClientSettings.RealmBoxAddress);
             Assert.StartsWith("trial_", ClientProfile.TrialUserName);
             Assert.Equal(ClientProfile.TrialUserName, Client.Instance.UserName);
+        }
+
+        /// <summary>
+        /// The process's proxy for the client's named hosts: the sign-in host (https) is tunnelled
+        /// by the sign-in stand-in, the login host goes to the login stand-in.
+        /// </summary>
+        private sealed class StandInProxy : IWebProxy
+        {
+            public ICredentials Credentials { get; set; }
+            public Uri GetProxy(Uri destination) { return new Uri("http://" + (destination.Scheme == "https" ? StandInServers.Auth : StandInServers.Login)); }
+            public bool IsBypassed(Uri host) { return host.IsLoopback; }
+        }
+
+        [Fact]
+        public async Task AccountLogin_ShowsTheTermsNotYetAcceptedAndAfterAcceptingGoesOn()
+        {
+            var anyPort = new IPEndPoint(IPAddress.Loopback, 0);
+            StandInServers.Start(anyPort, anyPort, anyPort, anyPort);
+            // A registered account that has accepted none of the served terms.
+            string email = "player" + Guid.NewGuid().ToString("N") + "@example.org";
+            using (var http = new HttpClient())
+            {
+                var registered = await http.PostAsync("http://" + StandInServers.Auth + "/auth/register", new StringContent("<request><email>" + email + "</email><password>secret</password></request>"));
+                Assert.True(registered.IsSuccessStatusCode);
+            }
+            System.Net.WebRequest.DefaultWebProxy = new StandInProxy();
+            Login.InitialMessageToShow = null;
+            ClientProfile.LastSession = string.Empty;
+            Node(null, "Client", typeof(Client));
+            Transform ui = LoginScene();
+            Transform login = ui.Find("LoginNode");
+            Transform accept = ui.Find("AcceptConditionsNode");
+            Player.Step();
+
+            // The player logs in with the account.
+            ui.Find("StartGameNode/LoginButton").GetComponent<UIButtonClick>().OnClick();
+            login.Find("UserNameInput").GetComponent<UILabel>().text = email;
+            login.Find("PasswordInput").GetComponent<UIInput>().value = "secret";
+            login.Find("LoginButton").GetComponent<UIButtonClick>().OnClick();
+            int levelsBefore = Player.LevelRequests.Count;
+            StepUntil(() => accept.gameObject.activeSelf);
+
+            Assert.True(accept.gameObject.activeSelf);
+            Player.Run(10);
+            Assert.Equal(levelsBefore, Player.LevelRequests.Count);
+
+            accept.Find("AcceptButton").GetComponent<UIButtonClick>().OnClick();
+            StepUntil(() => Player.LevelRequests.Count > levelsBefore);
+
+            Assert.Equal("LoadLevel Intro", Player.LevelRequests[Player.LevelRequests.Count - 1]);
+            Assert.False(accept.gameObject.activeSelf);
         }
     }
 }

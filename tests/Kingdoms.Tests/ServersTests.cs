@@ -265,17 +265,6 @@ namespace Kingdoms.Tests
             }
         }
 
-        /// <summary>Frames (with real time for the servers) until done() holds, at most ten seconds.</summary>
-        private static void StepUntil(Func<bool> done)
-        {
-            DateTime deadline = DateTime.UtcNow.AddSeconds(10);
-            while (DateTime.UtcNow < deadline && !done())
-            {
-                Player.Step();
-                Thread.Sleep(5);
-            }
-        }
-
         /// <summary>The realm scene's nodes, and the realm that ClientRealm builds from the stand-in's.</summary>
         private async Task LoadServedRealm()
         {
@@ -322,7 +311,7 @@ namespace Kingdoms.Tests
             Transform camera = Node(null, "Main Camera", typeof(Camera));
             camera.tag = "MainCamera";
             m_realm = camera.gameObject.AddComponent<ClientRealm>();
-            StepUntil(() => m_realm.RealmWorldRendering != null);
+            LoginLoopbackTests.StepUntil(() => m_realm.RealmWorldRendering != null);
             Player.Run(5);
         }
 
@@ -369,7 +358,7 @@ namespace Kingdoms.Tests
 
             voucher.Find("RedeemCodeButton").GetComponent<UIButtonClick>().Execute();
             Assert.NotEqual(invalid, bar.text);
-            StepUntil(() => bar.text == invalid);
+            LoginLoopbackTests.StepUntil(() => bar.text == invalid);
 
             Assert.Equal(invalid, bar.text);
         }
@@ -410,7 +399,7 @@ namespace Kingdoms.Tests
 
             Client.ClientSettings.SessionID = "unknown";
             m_realm.SendClientMessage(RealmClientOrderType.Ping.ToString());
-            StepUntil(() => Manager.ActivePanelType == GamePanelType.DisconnectPanel);
+            LoginLoopbackTests.StepUntil(() => Manager.ActivePanelType == GamePanelType.DisconnectPanel);
 
             Assert.Equal(GamePanelType.DisconnectPanel, Manager.ActivePanelType);
             Assert.Empty(Player.LevelRequests.FindAll(level => level.Contains("Login")));
