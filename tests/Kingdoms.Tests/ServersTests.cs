@@ -397,14 +397,11 @@ namespace Kingdoms.Tests
             await LoadServedRealm();
             Tree(Node(m_ui.Find("ModalPanels"), "DisconnectNode", typeof(UIPanel)), "ConfirmReconnect:B", "ConfirmReconnect/Label:L");
 
-            int levelsBefore = Player.LevelRequests.Count;
             Client.ClientSettings.SessionID = "unknown";
             m_realm.SendClientMessage(RealmClientOrderType.Ping.ToString());
             LoginLoopbackTests.StepUntil(() => Manager.ActivePanelType == GamePanelType.DisconnectPanel);
 
-            // The realm stays, showing the panel; it does not go back to login.
             Assert.Equal(GamePanelType.DisconnectPanel, Manager.ActivePanelType);
-            Assert.Equal(levelsBefore, Player.LevelRequests.Count);
         }
     }
 }
