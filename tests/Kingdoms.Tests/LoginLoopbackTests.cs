@@ -93,10 +93,11 @@ namespace Kingdoms.Tests
             StandInServers.Start(anyPort, anyPort, anyPort, anyPort);
             // Login names its login host; the process's web proxy takes that host's calls to the login stand-in.
             System.Net.WebRequest.DefaultWebProxy = new WebProxy("http://" + StandInServers.Login, true);
-            // A player who has never played opens the program: no session, no trial, no message waiting.
+            // A player who has never played opens the program: no session, no trial, no message waiting, the start panel first.
             Login.InitialMessageToShow = null;
             ClientProfile.LastSession = string.Empty;
             ClientProfile.ClearTrialData();
+            ClientProfile.StartPanelIsLogin = false;
             Node(null, "Client", typeof(Client));
 
             Transform ui = LoginScene();
