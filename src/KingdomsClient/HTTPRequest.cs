@@ -49,6 +49,8 @@ namespace KingdomsClient
         private Queue<string> m_storedQueries;
         private readonly object m_storedQueriesQueueLock;
         private readonly object m_connectionStateLock;
+        // One write at a time: a TLS stream takes no write while another is pending.
+        private readonly System.Threading.SemaphoreSlim m_writing = new System.Threading.SemaphoreSlim(1);
 
         private System.Timers.Timer m_connectionTimeoutTimer;
 
@@ -291,6 +293,7 @@ namespace KingdomsClient
             
             Buffer.BlockCopy(request, 0, response.Bytes, 0, request.Length);
             
+            m_writing.Wait();
             try
             {
                 if(m_sslStream != null)
@@ -302,6 +305,7 @@ namespace KingdomsClient
             }
             catch (Exception e)
             {
+                m_writing.Release();
                 this.Disconnect();
                 if (OnError != null)
                 {
@@ -313,13 +317,20 @@ namespace KingdomsClient
         {
             try
             {
-                if(m_sslStream != null)
+                try
                 {
-                    m_sslStream.EndWrite(ar);
-                    m_sslStream.Flush();
-                }else{
-                    m_netStream.EndWrite(ar);
-                    m_netStream.Flush();
+                    if(m_sslStream != null)
+                    {
+                        m_sslStream.EndWrite(ar);
+                        m_sslStream.Flush();
+                    }else{
+                        m_netStream.EndWrite(ar);
+                        m_netStream.Flush();
+                    }
+                }
+                finally
+                {
+                    m_writing.Release();
                 }
                 if (OnSend != null)
                 {

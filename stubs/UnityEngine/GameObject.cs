@@ -156,8 +156,10 @@ namespace UnityEngine
                 if (go.m_destroyed || go.name != first || !go.activeInHierarchy) continue;
                 if (rootOnly && go.transform.parent != null) continue;
                 if (slash < 0) return go;
+                // Below an active first node a path finds its object active or not, as the realm's
+                // season change relies on (it finds the waterfalls it hid in winter).
                 Transform t = go.transform.Find(path.Substring(slash + 1));
-                if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+                if (t != null) return t.gameObject;
             }
             return null;
         }

@@ -88,7 +88,7 @@ namespace UnityEngine
             return root;
         }
 
-        // As the engine's serializer gives it: a script's public array, list or string field left out is empty, not null.
+        // As the engine's serializer gives it: a script's public array, list or string field left out is empty, not null, and a serializable class field holds its defaults.
         static Component NewComponent(Type type)
         {
             Component component = (Component)Activator.CreateInstance(type, true);
@@ -99,6 +99,7 @@ namespace UnityEngine
                 if (field.FieldType.IsArray) field.SetValue(component, Array.CreateInstance(field.FieldType.GetElementType(), 0));
                 else if (field.FieldType == typeof(string)) field.SetValue(component, "");
                 else if (field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>)) field.SetValue(component, Activator.CreateInstance(field.FieldType));
+                else if (field.FieldType.IsClass && field.FieldType.IsSerializable && !typeof(Object).IsAssignableFrom(field.FieldType)) field.SetValue(component, Activator.CreateInstance(field.FieldType, true));
             }
             return component;
         }

@@ -138,10 +138,6 @@ namespace Kingdoms.Tests
             Tree(node, "CelebrationPanel:C", "Confirm:B", "RE_celebration_glow", "Prizes", "ContentTitleBackground", "ContentTitleBackgroundLevelUp", "PanelTitle:L",
                 "ContentTitleLevelUp:L", "Desc/ContentTitle:L", "Desc/Description:L", "Desc/DescriptionPVP:L", "Desc/BulletPoints");
             node.Find("Desc").gameObject.AddComponent<UIPanel>();
-            // The celebration settings' stained glass number slots and digits.
-            SetStatic(typeof(ClientRealm), "CelebrationSettings", Node(null, "ClientCelebrationSettings", typeof(ClientCelebrationSetup)).GetComponent<ClientCelebrationSetup>());
-            ClientRealm.CelebrationSettings.StainedNumberSlots = new[] { new Material(Shader.Find("Diffuse")), new Material(Shader.Find("Diffuse")), new Material(Shader.Find("Diffuse")) };
-            ClientRealm.CelebrationSettings.StainedNumbers = new Texture[11];
             // A duel won on the bronze medal of rank 20 earns the silver.
             m_realmState.PVPRank = new PVPRank(20, 0);
             m_realmState.PVPRank.Modify(true, false);
@@ -185,42 +181,6 @@ namespace Kingdoms.Tests
             Assert.Equal(GamePanelType.GameOptionsPanel, Manager.ActivePanelType);
             Assert.True(options.gameObject.activeSelf);
             Assert.False(credits.gameObject.activeSelf);
-        }
-
-        [Fact]
-        public void CellInfo_AFarmSelectedAfterGrassShowsTheFarmsName()
-        {
-            Transform info = Node(m_uiRoot.transform.Find("NonModalPanels"), "CellInfoNode", typeof(UIPanel)).transform;
-            // The panel's nodes, with the collection limit that a farm's minimised info shows.
-            Tree(info, CellInfoNodeNames());
-            Tree(info, "07CollectionLimit/CollectionLimitTitle:L", "07CollectionLimit/CollectionLimitText:L");
-            ConstructionPopupNodes();
-            Tree(Node(m_uiRoot.transform.Find("NonModalPanels"), "StructureOptionsNode", typeof(UIPanel)).transform, "StructureOptionsPanel:G", "StructureOptionsPanel/0:BS");
-            typeof(ClientRealm).GetProperty("BattleSystemSettings").SetValue(Camera.main.GetComponent<ClientRealm>(), BattleSystemSetup.Deserialize(BattleTests.ms_setup[4]));
-            SetStatic(typeof(ClientRealm), "CellLevelColorsSettings", Node(null, "ClientCellLevelColorsSettings", typeof(ClientCellLevelColorsSetup)).GetComponent<ClientCellLevelColorsSetup>());
-            ClientRealm.CellLevelColorsSettings.Colors = new[] { Color.green };
-            // The realm's setups of grass and of the farm's crops (600 s to grow, 60 s rushed).
-            ClientSystemManagersSetup.DeserializeSystemManagerSetups(new StringReader("1 Grass 0 0 0 0 0 0 0 0 0"));
-            ClientStructuresSetup.DeserializeStructureSetups(new StringReader("1 Crop 0 0 0 Food None 0 Food 600 60 0 0 None 0 0 0 0 0 0 2 "
-                + string.Join(" ", Enumerable.Repeat("0", 19)) + " 5 6 7 10 12 14 " + string.Join(" ", Enumerable.Repeat("0", 44))));
-            var grass = (ClientGridCell)m_realmState.HexGrid.GetCell(3, 4);
-            var farm = (ClientGridCell)m_realmState.HexGrid.GetCell(3, 3);
-            grass.Level = farm.Level = 0;
-            // What the realm's cell line "Farm" makes of the cell.
-            typeof(ClientGridCell).GetMethod("SetType", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(farm, new object[] { GridCellType.Farm, m_realmState, false });
-
-            Assert.True(m_realmState.TryChangeSelection(new CellSelection(grass, m_realmState)));
-            // What the panel manager's frame does for the cell info when the HUD is up.
-            Manager.CellInfoPanel.PanelFrameStepUpdate(0f);
-            UILabel name = info.Find("SharedNameLabel").GetComponent<UILabel>();
-            Assert.Equal(new CellSelection(grass, m_realmState).Name, name.text);
-            Assert.True(m_realmState.TryChangeSelection(new CellSelection(farm, m_realmState)));
-            Manager.CellInfoPanel.PanelFrameStepUpdate(0f);
-            Assert.Equal(GamePanelType.StructureOptionsPanel, Manager.ActiveOptionsPanel.PanelType);
-
-            Assert.StartsWith(m_realmState.UIManager.LanguageManager.GetLocalizedString(LocalizedStringID.Farm_Name), name.text);
-            ClientSystemManagersSetup.DeserializeSystemManagerSetups(new StringReader("0"));
-            ClientStructuresSetup.DeserializeStructureSetups(new StringReader("0"));
         }
     }
 }

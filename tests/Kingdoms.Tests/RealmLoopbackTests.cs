@@ -33,67 +33,21 @@ namespace Kingdoms.Tests
         }
 
         [Theory]
-        [InlineData(QualityType.Android4VeryLow, "Winter", "")]
+        [InlineData(QualityType.Android4VeryLow, "Winter", "Spring")]
         [InlineData(QualityType.Android2Middle, "Summer", "Autumn Spring Summer Winter")]
         [InlineData(QualityType.Windows1High, "Summer", "Autumn Spring Summer Winter")]
         public async Task Realm_ShowsTheServersRealm(QualityType quality, string servedSeason, string seasonChanges)
         {
             // The served data with the season given, a cell of water and a barren one.
-            string data = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "RealmLoopbackData")).FullName;
-            foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Data")))
+            List<string> served = null;
+            string data = ServedData(lines =>
             {
-                File.Copy(file, Path.Combine(data, Path.GetFileName(file)), true);
-            }
-            List<string> served = new List<string>(File.ReadAllLines(Path.Combine(data, "realm.txt")));
-            int seasonLine = served.IndexOf("Season") + 1;
-            served[seasonLine] = servedSeason + served[seasonLine].Substring(served[seasonLine].IndexOf(' '));
-            served.InsertRange(served.IndexOf("HexGrid") + 1, new[] { "B 6 6 9 1 0 0 3 T 2 0", "B 6 5 8 1 0 5 0 T 2 0" });
-            File.WriteAllLines(Path.Combine(data, "realm.txt"), served);
-            Node(null, "Client", typeof(Client)).GetComponent<Client>().SetQuality(quality);
-            await StartServersWithTrialSession(data);
-            Client.ClientSettings.RealmBoxAddress = StandInServers.Realm.ToString();
-
-            // The realm scene's nodes.
-            Transform ui = Node(null, "UIRoot", typeof(UIRoot));
-            Transform uiCamera = Node(ui, "UICamera", typeof(Camera));
-            Node(Node(uiCamera, "CrossDissolve"), "Texture", typeof(UITexture));
-            Node(uiCamera, "Render2Texture");
-            Node(uiCamera, "GameUI");
-            Node(ui, "ModalPanels");
-            Node(Node(ui, "NonModalPanels"), "ConstructionOptionsNode", typeof(UIPanel));
-            Node(ui, "GridCellIcons");
-            // The HUD panels every realm shows: the player's info and the selected cell's info.
-            Tree(Node(ui, "UserInfoNode", typeof(UIPanel)), "AvatarBorder:C", "PortraitTexture:X", "Advisors:C", "Icon:B", "Flag0:C", "Flag1:C", "Flag2:C",
-                "Flag0Label:L", "Level:L", "Crown:S", "HonorLevel:S", "EdgeGlow:S", "GainedXP", "Pip0:S", "Pip1:S", "Pip2:S");
-            Tree(Node(ui, "TopNode", typeof(UIPanel)), "GoldLabel:L", "SilverLabel:L", "FoodLabel:L", "StoneLabel:L", "WoodLabel:L",
-                "GoldIcon:C", "SilverIcon:C", "FoodIcon:C", "StoneIcon:C", "WoodIcon:C", "SeasonsWheel:C", "SeasonsWheel/Background:S");
-            Tree(Node(ui, "RealmMenuNode", typeof(UIPanel)), "BattlesButton:B", "SetupsButton:B", "RecordsButton:B", "FinancesButton:B", "OptionsButton:B",
-                "BattleXPx3Icon:S", "BattleXPx2Icon:S");
-            Tree(Node(ui.Find("NonModalPanels"), "CellInfoNode", typeof(UIPanel)), RealmScene.CellInfoNodeNames());
-            Node(Node(ui, "MessageBarNode"), "Label", typeof(UILabel));
-            Node(null, "ClientSettings");
-            // The season scene's cliffs, waterfalls, particles and the four season lights.
-            Transform season = Node(null, "XSeason");
-            Tree(season, "Cliffs/Cliffs_left_01/RE_cliff_large_top_02_LQ:M", "Cliffs/Cliffs_top_01/Waterfall_Particles", "Cliffs/Cliffs_top_02/Waterfall_Particles",
-                "Cliffs/Cliffs_top_03/Waterfall_Particles", "Particles Autumn:P", "Particles Winter:P");
-            season.Find("Cliffs/Cliffs_left_01/RE_cliff_large_top_02_LQ").GetComponent<Renderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
-            foreach (string name in SeasonTypeInfo.SeasonNames)
-            {
-                Node(null, "Directional light " + name, typeof(Light), typeof(CameraInfo));
-            }
-            Transform camera = Node(null, "Main Camera", typeof(Camera));
-            camera.tag = "MainCamera";
-            ClientRealm realm = camera.gameObject.AddComponent<ClientRealm>();
-
-            // Frames until the server's realm messages have built the realm, then a few more (the camera is set the frame after).
-            DateTime deadline = DateTime.UtcNow.AddSeconds(30);
-            while (DateTime.UtcNow < deadline && realm.RealmWorldRendering == null)
-            {
-                Player.Step();
-                // Real time for the server's replies.
-                Thread.Sleep(5);
-            }
-            Player.Run(5);
+                int seasonLine = lines.IndexOf("Season") + 1;
+                lines[seasonLine] = servedSeason + lines[seasonLine].Substring(lines[seasonLine].IndexOf(' '));
+                lines.InsertRange(lines.IndexOf("HexGrid") + 1, new[] { "B 6 6 9 1 0 0 3 T 2 0", "B 6 5 8 1 0 5 0 T 2 0" });
+                served = lines;
+            });
+            ClientRealm realm = await LoadServedRealm(quality, data);
 
             // What the stand-in served: the realm's size, its season, its resources and the cells of its HexGrid section.
             Assert.Equal(servedSeason, realm.ClientRealmState.Season.ToString());
@@ -105,7 +59,7 @@ namespace Kingdoms.Tests
                 var type = (ResourceType)Enum.Parse(typeof(ResourceType), resources[i]);
                 Assert.Equal(int.Parse(resources[i + 1]), realm.ClientRealmState.GetResourceAmount(type));
             }
-            Assert.Equal(resources[Array.IndexOf(resources, "Gold") + 1], ui.Find("TopNode/GoldLabel").GetComponent<UILabel>().text);
+            Assert.Equal(resources[Array.IndexOf(resources, "Gold") + 1], m_ui.Find("TopNode/GoldLabel").GetComponent<UILabel>().text);
             foreach (string cell in served.GetRange(served.IndexOf("HexGrid") + 1, served.Count - served.IndexOf("HexGrid") - 2))
             {
                 string[] words = cell.Split(' ');
@@ -122,42 +76,13 @@ namespace Kingdoms.Tests
             Assert.Contains(Array.ConvertAll(UnityEngine.Object.FindObjectsOfType(typeof(MeshRenderer)), o => (MeshRenderer)o), r => r.name.StartsWith("Water ") && r.sharedMaterial != null);
             Assert.NotEmpty(((ClientGridCell)realm.ClientHexGrid.GetCell(6, 5)).VegetationPoints);
 
-            // Season changes, each built by the next frame with the new season's light on. (A change
-            // out of winter is not tried: the waterfalls that winter hid are not found again.)
+            // Season changes, each built by the next frame with the new season's light on.
             foreach (string next in seasonChanges.Split(' ', StringSplitOptions.RemoveEmptyEntries))
             {
                 realm.SetSeason((SeasonType)Enum.Parse(typeof(SeasonType), next));
                 Player.Run(3);
                 Assert.Equal(next, realm.ClientRealmState.Season.ToString());
                 Assert.True(GameObject.Find("Directional light " + next.ToLower()).GetComponent<Light>().enabled);
-            }
-        }
-
-        private static readonly Dictionary<char, Type[]> ms_components = new Dictionary<char, Type[]>
-        {
-            { 'L', new[] { typeof(UILabel) } }, { 'S', new[] { typeof(UISprite) } }, { 'X', new[] { typeof(UITexture) } },
-            { 'B', new[] { typeof(UIButton), typeof(UIButtonClick) } }, { 'C', new[] { typeof(UISprite), typeof(UIButtonClick) } },
-            { 'G', new[] { typeof(UIGridExtended) } }, { 'W', new[] { typeof(UIWidget), typeof(UIGridExtended) } }, { 'R', new[] { typeof(UISlider) } },
-            { 'M', new[] { typeof(MeshFilter), typeof(MeshRenderer) } }, { 'P', new[] { typeof(ParticleSystem) } },
-        };
-
-        /// <summary>
-        /// Nodes "path/name" (parents made as plain nodes), each optionally followed by ":" and letters for its components.
-        /// </summary>
-        private void Tree(Transform root, params string[] nodes)
-        {
-            foreach (string node in nodes)
-            {
-                string[] parts = node.Split(':');
-                Transform parent = root;
-                foreach (string name in parts[0].Split('/'))
-                {
-                    parent = parent.Find(name) ?? Node(parent, name);
-                }
-                foreach (char letter in parts.Length > 1 ? parts[1] : "")
-                {
-                    Array.ForEach(ms_components[letter], component => parent.gameObject.AddComponent(component));
-                }
             }
         }
     }

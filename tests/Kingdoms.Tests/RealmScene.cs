@@ -217,7 +217,8 @@ namespace Kingdoms.Tests
                 "0Left/IconLeft:S", "0Left/FilterLeft:S", "1Right/IconRight:S", "1Right/FilterRight:S", "2Center/Label:L", "2Center/Icon:S", "2Center/Filter:S",
                 "3Arrow:R", "3Arrow/Background:S", "3Arrow/TimeRemaining:L", "3Arrow/ProgressLabel:L", "05WorkForce/ValueLeft:L", "05WorkForce/ValueRight:L",
                 "MaximizedTab:C", "MinimizedTab:B", "06TerrainHeight/TerrainHeightTitle:L", "06TerrainHeight/TerrainHeightText:L",
-                "07CollectionLimit", "08RecruitedUnit", "09SelectedPower", "10ResourceCapacity", "11HerdSize", "12CastleBuildings" };
+                "07CollectionLimit/CollectionLimitTitle:L", "07CollectionLimit/CollectionLimitText:L", "08RecruitedUnit",
+                "09SelectedPower/SelectedPowerTitle:L", "09SelectedPower/SelectedPowerText:L", "10ResourceCapacity", "11HerdSize", "12CastleBuildings" };
             for (int i = 1; i <= 7; i++)
             {
                 nodes.AddRange(new[] { "0" + i + "0 Title/TitleLabel:L", "0" + i + "0 Title/TitleIcon:S", "0" + i + "1 Text/TextLabel:L" });

@@ -219,7 +219,6 @@ namespace Kingdoms.Tests
     [Collection("Engine")]
     public class ServedRealmTests : SceneNodes, IDisposable
     {
-        private Transform m_ui;
         private ClientRealm m_realm;
 
         public void Dispose()
@@ -239,91 +238,11 @@ namespace Kingdoms.Tests
             get { return m_realm.ClientRealmState.UIManager.GamePanelManager; }
         }
 
-        /// <summary>
-        /// Nodes "path/name" under root (parents made as plain nodes), each optionally followed by
-        /// ":" and letters for its components.
-        /// </summary>
-        private void Tree(Transform root, params string[] nodes)
-        {
-            var components = new Dictionary<char, Type[]>
-            {
-                { 'L', new[] { typeof(UILabel) } }, { 'S', new[] { typeof(UISprite) } }, { 'X', new[] { typeof(UITexture) } }, { 'P', new[] { typeof(UIPanel) } },
-                { 'B', new[] { typeof(UIButton), typeof(UIButtonClick) } }, { 'C', new[] { typeof(UISprite), typeof(UIButtonClick) } }, { 'I', new[] { typeof(UIInput) } },
-                { 'G', new[] { typeof(UIGridExtended) } }, { 'W', new[] { typeof(UIWidget), typeof(UIGridExtended) } }, { 'R', new[] { typeof(UISlider) } },
-                { 'V', new[] { typeof(UIPanel), typeof(UIScrollView) } }, { 'U', new[] { typeof(UIWidget) } },
-            };
-            foreach (string node in nodes)
-            {
-                string[] parts = node.Split(':');
-                Transform parent = root;
-                foreach (string name in parts[0].Split('/'))
-                {
-                    parent = parent.Find(name) ?? Node(parent, name);
-                }
-                foreach (char letter in parts.Length > 1 ? parts[1] : "")
-                {
-                    Array.ForEach(components[letter], component => parent.gameObject.AddComponent(component));
-                }
-            }
-        }
-
-        /// <summary>The realm scene's nodes, and the realm that ClientRealm builds from the stand-in's.</summary>
-        private async Task LoadServedRealm()
-        {
-            Node(null, "Client", typeof(Client)).GetComponent<Client>().SetQuality(QualityType.Android4VeryLow);
-            await StartServersWithTrialSession();
-            Client.ClientSettings.RealmBoxAddress = StandInServers.Realm.ToString();
-            m_ui = Node(null, "UIRoot", typeof(UIRoot));
-            Tree(m_ui, "UICamera/CrossDissolve/Texture:X", "UICamera/Render2Texture", "UICamera/GameUI", "ModalPanels", "NonModalPanels/ConstructionOptionsNode:P", "GridCellIcons",
-                "MessageBarNode/Label:L");
-            m_ui.Find("UICamera").gameObject.AddComponent<Camera>();
-            Tree(Node(m_ui, "UserInfoNode", typeof(UIPanel)), "AvatarBorder:C", "PortraitTexture:X", "Advisors:C", "Icon:B", "Flag0:C", "Flag1:C", "Flag2:C",
-                "Flag0Label:L", "Level:L", "Crown:S", "HonorLevel:S", "EdgeGlow:S", "GainedXP", "Pip0:S", "Pip1:S", "Pip2:S");
-            Tree(Node(m_ui, "TopNode", typeof(UIPanel)), "GoldLabel:L", "SilverLabel:L", "FoodLabel:L", "StoneLabel:L", "WoodLabel:L",
-                "GoldIcon:C", "SilverIcon:C", "FoodIcon:C", "StoneIcon:C", "WoodIcon:C", "SeasonsWheel:C", "SeasonsWheel/Background:S");
-            Tree(Node(m_ui, "RealmMenuNode", typeof(UIPanel)), "BattlesButton:B", "SetupsButton:B", "RecordsButton:B", "FinancesButton:B", "OptionsButton:B",
-                "BattleXPx3Icon:S", "BattleXPx2Icon:S");
-            Tree(Node(m_ui.Find("NonModalPanels"), "CellInfoNode", typeof(UIPanel)), RealmScene.CellInfoNodeNames());
-            Tree(m_ui.Find("NonModalPanels/ConstructionOptionsNode"), "0CityTab:B", "0CityPage/Farm:B", "0CityPage/WoodCutter:B");
-            // The quests panel shows the served quest.
-            Transform quests = Node(m_ui.Find("NonModalPanels"), "QuestsInfoNode", typeof(UIPanel));
-            Tree(quests, "Title:L", "Tabs:G", "RealmQuestsPage/Container:V", "RealmQuestsPage/RealmQuestGrid:G", "RealmQuestsPage/RealmQuestGrid/Item:C",
-                "RealmQuestsPage/RealmQuestGrid/Item/Instruction:L", "RealmQuestsPage/RealmQuestGrid/Item/Icon:S", "RealmQuestsPage/RealmQuestGrid/Item/GoldBackground",
-                "RealmQuestsPage/RealmQuestGrid/Item/Count:L");
-            foreach (string page in new[] { "BattleQuest", "MasterQuest" })
-            {
-                Tree(quests, page + "Page/" + page + "Button:B", page + "Page/" + page + "Button/Label:L", page + "Page/Title:L", page + "Page/Objective");
-            }
-            foreach (string tab in new[] { "RealmQuestsTab", "BattleQuestsTab", "MasterQuestsTab" })
-            {
-                Tree(quests, tab + ":C", tab + "/Foreground:S");
-            }
-            Node(null, "ClientSettings");
-            Transform season = Node(null, "XSeason");
-            Tree(season, "Cliffs/Cliffs_left_01/RE_cliff_large_top_02_LQ", "Cliffs/Cliffs_top_01/Waterfall_Particles", "Cliffs/Cliffs_top_02/Waterfall_Particles",
-                "Cliffs/Cliffs_top_03/Waterfall_Particles");
-            season.Find("Cliffs/Cliffs_left_01/RE_cliff_large_top_02_LQ").gameObject.AddComponent<MeshFilter>();
-            season.Find("Cliffs/Cliffs_left_01/RE_cliff_large_top_02_LQ").gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
-            Node(season, "Particles Autumn", typeof(ParticleSystem));
-            Node(season, "Particles Winter", typeof(ParticleSystem));
-            foreach (string name in SeasonTypeInfo.SeasonNames)
-            {
-                Node(null, "Directional light " + name, typeof(Light), typeof(CameraInfo));
-            }
-            Transform camera = Node(null, "Main Camera", typeof(Camera));
-            camera.tag = "MainCamera";
-            m_realm = camera.gameObject.AddComponent<ClientRealm>();
-            LoginLoopbackTests.StepUntil(() => m_realm.RealmWorldRendering != null);
-            Player.Run(5);
-        }
-
         [Fact]
         public async Task Construction_ShowsTheFarmsServedCostAndRefusesTheDearerWoodCutterWithItsReason()
         {
-            await LoadServedRealm();
-            Transform popup = Node(m_ui.Find("NonModalPanels"), "ConstructionPopupNode", typeof(UIPanel));
-            Tree(popup, "Background:U", "LeftPart:U", "RightPart:U", "Title:L", "Resource1Label:L", "Resource2Label:L", "TimeLabel:L", "Bonuses:L",
-                "Resource1Icon:S", "Resource2Icon:S", "TimeIcon:S", "ActionConfirm:B", "ActionConfirm/Label:L", "BonusButton:B", "BonusButton/Arrow:S", "IconGrid:G");
+            m_realm = await LoadServedRealm();
+            Transform popup = m_ui.Find("NonModalPanels/ConstructionPopupNode");
             ClientRealmState state = m_realm.ClientRealmState;
             var cell = (ClientGridCell)state.HexGrid.Cells.Cast<GridCell>().First(c => c.CellType == GridCellType.Grass && c.LockType == GridCellLockingType.Unlocked);
             Transform page = m_ui.Find("NonModalPanels/ConstructionOptionsNode/0CityPage");
@@ -349,7 +268,7 @@ namespace Kingdoms.Tests
         [Fact]
         public async Task Voucher_ACodeTheServerDoesNotHoldShowsTheInvalidCodeMessage()
         {
-            await LoadServedRealm();
+            m_realm = await LoadServedRealm();
             Transform voucher = Node(m_ui.Find("ModalPanels"), "ShopVoucherNode", typeof(UIPanel));
             Tree(voucher, "Body", "UnavailableLabel", "Exit:B", "BackgroundMessage:L", "CodeEntry:I", "RedeemCodeButton:B", "RedeemCodeButton/Label:L", "Title:L", "Message:L");
             GamePanel panel = Manager.GetPanel(GamePanelType.ShopVoucherPanel);
@@ -368,7 +287,7 @@ namespace Kingdoms.Tests
         [Fact]
         public async Task GoldExchange_OpensWithoutAMarketOfferingNoExchange()
         {
-            await LoadServedRealm();
+            m_realm = await LoadServedRealm();
             Transform gold = Node(m_ui.Find("ModalPanels"), "GoldPurchaseNode", typeof(UIPanel));
             Tree(gold, "Title:L", "Exit:B", "SourceGold:B", "TargetSilver:B", "TargetFood:B", "TargetStone:B", "TargetWood:B", "HeaderLabel:L", "AmountSlider:R",
                 "SourceAmountLabel:L", "TargetAmountLabel:L", "InfoLabel:L", "ExchangeButton:B");
@@ -385,7 +304,7 @@ namespace Kingdoms.Tests
         [Fact]
         public async Task Quests_ThePanelListsTheServedQuestWithItsProgress()
         {
-            await LoadServedRealm();
+            m_realm = await LoadServedRealm();
 
             Transform item = m_ui.Find("NonModalPanels/QuestsInfoNode/RealmQuestsPage/RealmQuestGrid").GetChild(0);
             Assert.True(Manager.IsPanelVisible(GamePanelType.QuestsInfoPanel));
@@ -396,7 +315,7 @@ namespace Kingdoms.Tests
         [Fact]
         public async Task SessionTimeout_AnOrderOnASessionTheServerDoesNotKnowShowsTheDisconnectPanel()
         {
-            await LoadServedRealm();
+            m_realm = await LoadServedRealm();
             Tree(Node(m_ui.Find("ModalPanels"), "DisconnectNode", typeof(UIPanel)), "ConfirmReconnect:B", "ConfirmReconnect/Label:L");
 
             Client.ClientSettings.SessionID = "unknown";
