@@ -35,7 +35,7 @@ namespace Kingdoms.Tests
         [Theory]
         [InlineData(QualityType.Android4VeryLow, "Winter", "Spring")]
         [InlineData(QualityType.Android2Middle, "Summer", "Autumn Spring Summer Winter")]
-        [InlineData(QualityType.Windows1High, "Summer", "Autumn Spring Summer Winter")]
+        [InlineData(QualityType.Windows1High, "Winter", "Spring Summer Autumn Winter")]
         public async Task Realm_ShowsTheServersRealm(QualityType quality, string servedSeason, string seasonChanges)
         {
             // The served data with the season given, a cell of water and a barren one.
