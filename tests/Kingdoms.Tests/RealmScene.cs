@@ -132,6 +132,20 @@ namespace Kingdoms.Tests
         }
 
         /// <summary>
+        /// The missions panel's nodes: its title, message, exit and three mission items.
+        /// </summary>
+        protected Transform MissionsNodes()
+        {
+            Transform missions = Node(m_uiRoot.transform.Find("ModalPanels"), "MissionsBattleNode", typeof(UIPanel)).transform;
+            Tree(missions, "Title:L", "Message:L", "Exit:B");
+            for (int i = 0; i < 3; i++)
+            {
+                Tree(missions, "Item" + i + "/Mission" + i + ":B", "Item" + i + "/Mission" + i + "/Label:L", "Item" + i + "/Name:L", "Item" + i + "/Difficulty:L", "Item" + i + "/Reward:L");
+            }
+            return missions;
+        }
+
+        /// <summary>
         /// The construction popup's nodes (every selection options panel closes it).
         /// </summary>
         protected Transform ConstructionPopupNodes()
