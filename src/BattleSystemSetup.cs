@@ -850,12 +850,14 @@ public class BattleSystemSetup
 	}
 
 	/// <summary>
-	/// The item in the row of a unit type's tab: the row is the tier for gear, the medal for the
-	/// medal tab.
+	/// The item in the row of a unit type's tab: gear rows 0-2 are tiers 1-3 (a row past them is
+	/// None), the medal tab's rows are its medals.
 	/// </summary>
 	public EquipmentItemType GetEquipmentItemType(UnitType unitType, int tab, int row)
 	{
-		return GetEquipmentItemType(GetEquipmentTabs(unitType)[tab], row);
+		EquipmentType equipmentType = GetEquipmentTabs(unitType)[tab];
+		if (equipmentType == EquipmentType.Medal) return GetEquipmentItemType(equipmentType, row);
+		return row < 3 ? GetEquipmentItemType(equipmentType, row + 1) : EquipmentItemType.None;
 	}
 
 	/// <summary>

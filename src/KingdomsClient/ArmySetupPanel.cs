@@ -1626,7 +1626,7 @@ namespace KingdomsClient
 		/// </summary>
 		private void ApplyChanges()
 		{
-			ClientRealmState.MilitaryConfig.SetAssignedUnits(m_localArmyConfig);
+			ClientRealmState.MilitaryConfig.SetAssignedUnits(new List<MilitaryConfig.ArmyUnitConfig>(m_localArmyConfig));
 			ClientRealmState.IssueArmyConfigOrder();
 
 			// After issuing the order, we update the initial config with the new list

@@ -83,7 +83,7 @@ namespace Kingdoms.Tests
         }
 
         [Fact]
-        public void NameSetup_ShowsThePortraitRefusesAnEmptyNameAndBackReturnsToThePortraitTab()
+        public void NameSetup_ShowsThePortraitRefusesAnEmptyNameAndBackReturnsToThePortraitTabWithoutLockedHelmets()
         {
             Transform name = Node(m_uiRoot.transform.Find("ModalPanels"), "NameSetupNode", typeof(UIPanel)).transform;
             Tree(name, "NameSetupPanel", "CompositeImage", "Title:L", "Message:L", "Back:B", "Confirm:B", "BackgroundMessage:L", "NamePlate/Label:L");
@@ -128,6 +128,14 @@ namespace Kingdoms.Tests
             Player.Step();
             Assert.Equal(GamePanelType.SetupsPanelGroupPanel, Manager.ActivePanelType);
             Assert.False(name.gameObject.activeSelf);
+
+            // With the served settings, the male helmets 04 and 05 are gated on content still locked.
+            typeof(ClientRealm).GetProperty("BattleSystemSettings").SetValue(Camera.main.GetComponent<ClientRealm>(), BattleSystemSetup.Deserialize(BattleTests.ms_setup[4]));
+            for (int i = 0; i < 3; i++)
+            {
+                portraitSetup.Find("Helmet/Next").GetComponent<UIButtonClick>().Execute();
+            }
+            Assert.Equal("6/8", portraitSetup.Find("Helmet/Value").GetComponent<UILabel>().text);
             ClientRealm.AvatarPortraitConfig = before;
         }
 
