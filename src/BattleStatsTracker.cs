@@ -10,6 +10,8 @@ public class BattleStatsTracker
 {
     public BattleStatsTracker()
     {
+        ResetCurrentHeroesStats();
+        AllTimeBestHeroesRank = CurrentBestHeroesRank;
     }
 
     /// <summary>
