@@ -186,8 +186,8 @@ public class CrestLayout : MonoBehaviour
 			config.Resize(ActiveConfig.GridSize);
 
 			float left = 0.0f;
-			float right = 0.0f;
-			float bottom = 0.0f;
+			float right = 1.0f;
+			float bottom = 1.0f;
 			float top = 0.0f;
 
 			if (BorderLeft > 0)
