@@ -23,7 +23,7 @@ public class FriendsDetails
         // Linear scan; with duplicate IDs the first match wins.
         foreach (FriendDetails friend in Friends)
         {
-            if (friend.ID == friendID)
+            if (friend != null && friend.ID == friendID)
             {
                 return friend;
             }

@@ -3944,12 +3944,12 @@ namespace KingdomsClient
                     foreach (FriendDetails friend in realmState.FriendsDetails.Friends)
                     {
                         // A different client has requested friendship - that should trigger UI update in this client
-                        if (friend.Status == FriendStatus.RequestSource)
+                        if (friend != null && friend.Status == FriendStatus.RequestSource)
                         {
                             HasPendingInvites = true;
                         }
                         // We have an open invite to a user that hasn't accepted yet - watch for resolution so we can update UI
-                        if (friend.Status == FriendStatus.RequestTarget)
+                        if (friend != null && friend.Status == FriendStatus.RequestTarget)
                         {
                             WaitingInviteResponse = true;
                         }
