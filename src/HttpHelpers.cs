@@ -37,7 +37,7 @@ public static class HttpHelpers
 	}
 
 	/// <summary>
-	/// Every character outside the unreserved set becomes a percent escape of its UTF-16 code in
+	/// Every character outside the unreserved set becomes percent escapes of its UTF-8 bytes in
 	/// hex, so "a b" gives "a%20b".
 	/// </summary>
 	public static string UrlEncode( string data )
@@ -45,17 +45,17 @@ public static class HttpHelpers
 		StringBuilder builder = new StringBuilder();
 		const string unCodedValues = "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789-_.~"; // http://msdn.microsoft.com/en-us/library/system.uri.escapedatastring.aspx
 
-		foreach( char c in data )
+		foreach( byte b in Encoding.UTF8.GetBytes( data ) )
 		{
+			char c = (char)b;
 			if( unCodedValues.IndexOf(c) != -1 )
 			{
 				builder.Append( c );
 			}
 			else
 			{
-				// Characters above 0xFF produce more than two hex digits, because X2 only sets a
-				// minimum width.
-				builder.Append( '%' + (string.Format("{0:X2}", (int)c)) );
+				// Each UTF-8 byte produces exactly two hex digits.
+				builder.Append( '%' + (string.Format("{0:X2}", (int)b)) );
 			}
 		}
 
@@ -64,14 +64,16 @@ public static class HttpHelpers
 
 	public static string DownloadContent( Stream stream )
 	{
-		// Content larger than 256 KB does not fit; once the buffer is full, Read is asked for zero
-		// bytes and the loop ends.
+		// The buffer starts at 256 KB and doubles whenever it is full.
 		const int bufferLength = 256 * 1024;
 		byte[] readBuffer = new byte[bufferLength];
 		int readCount = 0;
 
 		for( ; /* no condition */ ; )
 		{
+			if( readCount == readBuffer.Length )
+				Array.Resize( ref readBuffer, readBuffer.Length * 2 );
+
 			int blockCount = stream.Read( readBuffer, readCount, readBuffer.Length - readCount );
 			if( blockCount <= 0 )
 				break;
@@ -90,14 +92,22 @@ public static class HttpHelpers
 		{
 			// The UTF-32 marks are tested first because the little-endian UTF-32 mark begins with
 			// the same two bytes as the UTF-16 one.
-			if( ( data[0] == 0x00 && data[1] == 0x00 && data[2] == 0xfe && data[3] == 0xff ) ||
-			    ( data[0] == 0xff && data[1] == 0xfe && data[2] == 0x00 && data[3] == 0x00 ) )
+			if( data[0] == 0x00 && data[1] == 0x00 && data[2] == 0xfe && data[3] == 0xff )
+			{
+				return new UTF32Encoding( true, true ).GetString( data );
+			}
+
+			if( data[0] == 0xff && data[1] == 0xfe && data[2] == 0x00 && data[3] == 0x00 )
 			{
 				return Encoding.UTF32.GetString( data );
 			}
 			
-			if( ( data[0] == 0xfe && data[1] == 0xff ) ||
-			    ( data[0] == 0xff && data[1] == 0xfe ) )
+			if( data[0] == 0xfe && data[1] == 0xff )
+			{
+				return Encoding.BigEndianUnicode.GetString( data );
+			}
+
+			if( data[0] == 0xff && data[1] == 0xfe )
 			{
 				return Encoding.Unicode.GetString( data );
 			}
