@@ -12,9 +12,8 @@ public static class IconTypeInfo
     {
         switch (iconType)
         {
-            // None maps to the same sprite as RegionPlateGrasswell instead of an empty name, so it
-            // still draws something.
-            case IconType.None: { return "RE_realm_unlock_acorn"; }
+            // None maps to an empty name, so nothing is drawn.
+            case IconType.None: { return string.Empty; }
             case IconType.NeighbourBonus: { return "RE_icon_placement_bonus"; }
             case IconType.ConnectPath: { return "pathArrow"; }
             case IconType.ConnectBridge: { return "bridgeArrow"; }
