@@ -26,12 +26,12 @@ namespace KingdomsBattle
 		/// Rounds up, so any nonzero percent on a positive base adds at least one point. For
 		/// example, a base of 10 with 15% gives ceil(11.5) - 10 = 2.
 		/// </summary>
-		public int AdvisorBonusExperiencePoints { get { if (this.HasAssociatedMilitaryAdvisor) { int basePoints = this.BaseExperiencePoints; float bonusPoints = basePoints * (float)(1.0f + this.MilitaryAdvisorBonusPercent / 100.0f); return (int)Math.Ceiling(bonusPoints) - basePoints; } return 0; }}
+		public int AdvisorBonusExperiencePoints { get { if (this.HasAssociatedMilitaryAdvisor) { int basePoints = this.BaseExperiencePoints; decimal bonusPoints = basePoints * (1.0m + this.MilitaryAdvisorBonusPercent / 100.0m); return (int)Math.Ceiling(bonusPoints) - basePoints; } return 0; }}
 		/// <summary>
 		/// Applies only on a win. For example, a base of 20 plus an advisor bonus of 3 gives 23,
 		/// and 100% doubles it, adding 23.
 		/// </summary>
-		public int FirstBloodBonusExperiencePoints { get {if (this.FirstBloodBonusPercent == 0 || !this.Won) { return 0; } int basePoints = this.BaseExperiencePoints + this.AdvisorBonusExperiencePoints; float bonusPoints = basePoints * (float)(1.0f + this.FirstBloodBonusPercent / 100.0f); return (int)Math.Ceiling(bonusPoints) - basePoints; }}
+		public int FirstBloodBonusExperiencePoints { get {if (this.FirstBloodBonusPercent == 0 || !this.Won) { return 0; } int basePoints = this.BaseExperiencePoints + this.AdvisorBonusExperiencePoints; decimal bonusPoints = basePoints * (1.0m + this.FirstBloodBonusPercent / 100.0m); return (int)Math.Ceiling(bonusPoints) - basePoints; }}
 		private int BaseExperiencePoints { get { int result = 0; foreach(int expCount in this.ExperiencePoints) result += expCount; return result; }}
 		
 		/// <summary>
