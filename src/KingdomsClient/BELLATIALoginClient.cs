@@ -113,6 +113,8 @@ namespace KingdomsClient
 			{
 				result.GetErrorMessagesFromException(ex);
 			}
+
+			m_lastResult = result;
 		}
 
 
