@@ -63,6 +63,7 @@ namespace KingdomsClient
                 // The mesh was created by the group, so it is destroyed explicitly; destroying
                 // only the GameObject would leave the mesh behind.
                 Object.Destroy(m_lastObject.GetComponent<MeshFilter>().mesh);
+                Object.Destroy(m_lastObject.GetComponent<MeshRenderer>().sharedMaterial);
                 Object.Destroy(m_lastObject);
             }
             Dirty = true;
