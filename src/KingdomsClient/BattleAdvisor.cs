@@ -74,6 +74,7 @@ namespace KingdomsClient
 
 		public void Hide()
 		{
+			m_showDelay = 0;
 			m_panelBig.Hide();
 			m_panelSmall.Hide();
 		}
