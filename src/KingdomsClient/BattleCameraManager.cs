@@ -945,8 +945,15 @@ namespace KingdomsClient
                 List<UnitModel> fight = new List<UnitModel>();
                 foreach (UnitModel model in armyModel.AliveUnits)
                 {
-                    // Reserve units are never picked for the victory scene.
+                    // Reserve units are picked for the victory scene only when no other unit is alive.
                     if (!model.CurrentState.IsReserve)
+                    {
+                        fight.Add(model);
+                    }
+                }
+                if (fight.Count == 0)
+                {
+                    foreach (UnitModel model in armyModel.AliveUnits)
                     {
                         fight.Add(model);
                     }
