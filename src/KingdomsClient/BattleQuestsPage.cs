@@ -19,13 +19,13 @@ namespace KingdomsClient
         }
 
         /// <summary>
-        /// The page only becomes visible when a battle quest is active, but BuildDisplay still runs
-        /// whenever show is true.
+        /// The page only becomes visible when a battle quest is active, and BuildDisplay runs only
+        /// when show is true and a battle quest is active.
         /// </summary>
         public override void Show(bool show)
         {
             base.Show(show && ClientRealmState.ActiveBattleQuest != null);
-            if (show)
+            if (show && ClientRealmState.ActiveBattleQuest != null)
             {
                 BuildDisplay();
             }
