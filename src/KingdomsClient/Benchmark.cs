@@ -152,9 +152,8 @@ namespace KingdomsClient
                 // over roughly four seconds.
                 if (this.m_stopwatch.Elapsed.Seconds >= this.BenchmarkTime + m_extraTime)
                 {
-                    // Divides by half the benchmark time, not the counting window; with the
-                    // default, 120 frames gives 48.
-                    this.FramesPerSecond = (int)(this.m_frameCount / (this.BenchmarkTime * 0.5f));
+                    // Divides by the counting window, from the first counted whole second to now.
+                    this.FramesPerSecond = (int)(this.m_frameCount / (this.m_stopwatch.Elapsed.TotalSeconds - (Mathf.Floor(m_extraTime) + 1f)));
 
                     if (this.FramesPerSecond < 20)
                     {
