@@ -122,7 +122,7 @@ namespace KingdomsClient
 					{
 						SettingUpHOTDGift();
 					}
-					else
+					else if (m_celebrationType != CelebrationType.QuestReward && m_celebrationType != CelebrationType.MasterComplete)
 					{
 						SettingUpDailyReward();
 					}
@@ -749,10 +749,13 @@ namespace KingdomsClient
 					HideComponent("ContentTitleBackgroundLevelUp");
 					GetComponent("Desc").localPosition = Vector3.up * -50.0f;
 
-					// MasterComplete and QuestReward go straight to Loop, which skips LoopInit and
-					// its per-type text setup. Their labels are set in Setup or in this case block
-					// instead.
-					m_animState = State.Loop;
+					// MasterComplete and QuestReward go straight to Loop unless the level-up glass
+					// is waiting. Their labels are set in Setup or in this case block, not in
+					// LoopInit.
+					if (m_animState != State.StainedWait)
+					{
+						m_animState = State.Loop;
+					}
 					break;
 				}
 
@@ -805,7 +808,10 @@ namespace KingdomsClient
 					GetComponent("RewardAmount").GetComponent<UILabel>().text = questReward.Amount.ToString();
 					GetComponent("SpriteResource").GetComponent<UISprite>().spriteName = IconTypeInfo.GetIconSpriteName(questReward.RewardType);
 
-					m_animState = State.Loop;
+					if (m_animState != State.StainedWait)
+					{
+						m_animState = State.Loop;
+					}
 
 					break;
 				}
