@@ -964,7 +964,7 @@ namespace KingdomsClient
 				}
 			}
 
-			if (ShowWetlandsIcon(displayCell))
+			if (displayCell != null && ShowWetlandsIcon(displayCell))
 			{
 				string header = LanguageManager.GetLocalizedString(LocalizedStringID.AdvInfoPanel_Header_Wetlands);
 				string text = LanguageManager.GetLocalizedString(LocalizedStringID.AdvInfoPanel_Info_Wetlands_Benefit);
@@ -972,7 +972,7 @@ namespace KingdomsClient
 				ShowSection(header, IconType.WetlandsSmall, text);
 			}
 
-			if (ShowIrrigatedIcon(displayCell))
+			if (displayCell != null && ShowIrrigatedIcon(displayCell))
 			{
 				string header = LanguageManager.GetLocalizedString(LocalizedStringID.AdvInfoPanel_Header_Irrigated);
 				string text = LanguageManager.GetLocalizedString(LocalizedStringID.AdvInfoPanel_Info_Irrigated_Benefit);
@@ -2372,7 +2372,8 @@ namespace KingdomsClient
 		void ShowTerrain()
 		{
 			// Pre-fetch terrain height
-			Color col = ClientRealm.CellLevelColorsSettings.Colors[m_selectionItem.Cell.Level];
+			Color[] colors = ClientRealm.CellLevelColorsSettings.Colors;
+			Color col = colors[Mathf.Min(colors.Length - 1, m_selectionItem.Cell.Level)];
 			string terrainHeightHeader = LanguageManager.GetLocalizedString(LocalizedStringID.AdvInfoPanel_Header_TerrainHeight);
 			string terrainHeightText = LanguageManager.GetLocalizedString(ClientGridCell.GetLocalizedTerrainHeight(m_selectionItem.Cell.Level));
 			ShowSection(terrainHeightHeader, IconType.None, terrainHeightText, true, col);
