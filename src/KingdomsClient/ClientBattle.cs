@@ -826,7 +826,10 @@ namespace KingdomsClient
             // skipped and only the loading banner is shown.
             if (m_serverMessageError)
             {
-                ms_loadingPanel.Show(KingdomsClient.LoadingPanel.IconType.Banner, false);
+                if (ms_loadingPanel != null)
+                {
+                    ms_loadingPanel.Show(KingdomsClient.LoadingPanel.IconType.Banner, false);
+                }
             }
             else
             {

@@ -300,7 +300,9 @@ namespace KingdomsClient
                 updatedMobileServer = ProcessServerMessages(OnProcessServerMessageError);
 
                 if (m_serverMessageError) {
-                    ms_loadingPanel.Show(LoadingPanel.IconType.Banner, false);
+                    if (ms_loadingPanel != null) {
+                        ms_loadingPanel.Show(LoadingPanel.IconType.Banner, false);
+                    }
 
                     return;
                 }
