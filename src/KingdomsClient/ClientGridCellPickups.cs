@@ -194,10 +194,15 @@ namespace KingdomsClient
                 //cell.y&
                 int y = int.Parse(ParsingHelpers.ReadWord(reader));
                 var cell = m_realmState.HexGrid.GetCell(x, y) as ClientGridCell;
-                // Skipping here leaves the rest of this record unread, so the following words
-                // would be read out of place.
+                // The rest of this record is read before skipping, so the following words stay
+                // in place.
                 if (cell == null)
                 {
+                    int skipPackages = int.Parse(ParsingHelpers.ReadWord(reader));
+                    for (int s = 0; s < skipPackages * 5; ++s)
+                    {
+                        ParsingHelpers.ReadWord(reader);
+                    }
                     continue;
                 }
 
@@ -208,10 +213,14 @@ namespace KingdomsClient
                 {
                     //type&
                     ResourceType type = (ResourceType)System.Enum.Parse(typeof(ResourceType), ParsingHelpers.ReadWord(reader));
-                    // Skipped before its remaining fields are read, so those words would shift the
+                    // Its remaining fields are read before skipping, so those words do not shift the
                     // parse.
                     if (type == ResourceType.Count)
                     {
+                        for (int s = 0; s < 4; ++s)
+                        {
+                            ParsingHelpers.ReadWord(reader);
+                        }
                         continue;
                     }
                     //unitCount&
