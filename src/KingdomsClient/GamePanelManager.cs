@@ -213,7 +213,8 @@ namespace KingdomsClient
 
         /// <summary>
         /// Instruction hints live in the two small panels, while story, quest and registration
-        /// hints use the full advisor panel. The mode is reset to None whatever was passed in.
+        /// hints use the full advisor panel, if it has been made. The mode is reset to None
+        /// whatever was passed in.
         /// </summary>
         public void HideAdvisor(AdvisorPanelMode mode)
         {
@@ -226,7 +227,10 @@ namespace KingdomsClient
                 case AdvisorPanelMode.Story:
                 case AdvisorPanelMode.Quest:
                 case AdvisorPanelMode.Registration:
-                    m_panels[GamePanelType.AdvisorPanel].Hide(false);
+                    if (m_panels.ContainsKey(GamePanelType.AdvisorPanel))
+                    {
+                        m_panels[GamePanelType.AdvisorPanel].Hide(false);
+                    }
                     break;
             }
 
