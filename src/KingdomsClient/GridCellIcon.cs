@@ -56,7 +56,7 @@ namespace KingdomsClient
                 effectiveScale.Scale(scale);
 
                 GameObject.transform.parent = panel.transform;
-                GameObject.transform.localScale = scale;
+                GameObject.transform.localScale = effectiveScale;
 
                 Angle = angle;
                 Offset = offset;
