@@ -57,6 +57,28 @@ namespace KingdomsClient
             // The mesh comes from MeshFilter.mesh, which is a per-object copy, so it must be
             // destroyed too.
             Object.Destroy(m_mesh);
+
+            foreach (GameObject arrow in m_upArrowPool)
+            {
+                DestroyArrow(arrow);
+            }
+            foreach (GameObject arrow in m_downArrowPool)
+            {
+                DestroyArrow(arrow);
+            }
+            foreach (AssignedArrow assigned in m_assignedArrows.Values)
+            {
+                DestroyArrow(assigned.GameObject);
+            }
+            m_upArrowPool.Clear();
+            m_downArrowPool.Clear();
+            m_assignedArrows.Clear();
+        }
+
+        private static void DestroyArrow(GameObject arrow)
+        {
+            Object.Destroy(arrow.GetComponent<MeshRenderer>().material);
+            Object.Destroy(arrow);
         }
 
         public bool Enable
