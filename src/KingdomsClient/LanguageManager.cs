@@ -82,7 +82,8 @@ namespace KingdomsClient
             }
 
             stringID = LocalizationHelpers.GenderTranslation(stringID);
-            string str = m_languageGameTextStrings[(int)Language][(int) stringID];
+            string[] table = m_languageGameTextStrings[(int)Language] ?? m_languageGameTextStrings[0];
+            string str = table[(int) stringID];
             return str ?? "<Missing " + Language + ">";
         }
 
