@@ -52,6 +52,7 @@ namespace KingdomsClient
                     // a javelin that is 0.55 × size.
                     m_transform.position = toSoldier.Spine2Transform.position + forward * size * centerOffset;
                     m_transform.parent = toSoldier.Spine2Transform;
+                    m_stateUpdateEnd = ProjectileEndType.Link;
                     break;
                 case PlatformQualitySettings.ESoldiersTech.Sprites:
                     m_stateUpdateEnd = ProjectileEndType.Disappear;
