@@ -344,7 +344,7 @@ namespace KingdomsClient
 
         /// <summary>
         /// The acceptsMarketing argument is always false from the sign-in form. Unlike
-        /// registration, m_username and m_waitingResponse are not set here.
+        /// registration, m_waitingResponse is not set here.
         /// </summary>
         private void TrySignIn(string email, string password, bool acceptsMarketing)
         {
@@ -362,6 +362,7 @@ namespace KingdomsClient
             // Checks run in this order: emails match, email format, then password length. Only the
             // first failure is reported.
             m_panelState = PanelState.WaitingGuid;
+            m_username = email;
             var accDetails = new AccountDetails(email, password, acceptsMarketing);
 
             m_loginClient.Login(accDetails, false);
