@@ -61,9 +61,10 @@ namespace KingdomsClient
                 return;
             }
 
-            // The getter forwards the press to the parent as a click, not a press.
-            if ( TryPassToParent )
+            // Forward the press to the parent as a press when this button is a parent proxy.
+            if ( ParentProxy && transform.parent != null && transform.parent.gameObject.GetComponent<UIButtonClick>() != null )
             {
+                transform.parent.gameObject.GetComponent<UIButtonClick>().OnPress( down );
                 return;
             }
 
