@@ -933,6 +933,12 @@ namespace KingdomsClient
             m_rankButton.Icon.color = isRankable ? Color.white : Color.grey;
             m_rankButton.UpgradeLabel.color = isRankable ? Color.white : Color.grey;
 
+            foreach (var statButton in new[] { m_attackButton, m_defenceButton, m_chargeButton, m_rangeAttackButton })
+            {
+                statButton.Icon.color = Color.white;
+                statButton.UpgradeLabel.color = Color.white;
+            }
+
             // The cast relies on the first four StatType values being the four upgradable stats.
             // The switch then routes each stat to its own button.
             for (var i = 0; i < 4; ++i)
@@ -983,8 +989,8 @@ namespace KingdomsClient
         }
 
         /// <summary>
-        /// This only ever greys a button and never sets it back to white. The skill icons and
-        /// labels are reset to white or grey each frame above, before this is called.
+        /// This only ever greys a button and never sets it back to white. The stat and skill icons
+        /// and labels are reset each frame above, before this is called.
         /// </summary>
         void SetStatButtonColor(StatButton button, bool value)
         {
