@@ -783,6 +783,16 @@ namespace KingdomsClient
 				soldierView.Destroy();
 			}
 			this.DestroySwarmObjects(false);
+			if (this.m_chargeBoostLabel != null)
+			{
+				UnityEngine.Object.Destroy(this.m_chargeBoostLabel.gameObject);
+				this.m_chargeBoostLabel = null;
+			}
+			if (this.m_chargeBoostSprite != null)
+			{
+				UnityEngine.Object.Destroy(this.m_chargeBoostSprite.gameObject);
+				this.m_chargeBoostSprite = null;
+			}
 		}
 
 		/// <summary>
