@@ -32,7 +32,7 @@ namespace KingdomsClient
             var codec = new ZlibCodec();
             codec.InputBuffer = compressedBytes;
             codec.NextIn = 0;
-            codec.AvailableBytesIn = 524288;
+            codec.AvailableBytesIn = compressedBytes.Length;
 
             int rc = codec.InitializeInflate();
 
@@ -47,11 +47,20 @@ namespace KingdomsClient
 
             for (; ; )
             {
+                long inBefore = codec.TotalBytesIn;
+                long outBefore = codec.TotalBytesOut;
                 rc = codec.Inflate(FlushType.None);
 
                 if (rc == ZlibConstants.Z_STREAM_END)
                 {
                     break;
+                }
+
+                // Inflate answers Z_OK, not an error, once the input runs out: a call that reads
+                // and writes nothing means the stream is cut short or the output is full.
+                if (rc == ZlibConstants.Z_OK && codec.TotalBytesIn == inBefore && codec.TotalBytesOut == outBefore)
+                {
+                    return new byte[0];
                 }
 
                 // The dictionary is supplied only when the stream asks for it. Streams without one
