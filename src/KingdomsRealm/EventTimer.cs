@@ -131,8 +131,8 @@ namespace KingdomsRealm
         // newInitialTime is in seconds.
         public void UpdateInitialTime(float newInitialTime, string context)
         {
-            // If InitialSeconds is zero, this gives NaN or infinity.
-            float currentProgress = Seconds / InitialSeconds;
+            // If InitialSeconds is zero, this gives 0.
+            float currentProgress = ProgressRemaining;
             // Keeps the same fraction left. For example, half of 100 seconds resized to 60 gives
             // 30. Min stops it from going past the new length.
             Seconds = Math.Min(newInitialTime, currentProgress * newInitialTime);
