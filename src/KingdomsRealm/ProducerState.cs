@@ -23,7 +23,7 @@ namespace KingdomsRealm
 			ResourceType resourceType = (textReader != null) ? ((ResourceType)Enum.Parse(typeof(ResourceType), ParsingHelpers.ReadWord(textReader))) : this.ProducedResource;
 			int accelerationCost = (textReader != null) ? int.Parse(ParsingHelpers.ReadWord(textReader)) : 0;
 			this.MaxRank = ((setup != null) ? setup.MaximumRank : savedMaxRank);
-			// The saved rank is clamped to the current cap before any rescale.
+			// The saved rank is clamped to the current cap; any rescale works from the saved rank.
 			this.Rank = Math.Min(savedRank, this.MaxRank);
 			if (textReader != null && setup != null)
 			{
@@ -32,7 +32,7 @@ namespace KingdomsRealm
 				// truncated. For example rank 4 of 8 with a new cap of 4 gives 2.
 				if ((int)savedMaxRank != (int)maximumRank)
 				{
-					this.Rank = (int)(this.Rank / savedMaxRank * maximumRank);
+					this.Rank = (int)(savedRank / savedMaxRank * maximumRank);
 				}
 			}
 			this.ProducedResource = ((setup != null) ? setup.ProducedResource : resourceType);
