@@ -984,6 +984,7 @@ namespace KingdomsClient
                 ClientGridCell n = cell as ClientGridCell;
                 bool isNeighbourConnected = n != null &&
                                             n.CellType == GridCellType.Bridge &&
+                                            n.Structure != null &&
                                             n.Structure.Path != null &&
                                             (n.PathDirection == path.PathDirection ||
                                              n.PathDirection == HexDirection.Opposite(path.PathDirection));
@@ -1020,12 +1021,14 @@ namespace KingdomsClient
             // Check in what direction the bridge is built
             bool connectNext = (nextCell != null) &&
                                nextCell.CellType == GridCellType.Bridge &&
+                               nextCell.Structure != null &&
                                nextCell.Structure.Path != null &&
                                (nextCell.PathDirection == path.PathDirection ||
                                 nextCell.PathDirection == HexDirection.Opposite(path.PathDirection));
 
             bool connectPrev = (prevCell != null) &&
                                prevCell.CellType == GridCellType.Bridge &&
+                               prevCell.Structure != null &&
                                prevCell.Structure.Path != null &&
                                (prevCell.PathDirection == path.PathDirection ||
                                 prevCell.PathDirection == HexDirection.Opposite(path.PathDirection));

@@ -288,9 +288,10 @@ namespace KingdomsRealm
             GridCell backCell = cell.Neighbours[direction];
             GridCell frontCell = cell.Neighbours[HexDirection.Opposite(direction)];
 
-            // Unlike the front check, this one does not test backCell.Structure for null before
+            // Like the front check, this one tests backCell.Structure for null before
             // reading Path.
-            bool backMiddle = backCell != null && backCell.CellType == GridCellType.Bridge && backCell.Structure.Path != null &&
+            bool backMiddle = backCell != null && backCell.CellType == GridCellType.Bridge && backCell.Structure != null &&
+                              backCell.Structure.Path != null &&
                               (backCell.PathDirection == direction || backCell.PathDirection == HexDirection.Opposite(direction));
             bool frontMiddle = frontCell != null && frontCell.CellType == GridCellType.Bridge && frontCell.Structure != null &&
                                frontCell.Structure.Path != null &&
