@@ -953,6 +953,7 @@ o.Rank = int.Parse(words[i++]);
             {
                 // Returns right after removing, so the foreach never steps over the changed list.
                 m_availablePowers.Remove(powerConfig);
+                Dirty = true;
                 return;
             }
         }
@@ -968,6 +969,7 @@ o.Rank = int.Parse(words[i++]);
             if (powerConfig.Type == power)
             {
                 m_assignedPowers.Remove(powerConfig);
+                Dirty = true;
                 return;
             }
         }
@@ -1396,6 +1398,7 @@ o.Rank = int.Parse(words[i++]);
             if (powerType == powerConfig.Type)
             {
                 powerConfig.Rank = rank;
+                Dirty = true;
                 return true;
             }
         }
