@@ -41,8 +41,9 @@ public static class ServerAppsflyerInterface
         parameterString += "}";
         
         var dataByteArray = Encoding.UTF8.GetBytes(parameterString);
-        // The handler is added on every call and is never removed, so the static callback list
-        // grows with each event sent.
+        // The handler is removed before it is added, so the static callback list holds it at
+        // most once.
+        ServicePointManager.ServerCertificateValidationCallback -= ServerCertificateValidationCallback;
         ServicePointManager.ServerCertificateValidationCallback += ServerCertificateValidationCallback;
         var request = WebRequest.Create("https://api2.appsflyer.com/inappevent/APP_ID_PLACEHOLDER");
         // Timeout is in milliseconds, so a slow reply fails after one second and goes to
