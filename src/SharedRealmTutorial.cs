@@ -115,7 +115,7 @@ public abstract class SharedRealmTutorial
                 {
                     commandIndex = 0;
                     sectionIndex++;
-                    if (sectionIndex >= sectionStarts.Count)
+                    if (sectionIndex < 0 || sectionIndex >= sectionStarts.Count)
                     {
                         break;
                     }
