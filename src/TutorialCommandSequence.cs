@@ -603,7 +603,7 @@ public static class TutorialCommandSequence
         TutorialCommand.Create(TutorialCommandType.WaitHighlightedButtonSelected, "UnitCustomizationPanel/BackOrExit", string.Empty),
         TutorialCommand.Create(TutorialCommandType.SendMetrics, "TutB_TutorialStep_117", 0),
 
-        TutorialCommand.Create(TutorialCommandType.WaitHighlightedButtonSelected, "ArmySetupButtons/Exit", string.Empty),
+        TutorialCommand.Create(TutorialCommandType.WaitHighlightedButtonSelected, "ArmySetupPanel/Exit", string.Empty),
         TutorialCommand.Create(TutorialCommandType.SendMetrics, "TutB_TutorialStep_118", 0),
 
 
