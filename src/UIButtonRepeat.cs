@@ -71,6 +71,7 @@ public class UIButtonRepeat : MonoBehaviour
     {
         m_nextClick = Time.realtimeSinceStartup + InitialDelay;
         m_nextDelay = InitialDelay;
+        m_lastDelay = InitialDelay;
         m_nextDelayReduction = DelayReduceInterval;
     }
 }
