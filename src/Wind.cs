@@ -103,8 +103,8 @@ public class Wind
 		}
 		
 		// The ratio runs from 1 at the start of a period down to 0 at its end, so the blend moves
-		// from the old values toward the targets. If both times are zero, this divides by zero.
-		float ratio = Easing.Function(Easing.Equation.Linear, m_time / m_timeT, 0f, 1f, 1f);
+		// from the old values toward the targets. A zero-length period goes straight to the targets.
+		float ratio = m_timeT > 0f ? Easing.Function(Easing.Equation.Linear, m_time / m_timeT, 0f, 1f, 1f) : 0f;
 		
 		float ang = (m_ang * ratio + m_angTo * (1 - ratio)) * Mathf.Deg2Rad;
 		float mag = m_mag  * ratio + m_magTo * (1 - ratio);
