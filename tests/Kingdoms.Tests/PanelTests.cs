@@ -52,6 +52,32 @@ namespace Kingdoms.Tests
         }
 
         [Fact]
+        public void HidingTheStoryAdvisorBeforeItWasEverShownChangesNoPanel()
+        {
+            // What the tutorial's last step does for every advisor mode.
+            Manager.HideAdvisor(AdvisorPanelMode.Story);
+
+            Assert.Equal(GamePanelType.None, Manager.ActivePanelType);
+        }
+
+        [Fact]
+        public void ATapOnAChildThatPassesItsInputToItsParentClicksTheParentOnce()
+        {
+            GameObject parent = Node(m_uiRoot.transform.Find("ModalPanels"), "Parent", typeof(UIButtonClick));
+            UIButtonClick child = Node(parent.transform, "Child", typeof(UIButtonClick)).GetComponent<UIButtonClick>();
+            child.HandlePress = true;
+            child.ParentProxy = true;
+            int clicks = 0;
+            parent.GetComponent<UIButtonClick>().OnClicked = button => clicks++;
+
+            child.OnPress(true);
+            child.OnPress(false);
+            child.OnClick();
+
+            Assert.Equal(1, clicks);
+        }
+
+        [Fact]
         public void ConstructionOptionsOfferTheBuildingsTheEvaluatorAllowsOnTheCell()
         {
             Transform node = m_uiRoot.transform.Find("NonModalPanels/ConstructionOptionsNode");

@@ -74,6 +74,16 @@ namespace Kingdoms.Tests
         }
 
         [Fact]
+        public void CompressedReplyCutShortGivesAnEmptyResult()
+        {
+            byte[] body = ZReplyBody(Deflate(Reply, null));
+            byte[] cut = new byte[body.Length / 2];
+            System.Array.Copy(body, cut, cut.Length);
+
+            Assert.Empty(ZLIBW.Decompress(cut));
+        }
+
+        [Fact]
         public void UnpaidStoreAnswersAPurchaseWithTheFailurePath()
         {
             GooglePlayInterface.Initialise();

@@ -1,4 +1,7 @@
+using System.IO;
+using System.Text;
 using KingdomsBattle;
+using KingdomsClient;
 using KingdomsRealm;
 using Xunit;
 
@@ -39,6 +42,90 @@ namespace Kingdoms.Tests
             Assert.False(objective.HandleGameAction(new GameActionUnitRankUpgrade(), realm, state, null));
             unit.RankIndex = 1;
             Assert.True(objective.HandleGameAction(new GameActionUnitRankUpgrade(), realm, state, null));
+        }
+
+        [Fact]
+        public void AFriendListWithAnEmptySlotStillFindsItsFriends()
+        {
+            // The second slot was sent as "x".
+            FriendsDetails friends = FriendsDetails.Deserialize("v,2,x,v,7,Bob,x,x,10,x,Offline");
+
+            Assert.Equal("Bob", friends.GetFriendName(7));
+        }
+
+        [Fact]
+        public void UrlEncodingEscapesUtf8BytesAndADownloadKeepsAllItsContent()
+        {
+            Assert.Equal("caf%C3%A9", HttpHelpers.UrlEncode("caf\u00e9"));
+
+            string text = new string('a', 300 * 1024);
+            Assert.Equal(text.Length, HttpHelpers.DownloadContent(new MemoryStream(Encoding.UTF8.GetBytes(text))).Length);
+            Assert.Equal("\uFEFFHi", HttpHelpers.DownloadContent(new MemoryStream(new byte[] { 0xfe, 0xff, 0, (byte)'H', 0, (byte)'i' })));
+        }
+
+        [Fact]
+        public void AnAdvisorsPercentGivesTheExactBonus()
+        {
+            var experience = new ArmyExperience { HasAssociatedMilitaryAdvisor = true, MilitaryAdvisorBonusPercent = 20 };
+            experience.ExperiencePoints[0] = 50;
+
+            Assert.Equal(10, experience.AdvisorBonusExperiencePoints);
+        }
+
+        [Fact]
+        public void ANewTrackerRecordsTheRankOfItsFirstDuelWins()
+        {
+            var tracker = new BattleStatsTracker();
+            CompletedBattleInfo duel = CompletedBattleInfo.DeserializeForClient(new StringReader("v,Duel,Duel,PVP,True,False,Normal,False,False,False,10,2,0,x\n"));
+            tracker.UpdateCompletedBattleDetails(null, duel, new PVPRank(12, 0), null);
+            tracker.UpdateCompletedBattleDetails(null, duel, new PVPRank(12, 1), null);
+            var stats = new StringWriter();
+            tracker.Serialize(stats);
+
+            Assert.EndsWith(" 12 2 12 2 ", stats.ToString());
+        }
+
+        [Fact]
+        public void ALanguageWithoutItsOwnTableShowsTheEnglishText()
+        {
+            var english = new LanguageManager(Language.English, null);
+            var french = new LanguageManager(Language.French, null);
+
+            Assert.Equal(english.GetLocalizedString(LocalizedStringID.Grass_Name), french.GetLocalizedString(LocalizedStringID.Grass_Name));
+        }
+
+        [Fact]
+        public void ChangingOrRemovingAPowerMarksTheArmyForSaving()
+        {
+            var config = new MilitaryConfig();
+            config.AddPowerToAvailablePowers(new MilitaryConfig.PowerConfig { Type = PowerType.ShieldWall, Rank = 2 });
+            config.AddPowerToAssignedPowers(new MilitaryConfig.PowerConfig { Type = PowerType.ShieldWall, Rank = 2 });
+
+            config.Dirty = false;
+            Assert.True(config.SetPowerRank(PowerType.ShieldWall, 3));
+            Assert.True(config.Dirty);
+            config.Dirty = false;
+            config.RemovePowerFromAssignedPowers(PowerType.ShieldWall);
+            Assert.True(config.Dirty);
+            config.Dirty = false;
+            config.RemovePowerFromAvailablePowers(PowerType.ShieldWall);
+            Assert.True(config.Dirty);
+        }
+
+        [Fact]
+        public void ATutorialWithNoSectionYetHasNoFlowingAdvisorPanel()
+        {
+            Assert.False(new IdleTutorial().NextAdvisorPanelIsFlowing);
+        }
+
+        private class IdleTutorial : SharedRealmTutorial
+        {
+            public IdleTutorial() : base(null) {}
+
+            public override TutorialState Initialise(TextReader reader)
+            {
+                return TutorialState.Continue;
+            }
         }
 
         private class UnitRealm : TestRealm
