@@ -289,10 +289,10 @@ namespace KingdomsClient
 		/// </summary>
 		private GameObject CreateUniqueMesh(int index)
 		{
-			List<SkinnedMeshRenderer> list = new List<SkinnedMeshRenderer>();
-			List<Transform> list2 = new List<Transform>();
-			List<BoneWeight> list3 = new List<BoneWeight>();
-			List<CombineInstance> list4 = new List<CombineInstance>();
+			List<SkinnedMeshRenderer> renderers = new List<SkinnedMeshRenderer>();
+			List<Transform> allBones = new List<Transform>();
+			List<BoneWeight> allBoneWeights = new List<BoneWeight>();
+			List<CombineInstance> combineInstances = new List<CombineInstance>();
 			SoldierView[] soldiers = this.Soldiers;
 			for (int i = 0; i < soldiers.Length; i++)
 			{
@@ -311,83 +311,83 @@ namespace KingdomsClient
 				{
 					soldierView.Transform.gameObject.SetActive(true);
 				}
-				SkinnedMeshRenderer[] componentsInChildren = soldierView.Transform.gameObject.GetComponentsInChildren<SkinnedMeshRenderer>();
-				list.Add(componentsInChildren[index]);
+				SkinnedMeshRenderer[] soldierRenderers = soldierView.Transform.gameObject.GetComponentsInChildren<SkinnedMeshRenderer>();
+				renderers.Add(soldierRenderers[index]);
 				if (!active)
 				{
 					soldierView.Transform.gameObject.SetActive(false);
 				}
 			}
-			Material sharedMaterial = list[0].sharedMaterial;
-			int num = 0;
-			foreach (SkinnedMeshRenderer current in list)
+			Material sharedMaterial = renderers[0].sharedMaterial;
+			int boneOffset = 0;
+			foreach (SkinnedMeshRenderer renderer in renderers)
 			{
-				BoneWeight[] boneWeights = current.sharedMesh.boneWeights;
+				BoneWeight[] boneWeights = renderer.sharedMesh.boneWeights;
 				for (int j = 0; j < boneWeights.Length; j++)
 				{
-					BoneWeight item = boneWeights[j];
-					BoneWeight boneWeight = item;
+					BoneWeight sourceBoneWeight = boneWeights[j];
+					BoneWeight boneWeight = sourceBoneWeight;
 					// Each soldier's bone indices are shifted by the number of bones already
 					// added, because all bones go into one shared array. For example, if the first
 					// two soldiers have 20 bones each, an index of 3 in the third soldier becomes
 					// 43.
-					boneWeight.boneIndex0 += num;
-					boneWeight.boneIndex1 += num;
-					boneWeight.boneIndex2 += num;
-					boneWeight.boneIndex3 += num;
-					list3.Add(boneWeight);
+					boneWeight.boneIndex0 += boneOffset;
+					boneWeight.boneIndex1 += boneOffset;
+					boneWeight.boneIndex2 += boneOffset;
+					boneWeight.boneIndex3 += boneOffset;
+					allBoneWeights.Add(boneWeight);
 				}
-				num += current.bones.Length;
-				Transform[] bones = current.bones;
+				boneOffset += renderer.bones.Length;
+				Transform[] bones = renderer.bones;
 				for (int j = 0; j < bones.Length; j++)
 				{
-					Transform item2 = bones[j];
-					list2.Add(item2);
+					Transform bone = bones[j];
+					allBones.Add(bone);
 				}
 				CombineInstance combineInstance = default(CombineInstance);
-				combineInstance.mesh = current.sharedMesh;
-				combineInstance.transform = current.transform.localToWorldMatrix;
-				list4.Add(combineInstance);
-				this.m_disableObjects.Add(current.gameObject);
+				combineInstance.mesh = renderer.sharedMesh;
+				combineInstance.transform = renderer.transform.localToWorldMatrix;
+				combineInstances.Add(combineInstance);
+				this.m_disableObjects.Add(renderer.gameObject);
 			}
-			GameObject gameObject = new GameObject(this.m_transform.gameObject.name + "SingleMesh");
-			List<Matrix4x4> list5 = new List<Matrix4x4>();
-			// One bind pose is built per bone, in the same order as list2, so that bone i matches
+			GameObject meshObject = new GameObject(this.m_transform.gameObject.name + "SingleMesh");
+			List<Matrix4x4> bindposes = new List<Matrix4x4>();
+			// One bind pose is built per bone, in the same order as allBones, so that bone i matches
 			// bind pose i.
-			foreach (Transform current2 in list2)
+			foreach (Transform bone in allBones)
 			{
-				list5.Add(current2.worldToLocalMatrix * gameObject.transform.worldToLocalMatrix);
+				bindposes.Add(bone.worldToLocalMatrix * meshObject.transform.worldToLocalMatrix);
 			}
-			SkinnedMeshRenderer skinnedMeshRenderer = gameObject.AddComponent<SkinnedMeshRenderer>();
+			SkinnedMeshRenderer skinnedMeshRenderer = meshObject.AddComponent<SkinnedMeshRenderer>();
 			// The bounds are fixed rather than recomputed each frame, so they must enclose the
 			// whole unit. SetEnlargedBounds widens them later.
 			skinnedMeshRenderer.updateWhenOffscreen = false;
 			skinnedMeshRenderer.localBounds = new Bounds(new Vector3(0f, 1f, 0f), new Vector3(this.m_defaultBoundsX, 4f, this.m_defaultBoundsY));
 			skinnedMeshRenderer.sharedMesh = new Mesh();
-			skinnedMeshRenderer.sharedMesh.CombineMeshes(list4.ToArray(), true, true);
+			skinnedMeshRenderer.sharedMesh.CombineMeshes(combineInstances.ToArray(), true, true);
 			skinnedMeshRenderer.sharedMaterial = sharedMaterial;
-			skinnedMeshRenderer.bones = list2.ToArray();
+			skinnedMeshRenderer.bones = allBones.ToArray();
 			// Bone weights and bind poses are set after CombineMeshes, because combining builds a
 			// new vertex list whose order matches the weights gathered above.
-			skinnedMeshRenderer.sharedMesh.boneWeights = list3.ToArray();
-			skinnedMeshRenderer.sharedMesh.bindposes = list5.ToArray();
+			skinnedMeshRenderer.sharedMesh.boneWeights = allBoneWeights.ToArray();
+			skinnedMeshRenderer.sharedMesh.bindposes = bindposes.ToArray();
 			skinnedMeshRenderer.sharedMesh.RecalculateBounds();
-			return gameObject;
+			return meshObject;
 		}
 
 		private void CreateUniqueMeshDisableSoldiers()
 		{
-			foreach (GameObject current in this.m_disableObjects)
+			foreach (GameObject sourceObject in this.m_disableObjects)
 			{
 				// With SingleMesh the source renderers are destroyed. With SingleMeshEffect they
 				// are only deactivated, so they still exist.
 				if (Client.PlatformQualitySettings.SoldiersTech == PlatformQualitySettings.ESoldiersTech.SingleMesh)
 				{
-					UnityEngine.Object.Destroy(current);
+					UnityEngine.Object.Destroy(sourceObject);
 				}
 				else
 				{
-					current.SetActive(false);
+					sourceObject.SetActive(false);
 				}
 			}
 		}
@@ -705,43 +705,43 @@ namespace KingdomsClient
 		private void CreateSprites()
 		{
 			UnitType type = this.Model.Type;
-			string text = type.ToString();
-			TextAsset textAsset = Resources.Load("Battle/BA_character/sprite/" + text + "/" + text + "_Animations") as TextAsset;
+			string typeName = type.ToString();
+			TextAsset textAsset = Resources.Load("Battle/BA_character/sprite/" + typeName + "/" + typeName + "_Animations") as TextAsset;
 			DataBlock dataBlock = new DataBlock(null, textAsset.text);
 			// The loop expects exactly 138 categories, and each one is looked up by its enum name
 			// in the "Animations" block of the data file.
 			this.m_categoryNames = new string[138];
 			for (int i = 0; i < 138; i++)
 			{
-				string text2 = ((BattleAnimCategoryType)i).ToString();
-				DataBlock dataBlock2 = dataBlock["Animations"][text2];
-				int[] array = new int[dataBlock2.Count];
-				for (int j = 0; j < array.Length; j++)
+				string categoryName = ((BattleAnimCategoryType)i).ToString();
+				DataBlock categoryFrames = dataBlock["Animations"][categoryName];
+				int[] frames = new int[categoryFrames.Count];
+				for (int j = 0; j < frames.Length; j++)
 				{
 					// Each frame number read from the file is stored multiplied by 4.
-					array[j] = dataBlock2[j].AsInt(0) * 4;
+					frames[j] = categoryFrames[j].AsInt(0) * 4;
 				}
-				this.SpriteAnims.Add(array);
-				this.m_categoryNames[i] = text2;
+				this.SpriteAnims.Add(frames);
+				this.m_categoryNames[i] = categoryName;
 			}
-			Vector2 vector = new Vector2(dataBlock["Size"][0].AsFloat(0f), dataBlock["Size"][1].AsFloat(0f));
+			Vector2 atlasSize = new Vector2(dataBlock["Size"][0].AsFloat(0f), dataBlock["Size"][1].AsFloat(0f));
 			this.m_sprites = new UnitView.Sprite[dataBlock["Sprites"].Count];
 			for (int j = 0; j < this.m_sprites.Length; j++)
 			{
 				UnitView.Sprite sprite = new UnitView.Sprite();
-				DataBlock dataBlock3 = dataBlock["Sprites"][j];
+				DataBlock spriteData = dataBlock["Sprites"][j];
 				// The file gives the offset in source units; 0.035 converts it to world units, and
 				// x is negated.
-				sprite.Offset = new Vector3(-dataBlock3[0].AsFloat(0f), dataBlock3[1].AsFloat(0f), 0f) * 0.035f;
-				Vector4 vector2 = new Vector4(dataBlock3[2].AsFloat(0f), dataBlock3[3].AsFloat(0f), dataBlock3[4].AsFloat(0f), dataBlock3[5].AsFloat(0f));
+				sprite.Offset = new Vector3(-spriteData[0].AsFloat(0f), spriteData[1].AsFloat(0f), 0f) * 0.035f;
+				Vector4 uvRect = new Vector4(spriteData[2].AsFloat(0f), spriteData[3].AsFloat(0f), spriteData[4].AsFloat(0f), spriteData[5].AsFloat(0f));
 				// Columns 2 to 5 are the texture rectangle in UV space. Multiplying its width and
 				// height by the atlas Size gives the sprite's size in source units, which is then
 				// scaled by the same 0.035.
-				sprite.Size = new Vector2((vector2.z - vector2.x) * vector.x, (vector2.w - vector2.y) * vector.y) * 0.035f;
-				sprite.Coords[0] = new Vector2(vector2.x, vector2.y);
-				sprite.Coords[1] = new Vector2(vector2.x, vector2.w);
-				sprite.Coords[2] = new Vector2(vector2.z, vector2.w);
-				sprite.Coords[3] = new Vector2(vector2.z, vector2.y);
+				sprite.Size = new Vector2((uvRect.z - uvRect.x) * atlasSize.x, (uvRect.w - uvRect.y) * atlasSize.y) * 0.035f;
+				sprite.Coords[0] = new Vector2(uvRect.x, uvRect.y);
+				sprite.Coords[1] = new Vector2(uvRect.x, uvRect.w);
+				sprite.Coords[2] = new Vector2(uvRect.z, uvRect.w);
+				sprite.Coords[3] = new Vector2(uvRect.z, uvRect.y);
 				// The corner offsets follow the same order as Coords (bottom-left, top-left,
 				// top-right, bottom-right), so the quad built in CreateSpriteMesh lines up with
 				// its UVs.
@@ -755,8 +755,8 @@ namespace KingdomsClient
 			this.m_goMesh.AddComponent<MeshFilter>();
 			MeshRenderer meshRenderer = this.m_goMesh.AddComponent<MeshRenderer>();
 			meshRenderer.material.shader = Shader.Find("TWD_Battle/UnlitSoldierColourCutout");
-			Texture2D value = Resources.Load("Battle/BA_character/sprite/" + text + "/" + text + "_Texture") as Texture2D;
-			meshRenderer.material.SetTexture("_MainTex", value);
+			Texture2D texture = Resources.Load("Battle/BA_character/sprite/" + typeName + "/" + typeName + "_Texture") as Texture2D;
+			meshRenderer.material.SetTexture("_MainTex", texture);
 		}
 
 		/// <summary>
@@ -865,54 +865,54 @@ namespace KingdomsClient
 		/// </summary>
 		private void CreateSpriteMesh()
 		{
-			Vector3[] array = new Vector3[this.m_spriteIndexIndex * 4];
-			Vector2[] array2 = new Vector2[this.m_spriteIndexIndex * 4];
-			Color[] array3 = new Color[this.m_spriteIndexIndex * 4];
-			int[] array4 = new int[this.m_spriteIndexIndex * 6];
-			Transform transform = Camera.main.transform;
-			Vector3 vector = transform.up;
-			Vector3 vector2 = transform.right;
+			Vector3[] vertices = new Vector3[this.m_spriteIndexIndex * 4];
+			Vector2[] uvs = new Vector2[this.m_spriteIndexIndex * 4];
+			Color[] colours = new Color[this.m_spriteIndexIndex * 4];
+			int[] triangles = new int[this.m_spriteIndexIndex * 6];
+			Transform cameraTransform = Camera.main.transform;
+			Vector3 cameraUp = cameraTransform.up;
+			Vector3 cameraRight = cameraTransform.right;
 			for (int i = 0; i < this.m_spriteIndexIndex; i++)
 			{
 				UnitView.SpriteIndex spriteIndex = this.m_spriteIndex[i];
 				UnitView.Sprite sprite = this.m_sprites[spriteIndex.Index];
-				Vector3 vector3 = spriteIndex.Pos;
-				int num = i * 4;
-				int num2 = i * 6;
-				array4[num2] = num;
-				array4[num2 + 1] = num + 1;
-				array4[num2 + 2] = num + 2;
-				array4[num2 + 3] = num;
-				array4[num2 + 4] = num + 2;
-				array4[num2 + 5] = num + 3;
-				array[num] = vector3 + sprite.Distances[0].x * vector2 + sprite.Distances[0].y * vector;
-				array[num + 1] = vector3 + sprite.Distances[1].x * vector2 + sprite.Distances[1].y * vector;
-				array[num + 2] = vector3 + sprite.Distances[2].x * vector2 + sprite.Distances[2].y * vector;
-				array[num + 3] = vector3 + sprite.Distances[3].x * vector2 + sprite.Distances[3].y * vector;
-				array2[num] = sprite.Coords[0];
-				array2[num + 1] = sprite.Coords[1];
-				array2[num + 2] = sprite.Coords[2];
-				array2[num + 3] = sprite.Coords[3];
+				Vector3 spritePosition = spriteIndex.Pos;
+				int vertexIndex = i * 4;
+				int triangleIndex = i * 6;
+				triangles[triangleIndex] = vertexIndex;
+				triangles[triangleIndex + 1] = vertexIndex + 1;
+				triangles[triangleIndex + 2] = vertexIndex + 2;
+				triangles[triangleIndex + 3] = vertexIndex;
+				triangles[triangleIndex + 4] = vertexIndex + 2;
+				triangles[triangleIndex + 5] = vertexIndex + 3;
+				vertices[vertexIndex] = spritePosition + sprite.Distances[0].x * cameraRight + sprite.Distances[0].y * cameraUp;
+				vertices[vertexIndex + 1] = spritePosition + sprite.Distances[1].x * cameraRight + sprite.Distances[1].y * cameraUp;
+				vertices[vertexIndex + 2] = spritePosition + sprite.Distances[2].x * cameraRight + sprite.Distances[2].y * cameraUp;
+				vertices[vertexIndex + 3] = spritePosition + sprite.Distances[3].x * cameraRight + sprite.Distances[3].y * cameraUp;
+				uvs[vertexIndex] = sprite.Coords[0];
+				uvs[vertexIndex + 1] = sprite.Coords[1];
+				uvs[vertexIndex + 2] = sprite.Coords[2];
+				uvs[vertexIndex + 3] = sprite.Coords[3];
 				Color colour = base.Army.Colour;
 				colour.a = spriteIndex.Dead;
-				array3[num] = colour;
-				array3[num + 1] = colour;
-				array3[num + 2] = colour;
-				array3[num + 3] = colour;
+				colours[vertexIndex] = colour;
+				colours[vertexIndex + 1] = colour;
+				colours[vertexIndex + 2] = colour;
+				colours[vertexIndex + 3] = colour;
 			}
 			this.m_spriteIndexIndex = 0;
 			Mesh mesh = this.m_goMesh.GetComponent<MeshFilter>().mesh;
 			mesh.Clear();
-			mesh.vertices = array;
-			mesh.normals = new Vector3[array.Length];
-			mesh.uv = array2;
-			mesh.colors = array3;
-			mesh.triangles = array4;
+			mesh.vertices = vertices;
+			mesh.normals = new Vector3[vertices.Length];
+			mesh.uv = uvs;
+			mesh.colors = colours;
+			mesh.triangles = triangles;
 			// The fixed 100-unit bounds keep the mesh from being culled when the sprites spread
 			// across the field, since the vertices are rebuilt every frame.
 			mesh.bounds = new Bounds(Vector3.zero, Vector3.one * 100f);
-			MeshRenderer component = this.m_goMesh.GetComponent<MeshRenderer>();
-			component.material.SetVector("_Offset", Camera.main.transform.forward);
+			MeshRenderer meshRenderer = this.m_goMesh.GetComponent<MeshRenderer>();
+			meshRenderer.material.SetVector("_Offset", Camera.main.transform.forward);
 		}
 
 		public void FramestepUpdate(bool timeLineJumpOccurred)
@@ -949,25 +949,25 @@ namespace KingdomsClient
 					}
 					if (Client.PlatformQualitySettings.BattleAnimationHalfFrames)
 					{
-						int num = 2;
+						int stride = 2;
 						// The stride is 1 (update every step) for units that are slot changing,
 						// charging, using TakeAim, or fighting the scout power's target. It is 2
 						// otherwise.
 						if (this.Model.CurrentState.InSlotChange || this.Model.CurrentState.State == UnitModel.StateType.Charge || this.Model.CurrentState.ActivePowerType == PowerType.TakeAim || (this.Model.Army.ScoutPowerActive && this.Model.Army.CurrentState.ScoutPowerTargetUnit == this.Model.CurrentState.RangeEnemy))
 						{
-							num = 1;
+							stride = 1;
 						}
 						// Resting states (idle, waiting, melee waiting, dead) go back to a stride
 						// of 2, unless a slot change is in progress.
 						if (!this.Model.CurrentState.InSlotChange && (this.Model.CurrentState.State == UnitModel.StateType.Idle || this.Model.CurrentState.State == UnitModel.StateType.Wait || this.Model.CurrentState.State == UnitModel.StateType.MeleeWait || this.Model.CurrentState.State == UnitModel.StateType.Dead))
 						{
-							num = 2;
+							stride = 2;
 						}
 						// With a stride of 2, a unit with an even index does the full update on
 						// even steps and the minimal update on odd steps. With a stride of 1,
 						// every step is a full update. Returning here also skips the banner,
 						// charge icon and swarm updates for that step.
-						if (this.m_unitIndex % num != base.Army.Battlefield.StepCount % num)
+						if (this.m_unitIndex % stride != base.Army.Battlefield.StepCount % stride)
 						{
 							SoldierView[] soldiers = this.Soldiers;
 							for (int i = 0; i < soldiers.Length; i++)
@@ -1005,9 +1005,9 @@ namespace KingdomsClient
 					// and amount settings don't change other icons.
 					this.m_chargingIcon = (UnityEngine.Object.Instantiate(ClientBattle.BattleSettings.ChargingUnitIconPrefab) as GameObject).transform;
 					this.m_chargingIcon.parent = base.Army.Battlefield.ArmiesRootNode;
-					Projector componentInChildren = this.m_chargingIcon.gameObject.GetComponentInChildren<Projector>();
-					componentInChildren.material = (UnityEngine.Object.Instantiate(componentInChildren.material) as Material);
-					this.m_chargeIconScale = componentInChildren.orthographicSize;
+					Projector projector = this.m_chargingIcon.gameObject.GetComponentInChildren<Projector>();
+					projector.material = (UnityEngine.Object.Instantiate(projector.material) as Material);
+					this.m_chargeIconScale = projector.orthographicSize;
 					this.m_chargingIcon.gameObject.SetActive(true);
 					this.m_chargeIconValueStartTime = 0f;
 					this.m_chargeIconValueFadeTime = 0f;
@@ -1016,17 +1016,17 @@ namespace KingdomsClient
 				}
 				if (this.Model.IsCharging && this.m_chargeBoostLabel == null && this.m_chargingIcon != null)
 				{
-					Transform transform = base.Army.UnitBoostIconPrefab.transform;
-					Transform transform2 = (UnityEngine.Object.Instantiate(transform.gameObject) as GameObject).transform;
-					transform2.parent = transform.parent;
-					transform2.localScale = transform.localScale;
-					this.m_chargeBoostLabel = transform2.GetComponent<UILabel>();
+					Transform labelPrefab = base.Army.UnitBoostIconPrefab.transform;
+					Transform label = (UnityEngine.Object.Instantiate(labelPrefab.gameObject) as GameObject).transform;
+					label.parent = labelPrefab.parent;
+					label.localScale = labelPrefab.localScale;
+					this.m_chargeBoostLabel = label.GetComponent<UILabel>();
 					this.m_chargeBoostLabel.gameObject.SetActive(true);
-					Transform transform3 = base.Army.UnitBoostSpritePrefab.transform;
-					Transform transform4 = (UnityEngine.Object.Instantiate(transform3.gameObject) as GameObject).transform;
-					transform4.parent = transform3.parent;
-					transform4.localScale = transform3.localScale;
-					this.m_chargeBoostSprite = transform4.GetComponent<UISprite>();
+					Transform spritePrefab = base.Army.UnitBoostSpritePrefab.transform;
+					Transform sprite = (UnityEngine.Object.Instantiate(spritePrefab.gameObject) as GameObject).transform;
+					sprite.parent = spritePrefab.parent;
+					sprite.localScale = spritePrefab.localScale;
+					this.m_chargeBoostSprite = sprite.GetComponent<UISprite>();
 					this.m_chargeBoostSprite.gameObject.SetActive(true);
 				}
 				else if (this.m_chargeBoostLabel != null && (!this.Model.IsAlive || (!this.Model.IsCharging && this.m_chargeIconValueFadeTime > 1f) || (!this.Model.CanChargeBoost && this.Model.CurrentState.ChargePhase == UnitModel.ChargePhase.Finish)))
@@ -1062,31 +1062,31 @@ namespace KingdomsClient
 				// The power pennant shows a non-WarCry power or fear. The skill pennant shows an
 				// active skill or WarCry. When both would apply, only the power pennant gets a new
 				// colour.
-				bool flag = (this.m_activePower != PowerType.None && this.m_activePower != PowerType.WarCry) || this.m_frightened;
-				bool flag2 = this.m_activeSkill || this.m_activePower == PowerType.WarCry;
-				if (flag)
+				bool showPowerPennant = (this.m_activePower != PowerType.None && this.m_activePower != PowerType.WarCry) || this.m_frightened;
+				bool showSkillPennant = this.m_activeSkill || this.m_activePower == PowerType.WarCry;
+				if (showPowerPennant)
 				{
-					Color colour = this.m_frightened ? battleSettings.FrightenedColour : battleSettings.GetPowerColour(this.m_activePower);
-					this.m_bannerPennantMaterial.SetColor("_Colour", colour);
+					Color powerColour = this.m_frightened ? battleSettings.FrightenedColour : battleSettings.GetPowerColour(this.m_activePower);
+					this.m_bannerPennantMaterial.SetColor("_Colour", powerColour);
 				}
-				else if (flag2)
+				else if (showSkillPennant)
 				{
-					Color colour2 = (this.m_activePower == PowerType.WarCry) ? battleSettings.GetPowerColour(this.m_activePower) : battleSettings.GetSkillColour(this.Model.ActiveSkillType);
-					this.m_bannerSkillPennantMaterial.SetColor("_Colour", colour2);
+					Color skillColour = (this.m_activePower == PowerType.WarCry) ? battleSettings.GetPowerColour(this.m_activePower) : battleSettings.GetSkillColour(this.Model.ActiveSkillType);
+					this.m_bannerSkillPennantMaterial.SetColor("_Colour", skillColour);
 				}
-				this.SetBannerPolePosition(flag || flag2);
-				this.m_bannerPennant.SetActive(flag);
-				this.m_bannerSkillPennant.SetActive(flag2);
+				this.SetBannerPolePosition(showPowerPennant || showSkillPennant);
+				this.m_bannerPennant.SetActive(showPowerPennant);
+				this.m_bannerSkillPennant.SetActive(showSkillPennant);
 			}
 			this.SwarmUpdate();
 			// The icon follows the unit's front only until the fade starts. After that it stays
 			// where it last was.
 			if (this.m_chargingIcon != null && this.m_chargeIconValueFadeTime == 0f)
 			{
-				Vector3 vector = this.Model.CurrentState.FrontPosition.ToVector3();
-				vector = base.Army.GetLocalTerrainPosition(vector);
-				Vector3 b = vector + ClientBattle.ProjectorOffset;
-				this.m_chargeIconVel = b - this.m_chargingIcon.localPosition;
+				Vector3 frontPosition = this.Model.CurrentState.FrontPosition.ToVector3();
+				frontPosition = base.Army.GetLocalTerrainPosition(frontPosition);
+				Vector3 iconTarget = frontPosition + ClientBattle.ProjectorOffset;
+				this.m_chargeIconVel = iconTarget - this.m_chargingIcon.localPosition;
 				this.m_chargingIcon.localPosition += this.m_chargeIconVel * (1f - this.m_chargeIconValueFadeTime);
 			}
 			if (this.m_highlightEnabled != this.Highlight)
@@ -1109,56 +1109,56 @@ namespace KingdomsClient
 			}
 			bool showBanner = this.ShowBanner;
 			this.m_bannerTransform.gameObject.SetActive(showBanner);
-			Vector3 vector2 = localTerrainPosition;
+			Vector3 bannerPosition = localTerrainPosition;
 			// Moves the banner along the army's forward x by half the live width minus 1. For
 			// example, a live width of 6 gives a shift of 2.
-			vector2.x += (float)(this.Model.Army.ForwardX * ((this.Model.CurrentState.AliveBoundingBoxMax.x - this.Model.CurrentState.AliveBoundingBoxMin.x) / Fixed32.Two - Fixed32.One));
+			bannerPosition.x += (float)(this.Model.Army.ForwardX * ((this.Model.CurrentState.AliveBoundingBoxMax.x - this.Model.CurrentState.AliveBoundingBoxMin.x) / Fixed32.Two - Fixed32.One));
 			if (this.Model.CurrentState.Enemy != null)
 			{
 				UnitModel enemy = this.Model.CurrentState.Enemy;
-				Vector3 vector3;
+				Vector3 sideOffset;
 				if (this.Model.Side == SideType.Left)
 				{
-					vector3 = this.m_bannerTransform.right * 1.2f;
+					sideOffset = this.m_bannerTransform.right * 1.2f;
 				}
 				else
 				{
-					vector3 = -this.m_bannerTransform.right * 1.2f;
+					sideOffset = -this.m_bannerTransform.right * 1.2f;
 				}
-				Vector3 vector4 = vector2 - vector3;
-				Vector3 vector5 = enemy.AliveCentrePosition.ToVector3();
-				vector5.x += (float)(enemy.Army.ForwardX * ((enemy.CurrentState.AliveBoundingBoxMax.x - enemy.CurrentState.AliveBoundingBoxMin.x) / Fixed32.Two - Fixed32.One));
-				vector5 += vector3;
-				Vector3 vector6 = vector5 - vector4;
-				vector6.y = 0f;
-				float magnitude = vector6.magnitude;
+				Vector3 bannerPoint = bannerPosition - sideOffset;
+				Vector3 enemyBannerPoint = enemy.AliveCentrePosition.ToVector3();
+				enemyBannerPoint.x += (float)(enemy.Army.ForwardX * ((enemy.CurrentState.AliveBoundingBoxMax.x - enemy.CurrentState.AliveBoundingBoxMin.x) / Fixed32.Two - Fixed32.One));
+				enemyBannerPoint += sideOffset;
+				Vector3 toEnemy = enemyBannerPoint - bannerPoint;
+				toEnemy.y = 0f;
+				float distance = toEnemy.magnitude;
 				// When the two units' banner points are closer than 3.2, this banner is pushed
 				// back by 40% of the overlap. At a distance of 2, the push is 0.48 along the line
 				// between them.
-				if (magnitude < 3.2f)
+				if (distance < 3.2f)
 				{
-					Vector3 lhs = vector6 / magnitude;
-					vector2 -= lhs * (3.2f - magnitude) * 0.4f;
+					Vector3 direction = toEnemy / distance;
+					bannerPosition -= direction * (3.2f - distance) * 0.4f;
 				}
 			}
 			if (showBanner)
 			{
 				// A visible banner eases toward its target at 7.5 per second. A hidden one jumps
 				// there, so it does not slide in when it is shown again.
-				this.m_bannerTransform.localPosition += (vector2 - this.m_bannerTransform.localPosition) * Mathf.Min(1f, Time.deltaTime * 7.5f);
+				this.m_bannerTransform.localPosition += (bannerPosition - this.m_bannerTransform.localPosition) * Mathf.Min(1f, Time.deltaTime * 7.5f);
 			}
 			else
 			{
-				this.m_bannerTransform.localPosition = vector2;
+				this.m_bannerTransform.localPosition = bannerPosition;
 			}
 			// The tearing rises as soldiers die, but the alive value is never taken below
 			// BannerTornMinimum. With 40% of soldiers alive, the intensity is 1 − 0.4 − 0.05 =
 			// 0.55.
 			float lifePulse = Mathf.Max(ClientBattle.BattleSettings.BannerTornMinimum, (float)this.Model.AliveFraction);
-			GameObject gameObject = this.m_bannerTransform.FindChild("BA_banner_flag").gameObject;
-			MeshFilter component = gameObject.GetComponent<MeshFilter>();
-			component.GetComponent<Renderer>().material.SetFloat("_TornIntens", 1f - lifePulse - 0.05f);
-			component.GetComponent<Renderer>().material.SetVector("_TornInvert"
+			GameObject flagObject = this.m_bannerTransform.FindChild("BA_banner_flag").gameObject;
+			MeshFilter flagMeshFilter = flagObject.GetComponent<MeshFilter>();
+			flagMeshFilter.GetComponent<Renderer>().material.SetFloat("_TornIntens", 1f - lifePulse - 0.05f);
+			flagMeshFilter.GetComponent<Renderer>().material.SetVector("_TornInvert"
 				, this.Model.Army.Side == SideType.Left ? new Vector4(1f, 0.7f, 0, 0) : new Vector4(-1f, -0.7f, 0, 0));
 			PlatformQualitySettings.ESoldiersTech soldiersTech = Client.PlatformQualitySettings.SoldiersTech;
 			if (soldiersTech == PlatformQualitySettings.ESoldiersTech.Sprites)
@@ -1190,49 +1190,49 @@ namespace KingdomsClient
 
 		private void UpdateChargeBoostLabel(Vector3 unitTerrainPosition)
 		{
-			Vector3 vector = new Vector3(0.35f, 0.7f, 0.35f);
-			float num = (float)this.Model.CurrentState.ChargeAttackValue;
+			Vector3 spriteScale = new Vector3(0.35f, 0.7f, 0.35f);
+			float chargeAttackValue = (float)this.Model.CurrentState.ChargeAttackValue;
 			// The value is frozen once, the first time it changes or the charge ends. This also
 			// starts both fade timers from small non-zero values, which then keep growing each
 			// frame.
-			if (this.m_chargeAttackValueFadeTime == 0f && (num != this.m_chargeAttackValue || !this.Model.IsCharging || this.Model.CurrentState.ChargePhase == UnitModel.ChargePhase.End))
+			if (this.m_chargeAttackValueFadeTime == 0f && (chargeAttackValue != this.m_chargeAttackValue || !this.Model.IsCharging || this.Model.CurrentState.ChargePhase == UnitModel.ChargePhase.End))
 			{
-				this.m_chargeAttackValue = num;
+				this.m_chargeAttackValue = chargeAttackValue;
 				this.m_chargeAttackValueFadeTime = 0.001f;
 				this.m_chargeIconValueFadeTime = 0.0001f;
 			}
-			float num2 = (this.m_chargeAttackValue > 0f) ? this.m_chargeAttackValue : ((float)this.Model.ChargeBoost);
-			List<Color> list = new List<Color>();
+			float amount = (this.m_chargeAttackValue > 0f) ? this.m_chargeAttackValue : ((float)this.Model.ChargeBoost);
+			List<Color> colours = new List<Color>();
 			if (ClientBattle.BattleSettings.ChargingColor.Length > 0)
 			{
 				Color[] chargingColor = ClientBattle.BattleSettings.ChargingColor;
 				for (int i = 0; i < chargingColor.Length; i++)
 				{
-					Color item = chargingColor[i];
-					list.Add(item);
+					Color colour = chargingColor[i];
+					colours.Add(colour);
 				}
 			}
 			else
 			{
-				list.Add(Color.black);
-				list.Add(Color.red);
-				list.Add(Color.yellow);
-				list.Add(Color.green);
+				colours.Add(Color.black);
+				colours.Add(Color.red);
+				colours.Add(Color.yellow);
+				colours.Add(Color.green);
 			}
 			// Picks two neighbouring colours to blend between. With 4 colours and an amount of
 			// 0.6: 0.6 × 4 = 2.4, so the blend uses index 2 and index 3 with t = 0.4. An amount of
 			// 1 gives index 3 with t = 1.
-			int num3 = Mathf.Min(list.Count - 1, Mathf.Max(0, (int)(num2 * (float)list.Count)));
-			int index = Mathf.Min(list.Count - 1, num3 + 1);
-			float t = Mathf.Min(1f, num2 * (float)list.Count - (float)num3);
-			Color value = list[num3] * (1f - t) + list[index] * t;
-			Projector componentInChildren = this.m_chargingIcon.GetComponentInChildren<Projector>();
-			componentInChildren.material.SetFloat("_Amount", num2);
-			componentInChildren.material.SetColor("_PowerColor", value);
-			componentInChildren.material.SetColor("_StartColor", list[0]);
+			int lowerIndex = Mathf.Min(colours.Count - 1, Mathf.Max(0, (int)(amount * (float)colours.Count)));
+			int upperIndex = Mathf.Min(colours.Count - 1, lowerIndex + 1);
+			float t = Mathf.Min(1f, amount * (float)colours.Count - (float)lowerIndex);
+			Color powerColour = colours[lowerIndex] * (1f - t) + colours[upperIndex] * t;
+			Projector projector = this.m_chargingIcon.GetComponentInChildren<Projector>();
+			projector.material.SetFloat("_Amount", amount);
+			projector.material.SetColor("_PowerColor", powerColour);
+			projector.material.SetColor("_StartColor", colours[0]);
 			// The projector strength fades out as the fade time grows at 0.33 per second. It
 			// reaches 0 at 0.25, about 0.76 seconds after the fade starts.
-			componentInChildren.material.SetFloat("_Strength", Mathf.Max(0f, 1f - 4f * this.m_chargeIconValueFadeTime));
+			projector.material.SetFloat("_Strength", Mathf.Max(0f, 1f - 4f * this.m_chargeIconValueFadeTime));
 			if (this.Model.ChargeBoost > Fixed32.Zero)
 			{
 				// The start time grows at 5 per second. Over the first 0.1 seconds the icon grows
@@ -1240,11 +1240,11 @@ namespace KingdomsClient
 				// to its base size.
 				if (this.m_chargeIconValueStartTime < 0.5f)
 				{
-					componentInChildren.orthographicSize = this.m_chargeIconScale + this.m_chargeIconValueStartTime * 2f * 0.65f * 2f;
+					projector.orthographicSize = this.m_chargeIconScale + this.m_chargeIconValueStartTime * 2f * 0.65f * 2f;
 				}
 				else
 				{
-					componentInChildren.orthographicSize = this.m_chargeIconScale + (1f - Mathf.Min(1f, (this.m_chargeIconValueStartTime - 0.5f) * 2f)) * 0.65f * 2f;
+					projector.orthographicSize = this.m_chargeIconScale + (1f - Mathf.Min(1f, (this.m_chargeIconValueStartTime - 0.5f) * 2f)) * 0.65f * 2f;
 				}
 				this.m_chargeIconValueStartTime += Time.deltaTime * 5f;
 			}
@@ -1259,24 +1259,24 @@ namespace KingdomsClient
 			// Amounts from 0.95 up show Perfect, and exactly 0 shows Fail. Anything between picks
 			// a rating by (int)(amount × 4). For example, 0.3 gives 1 (Okay), and 0.94 gives 3
 			// (Great).
-			if (num2 >= 0.95f)
+			if (amount >= 0.95f)
 			{
 				this.m_chargeBoostLabel.text = ClientBattle.LanguageManager.GetLocalizedString(LocalizedStringID.Charge_Perfect).ToUpper();
 			}
-			else if (num2 == 0f)
+			else if (amount == 0f)
 			{
 				this.m_chargeBoostLabel.text = ClientBattle.LanguageManager.GetLocalizedString(LocalizedStringID.Charge_Fail).ToUpper();
 			}
 			else
 			{
-				LocalizedStringID[] array = new LocalizedStringID[]
+				LocalizedStringID[] ratings = new LocalizedStringID[]
 				{
 					LocalizedStringID.Charge_Weak,
 					LocalizedStringID.Charge_Okay,
 					LocalizedStringID.Charge_Good,
 					LocalizedStringID.Charge_Great
 				};
-				this.m_chargeBoostLabel.text = ClientBattle.LanguageManager.GetLocalizedString(array[(int)(num2 * 4f)]).ToUpper();
+				this.m_chargeBoostLabel.text = ClientBattle.LanguageManager.GetLocalizedString(ratings[(int)(amount * 4f)]).ToUpper();
 			}
 			if (this.m_chargeIconValueFadeTime > 0f)
 			{
@@ -1294,11 +1294,11 @@ namespace KingdomsClient
 			localPosition.z = 0f;
 			this.m_chargeBoostLabel.transform.localPosition = localPosition;
 			this.m_chargeBoostSprite.transform.localPosition = localPosition;
-			this.m_chargeBoostSprite.transform.localScale = new Vector3(this.m_chargeBoostLabel.transform.localScale.x * vector.x, 1f * vector.y, this.m_chargeBoostLabel.transform.localScale.x * vector.z);
+			this.m_chargeBoostSprite.transform.localScale = new Vector3(this.m_chargeBoostLabel.transform.localScale.x * spriteScale.x, 1f * spriteScale.y, this.m_chargeBoostLabel.transform.localScale.x * spriteScale.z);
 			this.m_chargeBoostSprite.color = this.m_chargeBoostLabel.color;
-			Transform transform = this.m_chargeBoostSprite.gameObject.transform.FindChild("ChargeBoostBackground");
-			UISprite component = transform.gameObject.GetComponent<UISprite>();
-			component.color = new Color(value.r, value.g, value.b, this.m_chargeBoostLabel.color.a);
+			Transform backgroundTransform = this.m_chargeBoostSprite.gameObject.transform.FindChild("ChargeBoostBackground");
+			UISprite backgroundSprite = backgroundTransform.gameObject.GetComponent<UISprite>();
+			backgroundSprite.color = new Color(powerColour.r, powerColour.g, powerColour.b, this.m_chargeBoostLabel.color.a);
 		}
 
 		private void SetBannerPolePosition(bool raised)
@@ -1323,16 +1323,16 @@ namespace KingdomsClient
 			case PlatformQualitySettings.ESoldiersTech.SingleMesh:
 			case PlatformQualitySettings.ESoldiersTech.SingleMeshEffect:
 			{
-				float num = 0f;
+				float relativeAngle = 0f;
 				if (this.Model.InRangeMode && !base.Army.Model.Finished)
 				{
-					float num2 = this.Model.ForwardAngle;
+					float targetAngle = this.Model.ForwardAngle;
 					UnitModel rangeEnemy = this.Model.CurrentState.RangeEnemy;
 					if (rangeEnemy != null)
 					{
-						num2 = (float)(rangeEnemy.AliveCentrePosition - this.Model.AliveCentrePosition).GetAngle();
+						targetAngle = (float)(rangeEnemy.AliveCentrePosition - this.Model.AliveCentrePosition).GetAngle();
 					}
-					num = num2 - this.Model.ForwardAngle;
+					relativeAngle = targetAngle - this.Model.ForwardAngle;
 				}
 				SoldierView[] soldiers = this.Soldiers;
 				for (int i = 0; i < soldiers.Length; i++)
@@ -1340,7 +1340,7 @@ namespace KingdomsClient
 					SoldierView soldierView = soldiers[i];
 					if ((this.Model.HasRangeAttack && soldierView.Model.IsAlive) || soldierView.Model.IsFleeing)
 					{
-						soldierView.FrameStepPostUpdate(num);
+						soldierView.FrameStepPostUpdate(relativeAngle);
 					}
 				}
 				return;
@@ -1358,9 +1358,9 @@ namespace KingdomsClient
 				// pick.
 				padding *= 2f;
 			}
-			Fixed32 fixed2 = (Fixed32)padding;
-			Vector2D vector2D = new Vector2D((Fixed32)position2D.x, (Fixed32)position2D.y);
-			return this.Model.CurrentState.BoundingBoxMin.x - fixed2 <= vector2D.x && vector2D.x <= this.Model.CurrentState.BoundingBoxMax.x + fixed2 && this.Model.CurrentState.BoundingBoxMin.y - fixed2 <= vector2D.y && vector2D.y <= this.Model.CurrentState.BoundingBoxMax.y + fixed2;
+			Fixed32 fixedPadding = (Fixed32)padding;
+			Vector2D fixedPosition = new Vector2D((Fixed32)position2D.x, (Fixed32)position2D.y);
+			return this.Model.CurrentState.BoundingBoxMin.x - fixedPadding <= fixedPosition.x && fixedPosition.x <= this.Model.CurrentState.BoundingBoxMax.x + fixedPadding && this.Model.CurrentState.BoundingBoxMin.y - fixedPadding <= fixedPosition.y && fixedPosition.y <= this.Model.CurrentState.BoundingBoxMax.y + fixedPadding;
 		}
 
 		public SoldierView GetSoldier(int soldierID)
@@ -1381,11 +1381,11 @@ namespace KingdomsClient
 		{
 			if (meshObject != null)
 			{
-				SkinnedMeshRenderer component = meshObject.GetComponent<SkinnedMeshRenderer>();
+				SkinnedMeshRenderer skinnedMeshRenderer = meshObject.GetComponent<SkinnedMeshRenderer>();
 				// Widens the fixed bounds to 15 times the default x and 10 times the default y, so
 				// the mesh is not culled while soldiers spread out. A null object is ignored, as
 				// with infantry that have no sub mesh.
-				component.localBounds = new Bounds(component.localBounds.center, new Vector3(15f * this.m_defaultBoundsX, 4f, 10f * this.m_defaultBoundsY));
+				skinnedMeshRenderer.localBounds = new Bounds(skinnedMeshRenderer.localBounds.center, new Vector3(15f * this.m_defaultBoundsX, 4f, 10f * this.m_defaultBoundsY));
 			}
 		}
 
@@ -1419,13 +1419,13 @@ namespace KingdomsClient
 			this.m_bannerTransform.localScale = bannerPrefab.transform.localScale;
 			this.m_bannerTransform.name = "Banner_" + this.Model.UniqueID;
 			this.m_bannerPoleTransform = this.m_bannerTransform.FindChild("BA_banner_pole");
-			GameObject gameObject = this.m_bannerTransform.FindChild("BA_banner_flag").gameObject;
-			MeshRenderer component = gameObject.GetComponent<MeshRenderer>();
+			GameObject flagObject = this.m_bannerTransform.FindChild("BA_banner_flag").gameObject;
+			MeshRenderer flagRenderer = flagObject.GetComponent<MeshRenderer>();
 			// The flag's shader is copied and renamed per unit, so each banner has its own shader
 			// instance.
-			component.material.shader = UnityEngine.Object.Instantiate(component.material.shader);
-			component.material.shader.name = "BannerShader_" + this.Model.UniqueID;
-			this.m_bannerFlagMaterial = gameObject.GetComponent<MeshRenderer>().material;
+			flagRenderer.material.shader = UnityEngine.Object.Instantiate(flagRenderer.material.shader);
+			flagRenderer.material.shader.name = "BannerShader_" + this.Model.UniqueID;
+			this.m_bannerFlagMaterial = flagObject.GetComponent<MeshRenderer>().material;
 			this.SetBannerFlagColour(base.Army.Colour);
 			this.m_bannerPennant = this.m_bannerTransform.FindChild("BA_banner_pennant").gameObject;
 			this.m_bannerPennantMaterial = this.m_bannerPennant.GetComponent<MeshRenderer>().material;
@@ -1445,57 +1445,57 @@ namespace KingdomsClient
 		private GameObject GetBannerPrefab()
 		{
 			ClientBattleSetup battleSettings = ClientBattle.BattleSettings;
-			GameObject gameObject;
-			GameObject gameObject2;
-			GameObject gameObject3;
-			GameObject gameObject4;
+			GameObject leftLight;
+			GameObject leftDark;
+			GameObject rightLight;
+			GameObject rightDark;
 			if (this.Model.IsCavalry)
 			{
-				gameObject = battleSettings.BannerCavalryLeftLightPrefab;
-				gameObject2 = battleSettings.BannerCavalryLeftDarkPrefab;
-				gameObject3 = battleSettings.BannerCavalryRightLightPrefab;
-				gameObject4 = battleSettings.BannerCavalryRightDarkPrefab;
+				leftLight = battleSettings.BannerCavalryLeftLightPrefab;
+				leftDark = battleSettings.BannerCavalryLeftDarkPrefab;
+				rightLight = battleSettings.BannerCavalryRightLightPrefab;
+				rightDark = battleSettings.BannerCavalryRightDarkPrefab;
 			}
 			else if (this.Model.RangeWeapon == RangeWeaponType.Javelin)
 			{
-				gameObject = battleSettings.BannerJavelinLeftLightPrefab;
-				gameObject2 = battleSettings.BannerJavelinLeftDarkPrefab;
-				gameObject3 = battleSettings.BannerJavelinRightLightPrefab;
-				gameObject4 = battleSettings.BannerJavelinRightDarkPrefab;
+				leftLight = battleSettings.BannerJavelinLeftLightPrefab;
+				leftDark = battleSettings.BannerJavelinLeftDarkPrefab;
+				rightLight = battleSettings.BannerJavelinRightLightPrefab;
+				rightDark = battleSettings.BannerJavelinRightDarkPrefab;
 			}
 			else if (this.Model.RangeWeapon != RangeWeaponType.None)
 			{
-				gameObject = battleSettings.BannerRangedLeftLightPrefab;
-				gameObject2 = battleSettings.BannerRangedLeftDarkPrefab;
-				gameObject3 = battleSettings.BannerRangedRightLightPrefab;
-				gameObject4 = battleSettings.BannerRangedRightDarkPrefab;
+				leftLight = battleSettings.BannerRangedLeftLightPrefab;
+				leftDark = battleSettings.BannerRangedLeftDarkPrefab;
+				rightLight = battleSettings.BannerRangedRightLightPrefab;
+				rightDark = battleSettings.BannerRangedRightDarkPrefab;
 			}
 			else if (this.Model.MeleeType == MeleeType.HeavyMelee)
 			{
-				gameObject = battleSettings.BannerSwordLeftLightPrefab;
-				gameObject2 = battleSettings.BannerSwordLeftDarkPrefab;
-				gameObject3 = battleSettings.BannerSwordRightLightPrefab;
-				gameObject4 = battleSettings.BannerSwordRightDarkPrefab;
+				leftLight = battleSettings.BannerSwordLeftLightPrefab;
+				leftDark = battleSettings.BannerSwordLeftDarkPrefab;
+				rightLight = battleSettings.BannerSwordRightLightPrefab;
+				rightDark = battleSettings.BannerSwordRightDarkPrefab;
 			}
 			else if (this.Model.ContactWeapon == ContactWeaponType.Spear)
 			{
-				gameObject = battleSettings.BannerPikeLeftLightPrefab;
-				gameObject2 = battleSettings.BannerPikeLeftDarkPrefab;
-				gameObject3 = battleSettings.BannerPikeRightLightPrefab;
-				gameObject4 = battleSettings.BannerPikeRightDarkPrefab;
+				leftLight = battleSettings.BannerPikeLeftLightPrefab;
+				leftDark = battleSettings.BannerPikeLeftDarkPrefab;
+				rightLight = battleSettings.BannerPikeRightLightPrefab;
+				rightDark = battleSettings.BannerPikeRightDarkPrefab;
 			}
 			else
 			{
-				gameObject = battleSettings.BannerMeleeLeftLightPrefab;
-				gameObject2 = battleSettings.BannerMeleeLeftDarkPrefab;
-				gameObject3 = battleSettings.BannerMeleeRightLightPrefab;
-				gameObject4 = battleSettings.BannerMeleeRightDarkPrefab;
+				leftLight = battleSettings.BannerMeleeLeftLightPrefab;
+				leftDark = battleSettings.BannerMeleeLeftDarkPrefab;
+				rightLight = battleSettings.BannerMeleeRightLightPrefab;
+				rightDark = battleSettings.BannerMeleeRightDarkPrefab;
 			}
-			GameObject prefab = (this.Model.Side == SideType.Left) ? gameObject : gameObject3;
-			GameObject prefab2 = (this.Model.Side == SideType.Left) ? gameObject2 : gameObject4;
+			GameObject lightPrefab = (this.Model.Side == SideType.Left) ? leftLight : rightLight;
+			GameObject darkPrefab = (this.Model.Side == SideType.Left) ? leftDark : rightDark;
 			// An army colour brighter than the threshold gets the dark banner variant, and any
 			// other colour gets the light one.
-			return (ColourHelpers.Luminance(base.Army.Colour) > battleSettings.BannerFlagLuminanceThreshold) ? prefab2 : prefab;
+			return (ColourHelpers.Luminance(base.Army.Colour) > battleSettings.BannerFlagLuminanceThreshold) ? darkPrefab : lightPrefab;
 		}
 
 		/// <summary>
@@ -1508,12 +1508,12 @@ namespace KingdomsClient
 			if (newPower == PowerType.Swarm)
 			{
 				this.m_swarmTotalTime = (float)this.Model.CurrentState.ActivePowerTimeLeft;
-				Vector3 vector = (this.AliveBoundingBoxGlobalMin + this.AliveBoundingBoxGlobalMax) * 0.5f;
+				Vector3 unitCentre = (this.AliveBoundingBoxGlobalMin + this.AliveBoundingBoxGlobalMax) * 0.5f;
 				this.m_goSwarmProjectile = (UnityEngine.Object.Instantiate(ClientBattle.BattleSettings.SwarmProjectile) as GameObject);
 				this.m_goSwarmProjectile.transform.parent = base.Army.Battlefield.UnitFXRootNode;
 				// The start point is stored, because SwarmUpdate moves the projectile from here to
 				// the unit.
-				this.m_goSwarmProjectile.transform.position = (this.m_swarmStartPosition = new Vector3(vector.x, 0f, 0f) + new Vector3(0f, 0f, -30f));
+				this.m_goSwarmProjectile.transform.position = (this.m_swarmStartPosition = new Vector3(unitCentre.x, 0f, 0f) + new Vector3(0f, 0f, -30f));
 			}
 		}
 
@@ -1552,10 +1552,10 @@ namespace KingdomsClient
 			{
 				return;
 			}
-			float num = (float)this.Model.CurrentState.ActivePowerTimeLeft;
+			float timeLeft = (float)this.Model.CurrentState.ActivePowerTimeLeft;
 			// During the first second of the power, the projectile flies from its start point to 5
 			// units above the unit's centre.
-			if (num > this.m_swarmTotalTime - 1f)
+			if (timeLeft > this.m_swarmTotalTime - 1f)
 			{
 				if (this.m_goSwarmExplosion != null)
 				{
@@ -1567,15 +1567,15 @@ namespace KingdomsClient
 					UnityEngine.Object.Destroy(this.m_swarmBees);
 					this.m_swarmBees = null;
 				}
-				Vector3 vector = (this.AliveBoundingBoxGlobalMin + this.AliveBoundingBoxGlobalMax) * 0.5f;
+				Vector3 flightTarget = (this.AliveBoundingBoxGlobalMin + this.AliveBoundingBoxGlobalMax) * 0.5f;
 				Vector3 swarmStartPosition = this.m_swarmStartPosition;
-				vector = base.Army.GetLocalTerrainPosition(vector + Vector3.up * 5f);
-				float d = (this.m_swarmTotalTime - num) / 1f;
-				// The arc is 0 at both ends and highest in the middle. At d = 0.5 the lift factor
+				flightTarget = base.Army.GetLocalTerrainPosition(flightTarget + Vector3.up * 5f);
+				float progress = (this.m_swarmTotalTime - timeLeft) / 1f;
+				// The arc is 0 at both ends and highest in the middle. At progress = 0.5 the lift factor
 				// is 1 − 0.707 ≈ 0.29, multiplied by 0.6 times the z distance.
-				float d2 = Mathf.Sin(3.14159274f * (0.25f + 0.5f * d)) - Mathf.Sin(0.7853982f);
-				float num2 = 0.6f * Mathf.Abs(vector.z - swarmStartPosition.z);
-				Vector3 position = swarmStartPosition * (1f - d) + vector * d + new Vector3(0f, num2 * d2, 0f);
+				float arc = Mathf.Sin(3.14159274f * (0.25f + 0.5f * progress)) - Mathf.Sin(0.7853982f);
+				float arcHeight = 0.6f * Mathf.Abs(flightTarget.z - swarmStartPosition.z);
+				Vector3 position = swarmStartPosition * (1f - progress) + flightTarget * progress + new Vector3(0f, arcHeight * arc, 0f);
 				this.m_goSwarmProjectile.transform.position = position;
 				return;
 			}
@@ -1602,20 +1602,20 @@ namespace KingdomsClient
 				UnityEngine.Object.Destroy(this.m_goSwarmProjectile, 0.5f);
 				this.m_goSwarmProjectile = null;
 			}
-			Vector3 vector2 = (this.AliveBoundingBoxGlobalMin + this.AliveBoundingBoxGlobalMax) * 0.5f;
-			vector2 = base.Army.GetLocalTerrainPosition(vector2 + Vector3.up * 5f);
+			Vector3 impactPosition = (this.AliveBoundingBoxGlobalMin + this.AliveBoundingBoxGlobalMax) * 0.5f;
+			impactPosition = base.Army.GetLocalTerrainPosition(impactPosition + Vector3.up * 5f);
 			this.m_goSwarmExplosion = (UnityEngine.Object.Instantiate(ClientBattle.BattleSettings.SwarmExplosion) as GameObject);
 			this.m_goSwarmExplosion.transform.parent = base.Army.Battlefield.UnitFXRootNode;
-			this.m_goSwarmExplosion.transform.position = vector2;
+			this.m_goSwarmExplosion.transform.position = impactPosition;
 			UnitView.ParticlesAction(this.m_goSwarmExplosion, UnitView.ParticleAction.Play);
 			UnityEngine.Object.Destroy(this.m_goSwarmExplosion, 5f);
 			// The explosion clears itself after 5 seconds, so the field is cleared at once and
 			// later cleanup will not touch it.
 			this.m_goSwarmExplosion = null;
-			SoundEngine.TriggerOneShotSound("battle_projectile_bees_impact", vector2);
+			SoundEngine.TriggerOneShotSound("battle_projectile_bees_impact", impactPosition);
 			this.m_swarmBees = (UnityEngine.Object.Instantiate(ClientBattle.BattleSettings.SwarmLoop) as GameObject);
 			this.m_swarmBees.transform.parent = base.Army.Battlefield.UnitFXRootNode;
-			this.m_swarmBees.transform.position = vector2;
+			this.m_swarmBees.transform.position = impactPosition;
 			UnitView.ParticlesAction(this.m_swarmBees, UnitView.ParticleAction.PlayLoop);
 		}
 
@@ -1623,22 +1623,22 @@ namespace KingdomsClient
 		{
 			// Only the direct children are scanned. A particle system on the root object itself,
 			// or deeper in the hierarchy, is not affected.
-			foreach (Transform item in gameObject.transform)
+			foreach (Transform child in gameObject.transform)
 			{
-				ParticleSystem component = item.GetComponent<ParticleSystem>();
-				if (component != null)
+				ParticleSystem particleSystem = child.GetComponent<ParticleSystem>();
+				if (particleSystem != null)
 				{
 					switch (particleAction)
 					{
 					case UnitView.ParticleAction.Play:
-						component.Play();
+						particleSystem.Play();
 						break;
 					case UnitView.ParticleAction.PlayLoop:
-						component.loop = true;
-						component.Play();
+						particleSystem.loop = true;
+						particleSystem.Play();
 						break;
 					case UnitView.ParticleAction.Unloop:
-						component.loop = false;
+						particleSystem.loop = false;
 						break;
 					}
 				}
