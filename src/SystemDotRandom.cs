@@ -19,19 +19,19 @@ public class SystemDotRandom
     {
         m_seedArray = new int[56];
         // int.MinValue has no positive Abs, so it maps to int.MaxValue.
-        var num = Seed - (seed == int.MinValue ? int.MaxValue : Math.Abs(seed));
-        m_seedArray[55] = num;
-        var num2 = 1;
+        var previous = Seed - (seed == int.MinValue ? int.MaxValue : Math.Abs(seed));
+        m_seedArray[55] = previous;
+        var value = 1;
         for (var i = 1; i < 55; i++)
         {
-            var num3 = 21 * i % 55;
-            m_seedArray[num3] = num2;
-            num2 = num - num2;
-            if (num2 < 0)
+            var index = 21 * i % 55;
+            m_seedArray[index] = value;
+            value = previous - value;
+            if (value < 0)
             {
-                num2 += int.MaxValue;
+                value += int.MaxValue;
             }
-            num = m_seedArray[num3];
+            previous = m_seedArray[index];
         }
         for (var j = 1; j < 5; j++)
         {
@@ -57,12 +57,12 @@ public class SystemDotRandom
     {
         // The span is computed in long so wide ranges such as int.MinValue to int.MaxValue do not
         // overflow.
-        var num = (long)maxValue - (long)minValue;
-        if (num <= 2147483647L)
+        var range = (long)maxValue - (long)minValue;
+        if (range <= 2147483647L)
         {
-            return (int)(Sample() * num) + minValue;
+            return (int)(Sample() * range) + minValue;
         }
-        return (int)((long)(GetSampleForLargeRange() * num) + minValue);
+        return (int)((long)(GetSampleForLargeRange() * range) + minValue);
     }
 
     /// <summary>
@@ -94,30 +94,30 @@ public class SystemDotRandom
 
     private int InternalSample()
     {
-        var num = m_inext;
-        var num2 = m_inextp;
-        if (++num >= 56)
+        var next = m_inext;
+        var nextP = m_inextp;
+        if (++next >= 56)
         {
-            num = 1;
+            next = 1;
         }
-        if (++num2 >= 56)
+        if (++nextP >= 56)
         {
-            num2 = 1;
+            nextP = 1;
         }
-        var num3 = m_seedArray[num] - m_seedArray[num2];
+        var sample = m_seedArray[next] - m_seedArray[nextP];
         // int.MaxValue is excluded so that Sample stays below 1.
-        if (num3 == 2147483647)
+        if (sample == 2147483647)
         {
-            num3--;
+            sample--;
         }
-        if (num3 < 0)
+        if (sample < 0)
         {
-            num3 += int.MaxValue;
+            sample += int.MaxValue;
         }
-        m_seedArray[num] = num3;
-        m_inext = num;
-        m_inextp = num2;
-        return num3;
+        m_seedArray[next] = sample;
+        m_inext = next;
+        m_inextp = nextP;
+        return sample;
     }
 
     /// <summary>
@@ -126,11 +126,11 @@ public class SystemDotRandom
     /// </summary>
     private double GetSampleForLargeRange()
     {
-        var num = InternalSample();
+        var sample = InternalSample();
         if (InternalSample() % 2 == 0)
         {
-            num = -num;
+            sample = -sample;
         }
-        return (num + 2147483646.0) / 4294967293.0;
+        return (sample + 2147483646.0) / 4294967293.0;
     }
 }
