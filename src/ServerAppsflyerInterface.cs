@@ -21,16 +21,16 @@ public static class ServerAppsflyerInterface
 
         if (parameters != null)
         {
-            var ars = new string[parameters.Count];
+            var jsonPairs = new string[parameters.Count];
             var i = 0;
             foreach (var kvp in parameters)
             {
                 // Every value is sent as a JSON string, whatever its type; a null value becomes an
                 // empty string.
-                ars[i++] = "\"" + JsonEscape(kvp.Key) + "\": \"" + JsonEscape(kvp.Value != null ? kvp.Value.ToString() : null) + "\"";
+                jsonPairs[i++] = "\"" + JsonEscape(kvp.Key) + "\": \"" + JsonEscape(kvp.Value != null ? kvp.Value.ToString() : null) + "\"";
             }
 
-            parameterString += "\"eventValue\":\n{\n" + String.Join(",", ars) + "\n}\n";
+            parameterString += "\"eventValue\":\n{\n" + String.Join(",", jsonPairs) + "\n}\n";
         }
         else
         {

@@ -645,11 +645,11 @@ namespace KingdomsClient
                         // otherwise Main with the Main setup.
                         case StateType.MyArmy:
                             {
-                                Transform goQpath = m_goCameras.transform.FindChild("Intro");
+                                Transform introPath = m_goCameras.transform.FindChild("Intro");
 
-                                if (goQpath != null)
+                                if (introPath != null)
                                 {
-                                    m_cameraPath.Initialize(goQpath.gameObject);
+                                    m_cameraPath.Initialize(introPath.gameObject);
                                     m_state = StateType.Path;
                                 }
                                 else

@@ -327,7 +327,7 @@ namespace KingdomsClient
         /// and the caller uses that to set the initial camera and send ConnectCompleted.
         /// </summary>
         protected override bool ProcessServerMessage(string message) {
-            var tut = false;
+            var realmReceived = false;
 
             using (var reader = new StringReader(message)) {
                 while (true) {
@@ -385,7 +385,7 @@ namespace KingdomsClient
                             break;
                         case RealmServerMessageType.ClientRealm:
                             DeserializeClientRealm(reader);
-                            tut = true;
+                            realmReceived = true;
                             break;
                         case RealmServerMessageType.ClientRealmState:
 
@@ -503,7 +503,7 @@ namespace KingdomsClient
                 m_firstPanelSetup = false;
             }
 
-            return tut;
+            return realmReceived;
         }
 
         #region Event Handling

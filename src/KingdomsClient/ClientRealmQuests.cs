@@ -64,11 +64,11 @@ namespace KingdomsClient
 
 				foreach(ActiveQuestObjectivesSet set in m_activeRealmQuests)
 				{
-					ulong quo, qur, quc;
-					set.GetStateValues(out quo, out qur, out quc);
-					objsValue += quo;
-					reqsValue += qur;
-					rewardPendingValue += quc;
+					ulong completeCount, progressCount, targetCount;
+					set.GetStateValues(out completeCount, out progressCount, out targetCount);
+					objsValue += completeCount;
+					reqsValue += progressCount;
+					rewardPendingValue += targetCount;
 				}
 
 				value |= (objsValue << (int)objsShift);

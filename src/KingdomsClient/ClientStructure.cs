@@ -781,12 +781,12 @@ namespace KingdomsClient
 		{
 			GameObject wall = null;
 			var enemy = GridCell.HexGrid.GetCell((uint)GridCell.Invader);
-			var range = GridCell.HexGrid.GetPerimeter(GridCell, enemy);
-			if (range == PerimeterType.OuterWall || range == PerimeterType.InnerWall)
+			var perimeterType = GridCell.HexGrid.GetPerimeter(GridCell, enemy);
+			if (perimeterType == PerimeterType.OuterWall || perimeterType == PerimeterType.InnerWall)
 			{
-				var code = HexGrid.GetUniqueIndexOfCells(GridCell, enemy);
-				var perimeter = (ClientHexGrid)GridCell.HexGrid;
-				wall = perimeter.ClientPerimeterRenderer.GetWallModel(code);
+				var wallKey = HexGrid.GetUniqueIndexOfCells(GridCell, enemy);
+				var clientGrid = (ClientHexGrid)GridCell.HexGrid;
+				wall = clientGrid.ClientPerimeterRenderer.GetWallModel(wallKey);
 			}
 
 			if (wall)

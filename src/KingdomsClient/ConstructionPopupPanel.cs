@@ -260,8 +260,8 @@ namespace KingdomsClient
             }
 
             // The arrow sprite is looked up on every call rather than cached.
-            UISprite m_expandIcon = TransformHelpers.FindIncludingInactive(m_bonusButton.transform, "Arrow").GetComponent<UISprite>();
-            m_expandIcon.spriteName = open ? "RE_arrow_contract" : "RE_arrow_expand";
+            UISprite expandIcon = TransformHelpers.FindIncludingInactive(m_bonusButton.transform, "Arrow").GetComponent<UISprite>();
+            expandIcon.spriteName = open ? "RE_arrow_contract" : "RE_arrow_expand";
         }
 
         private Vector3 PopupPosition

@@ -928,9 +928,9 @@ namespace KingdomsClient
             }
             else if (panelToShow == PanelType.LoginQuery)
             {
-                string qa1 = m_languageManager.GetLocalizedString(LocalizedStringID.MainMenu_Tooltip_Description_LogIn_Progress);
-                string qa2 = m_languageManager.GetLocalizedString(LocalizedStringID.MainMenu_Tooltip_Description_LogIn_NoProgress);
-                ShowMessageBox(m_languageManager.GetLocalizedString(LocalizedStringID.MainMenu_Tooltip_Header_LogIn), qa1 + "\n\n" + qa2);
+                string progressText = m_languageManager.GetLocalizedString(LocalizedStringID.MainMenu_Tooltip_Description_LogIn_Progress);
+                string noProgressText = m_languageManager.GetLocalizedString(LocalizedStringID.MainMenu_Tooltip_Description_LogIn_NoProgress);
+                ShowMessageBox(m_languageManager.GetLocalizedString(LocalizedStringID.MainMenu_Tooltip_Header_LogIn), progressText + "\n\n" + noProgressText);
             }
             else
             {

@@ -263,27 +263,27 @@ namespace KingdomsClient
 
             // Setup buttons for elements
             var titleString = string.Empty;
-            foreach( var obtainer in showingElements )
+            foreach( var documentType in showingElements )
             {
                 // Get display GO
                 var buttonTransform = this.Transform.FindIncludingInactive(showingButtonsCount + "Button");
                 NGUITools.SetActive(buttonTransform.gameObject, true);
                 
                 // Set Title and callback for click
-                var title = TermsOfServicePanel.GetTitle(obtainer, this.LanguageManager);
+                var title = TermsOfServicePanel.GetTitle(documentType, this.LanguageManager);
                 buttonTransform.GetComponent<UILabel>().text = "[u]" + title + "[/u]";
                 // All titles are joined with spaces so the button grid can be sized from their
                 // combined printed width.
                 titleString += " " + title + " ";
-                buttonTransform.GetComponent<UIButtonClick>().OnClicked = GetCallback(obtainer);
+                buttonTransform.GetComponent<UIButtonClick>().OnClicked = GetCallback(documentType);
 
                 // Keep for swapping
-                this.m_buttons.Add(obtainer, buttonTransform);
+                this.m_buttons.Add(documentType, buttonTransform);
 
                 // Check preselected
                 if( showingButtonsCount == preselected )
                 {
-                    selected = obtainer;
+                    selected = documentType;
                 }
 
                 showingButtonsCount++;

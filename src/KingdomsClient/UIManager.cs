@@ -104,12 +104,12 @@ namespace KingdomsClient
 		public bool IsButtonDisabled(GameObject buttonObj)
 		{
 			UIButton uiButton = buttonObj.GetComponent<UIButton>();
-			bool highlighted = buttonObj.GetComponent<UIButtonClick>() != null && buttonObj.GetComponent<UIButtonClick>().HandlePress;
+			bool handlesPress = buttonObj.GetComponent<UIButtonClick>() != null && buttonObj.GetComponent<UIButtonClick>().HandlePress;
 			var enabled = !ClientRealmState.HasBlockingPendingOrder;
 			if (enabled && ClientRealmState.TutorialActive && uiButton != null)
 				enabled = ClientRealmState.ClientRealmTutorial.IsButtonEnabled(uiButton);
 
-			if (highlighted && !IsIconHighlighted(buttonObj))
+			if (handlesPress && !IsIconHighlighted(buttonObj))
 				return true;
 
 			return !enabled;
@@ -1795,17 +1795,17 @@ namespace KingdomsClient
 				AddCellIcon(cell, icon);
 			}
 
-            var collider = icon.GameObject.GetComponent<UIButtonClick>();
+            var buttonClick = icon.GameObject.GetComponent<UIButtonClick>();
+			if (buttonClick != null)
+            {
+                buttonClick.enabled = interactive;
+                buttonClick.HandlePress = handlePress;
+            }
+
+            var collider = icon.GameObject.GetComponent<BoxCollider>();
 			if (collider != null)
             {
                 collider.enabled = interactive;
-                collider.HandlePress = handlePress;
-            }
-
-            var collider2 = icon.GameObject.GetComponent<BoxCollider>();
-			if (collider2 != null)
-            {
-                collider2.enabled = interactive;
             }
 
 			// The presence of an exclusive icon type hides every other icon on the cell. When
