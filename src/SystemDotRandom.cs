@@ -58,7 +58,7 @@ public class SystemDotRandom
         // The span is computed in long so wide ranges such as int.MinValue to int.MaxValue do not
         // overflow.
         var range = (long)maxValue - (long)minValue;
-        if (range <= 2147483647L)
+        if (range <= int.MaxValue)
         {
             return (int)(Sample() * range) + minValue;
         }
@@ -106,7 +106,7 @@ public class SystemDotRandom
         }
         var sample = m_seedArray[next] - m_seedArray[nextP];
         // int.MaxValue is excluded so that Sample stays below 1.
-        if (sample == 2147483647)
+        if (sample == int.MaxValue)
         {
             sample--;
         }

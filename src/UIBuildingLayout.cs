@@ -14,7 +14,7 @@ public class UIBuildingLayout
     public string CreateBuildingScene(GridCellType cellType, int tier, bool isCathedral, out GameObject building)
     {
         GameObject buildingPrefab = ClientRealm.StructureSettings.GetStructureModel(
-            isCathedral ? 999 : 0,
+            isCathedral ? KingdomsRealm.SharedStructure.CathedralProgressionIndex : 0,
             cellType, tier, ClientRealmState.Season, 0, false);
 
         string seasonAppendix = string.Empty;

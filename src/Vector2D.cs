@@ -129,7 +129,7 @@ public struct Vector2D
 	/// before any battle runs, so the angle constructor never reads a null table.
 	/// </summary>
 	public static void CreateRotations() {
-		m_rotations = new Vector2D[(int)360 * (int)m_rotationTimes];
+		m_rotations = new Vector2D[360 * (int)m_rotationTimes];
 		for(int i = 0; i < m_rotations.Length; i++) {
 			Fixed32 nextAngle = (Fixed32)i;
 			nextAngle /= m_rotationTimes;

@@ -2281,8 +2281,8 @@ namespace KingdomsClient
 		/// </summary>
 		private int SortUnitList(Transform transform1, Transform transform2)
 		{
-			var TypeValue1 = (int)(Int32.Parse(transform1.name.Substring(0, 3)) / 100);
-			var TypeValue2 = (int)(Int32.Parse(transform2.name.Substring(0, 3)) / 100);
+			var TypeValue1 = Int32.Parse(transform1.name.Substring(0, 3)) / 100;
+			var TypeValue2 = Int32.Parse(transform2.name.Substring(0, 3)) / 100;
 
 			// First sort by headers
 			if (TypeValue1 < TypeValue2)

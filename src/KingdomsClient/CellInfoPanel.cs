@@ -233,10 +233,10 @@ namespace KingdomsClient
 		{
 			public Workers()
 			{
-				Dudes = new UISprite[5];
-				Life = new UILabel[5];
-				Slider = new UISlider[5];
-				SliderForeground = new UISprite[5];
+				Dudes = new UISprite[NumWorkerSlots];
+				Life = new UILabel[NumWorkerSlots];
+				Slider = new UISlider[NumWorkerSlots];
+				SliderForeground = new UISprite[NumWorkerSlots];
 			}
 
 			public Transform LocalTransform

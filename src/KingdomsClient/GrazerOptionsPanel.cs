@@ -80,9 +80,9 @@ namespace KingdomsClient
 			// Clear the wait when nothing was pending or when this update carries the
 			// acknowledgement for the last order sent; an update for any other message leaves the
 			// wait in place.
-			if(m_waitingAckID == -2147483648 || m_waitingAckID == messageID)
+			if(m_waitingAckID == NotWaitingAck || m_waitingAckID == messageID)
 			{
-				m_waitingAckID = -2147483648;
+				m_waitingAckID = NotWaitingAck;
 			}
 
 			// Buttons are rebuilt on every realm update, whether or not the awaited

@@ -47,7 +47,7 @@ namespace KingdomsClient
                     var forward = (ClientBattle.Instance.LocalClientID == 0 ? -toSoldier.Transform.forward : toSoldier.Transform.forward);
                     // -57.29578 is -180/π and turns atan2 radians into degrees of yaw. Example:
                     // forward (0,0,1) gives atan2 = π/2, which is -90°.
-                    m_transform.localRotation = Quaternion.Euler(0.0f, -57.29578f * Mathf.Atan2(forward.z, forward.x), 0);
+                    m_transform.localRotation = Quaternion.Euler(0.0f, -Mathf.Rad2Deg * Mathf.Atan2(forward.z, forward.x), 0);
                     // The projectile is shifted along forward by centerOffset times its width. For
                     // a javelin that is 0.55 × size.
                     m_transform.position = toSoldier.Spine2Transform.position + forward * size * centerOffset;

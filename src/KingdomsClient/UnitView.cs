@@ -362,7 +362,7 @@ namespace KingdomsClient
 			// The bounds are fixed rather than recomputed each frame, so they must enclose the
 			// whole unit. SetEnlargedBounds widens them later.
 			skinnedMeshRenderer.updateWhenOffscreen = false;
-			skinnedMeshRenderer.localBounds = new Bounds(new Vector3(0f, 1f, 0f), new Vector3(this.m_defaultBoundsX, 4f, this.m_defaultBoundsY));
+			skinnedMeshRenderer.localBounds = new Bounds(new Vector3(0f, 1f, 0f), new Vector3(this.m_defaultBoundsX, DefaultBoundsHeight, this.m_defaultBoundsY));
 			skinnedMeshRenderer.sharedMesh = new Mesh();
 			skinnedMeshRenderer.sharedMesh.CombineMeshes(combineInstances.ToArray(), true, true);
 			skinnedMeshRenderer.sharedMaterial = sharedMaterial;
@@ -710,8 +710,8 @@ namespace KingdomsClient
 			DataBlock dataBlock = new DataBlock(null, textAsset.text);
 			// The loop expects exactly 138 categories, and each one is looked up by its enum name
 			// in the "Animations" block of the data file.
-			this.m_categoryNames = new string[138];
-			for (int i = 0; i < 138; i++)
+			this.m_categoryNames = new string[(int)BattleAnimCategoryType.Count];
+			for (int i = 0; i < (int)BattleAnimCategoryType.Count; i++)
 			{
 				string categoryName = ((BattleAnimCategoryType)i).ToString();
 				DataBlock categoryFrames = dataBlock["Animations"][categoryName];
@@ -941,7 +941,7 @@ namespace KingdomsClient
 					this.m_goMesh.transform.localPosition = this.m_goMesh.transform.position;
 					// The bounds are enlarged only once, the first time the state value reaches 2
 					// or higher, or when a slot change starts.
-					if ((this.m_hasDefaultBounds && this.Model.CurrentState.State >= (UnitModel.StateType)2) || this.Model.CurrentState.InSlotChange)
+					if ((this.m_hasDefaultBounds && this.Model.CurrentState.State >= UnitModel.StateType.March) || this.Model.CurrentState.InSlotChange)
 					{
 						this.SetEnlargedBounds(this.m_goMesh);
 						this.SetEnlargedBounds(this.m_goSubMesh);
@@ -1385,7 +1385,7 @@ namespace KingdomsClient
 				// Widens the fixed bounds to 15 times the default x and 10 times the default y, so
 				// the mesh is not culled while soldiers spread out. A null object is ignored, as
 				// with infantry that have no sub mesh.
-				skinnedMeshRenderer.localBounds = new Bounds(skinnedMeshRenderer.localBounds.center, new Vector3(15f * this.m_defaultBoundsX, 4f, 10f * this.m_defaultBoundsY));
+				skinnedMeshRenderer.localBounds = new Bounds(skinnedMeshRenderer.localBounds.center, new Vector3(15f * this.m_defaultBoundsX, DefaultBoundsHeight, 10f * this.m_defaultBoundsY));
 			}
 		}
 
@@ -1573,7 +1573,7 @@ namespace KingdomsClient
 				float progress = (this.m_swarmTotalTime - timeLeft) / 1f;
 				// The arc is 0 at both ends and highest in the middle. At progress = 0.5 the lift factor
 				// is 1 − 0.707 ≈ 0.29, multiplied by 0.6 times the z distance.
-				float arc = Mathf.Sin(3.14159274f * (0.25f + 0.5f * progress)) - Mathf.Sin(0.7853982f);
+				float arc = Mathf.Sin(Mathf.PI * (0.25f + 0.5f * progress)) - Mathf.Sin(0.7853982f);
 				float arcHeight = 0.6f * Mathf.Abs(flightTarget.z - swarmStartPosition.z);
 				Vector3 position = swarmStartPosition * (1f - progress) + flightTarget * progress + new Vector3(0f, arcHeight * arc, 0f);
 				this.m_goSwarmProjectile.transform.position = position;

@@ -66,12 +66,12 @@ namespace KingdomsClient
             {
                 float angle = 90.0f - i * 60.0f;
                 // Converts degrees to radians, since 0.01745329252 is π/180.
-                float angleInRadians = angle * 0.01745329252f;
+                float angleInRadians = angle * Mathf.Deg2Rad;
 
                 m_waterfallsDir[i] = new Vector3(Mathf.Sin(angleInRadians), 0, Mathf.Cos(angleInRadians));
 
                 float c_angle = 60.0f - i * 60.0f;
-                float c_angleInRadians = c_angle * 0.01745329252f;
+                float c_angleInRadians = c_angle * Mathf.Deg2Rad;
                 m_waterfallsCornerDir[i] = new Vector3(Mathf.Sin(c_angleInRadians), 0, Mathf.Cos(c_angleInRadians));
             }
 

@@ -9,9 +9,9 @@ namespace KingdomsRealm
 	{
 		private bool m_towerInspected;
 		/// <summary>
-		/// 999 is the default direction kept when there is no saved data.
+		/// HexDirection.None is the default direction kept when there is no saved data.
 		/// </summary>
-		private int m_direction = 999;
+		private int m_direction = HexDirection.None;
 		public bool EnemyTowerInspected
 		{
 			get

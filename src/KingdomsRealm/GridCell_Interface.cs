@@ -1954,7 +1954,7 @@ namespace KingdomsRealm
         {
             get
             {
-                return HasStructure && IsPathType ? Structure.Common.Direction : 999;
+                return HasStructure && IsPathType ? Structure.Common.Direction : HexDirection.None;
             }
             set
             {
@@ -1970,7 +1970,7 @@ namespace KingdomsRealm
         {
             get
             {
-                return HasStructure && !IsPathType ? Structure.Common.Direction : 999;
+                return HasStructure && !IsPathType ? Structure.Common.Direction : HexDirection.None;
             }
             set
             {
@@ -2348,8 +2348,8 @@ namespace KingdomsRealm
 
         public bool HasImplicitConnection(int direction)
         {
-            // 999 is the PathDirection value meaning "no path".
-            if (direction < 0 || direction == 999)
+            // HexDirection.None is the PathDirection value meaning "no path".
+            if (direction < 0 || direction == HexDirection.None)
                 return false;
 
             GridCell targetCell = Neighbours[direction];

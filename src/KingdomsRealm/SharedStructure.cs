@@ -103,7 +103,7 @@ namespace KingdomsRealm
             if (GridCell.IsTavern)
             {
                 connectionCount = RealmState.TownsTavernConnectionCount(GridCell.TownCastleCell);
-                int chance = Math.Min(5, connectionCount);
+                int chance = Math.Min(RealmState.MaxTavernConnections, connectionCount);
                 chance *= (tier + 1);
 
                 if (GridCell.AssignedMasterEffectType == MasterEffectType.IncreaseTavernGoldChance)
