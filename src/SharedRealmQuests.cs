@@ -378,7 +378,7 @@ public abstract class SharedRealmQuests
                     {
                         // Reads and throws away the progress of removed quests so later entries
                         // parse from the right place.
-                        var stompem = new ActiveQuestObjectivesSet(new QuestObjectivesSet(), reader, 0);
+                        new ActiveQuestObjectivesSet(new QuestObjectivesSet(), reader, 0);
                     }
                 }
             }

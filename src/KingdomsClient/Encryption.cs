@@ -23,8 +23,7 @@ namespace KingdomsClient
                 hash = hashAlgorithm.ComputeHash(hash);
             }
 
-            string s2 = BitConverter.ToString(hash).Replace("-", string.Empty).ToLower();
-            return s2;
+            return BitConverter.ToString(hash).Replace("-", string.Empty).ToLower();
         }
 
         public static string EncryptString(string s, byte[] key, byte[] iv)
@@ -45,8 +44,7 @@ namespace KingdomsClient
                     byte[] encrypted = msEncrypt.ToArray();
 
                     // Turn it into a base64 string.
-                    string s3 = Convert.ToBase64String(encrypted);
-                    return s3;
+                    return Convert.ToBase64String(encrypted);
                 }
             }
         }

@@ -325,8 +325,7 @@ namespace KingdomsClient
 				BoneWeight[] boneWeights = renderer.sharedMesh.boneWeights;
 				for (int j = 0; j < boneWeights.Length; j++)
 				{
-					BoneWeight sourceBoneWeight = boneWeights[j];
-					BoneWeight boneWeight = sourceBoneWeight;
+					BoneWeight boneWeight = boneWeights[j];
 					// Each soldier's bone indices are shifted by the number of bones already
 					// added, because all bones go into one shared array. For example, if the first
 					// two soldiers have 20 bones each, an index of 3 in the third soldier becomes
@@ -341,8 +340,7 @@ namespace KingdomsClient
 				Transform[] bones = renderer.bones;
 				for (int j = 0; j < bones.Length; j++)
 				{
-					Transform bone = bones[j];
-					allBones.Add(bone);
+					allBones.Add(bones[j]);
 				}
 				CombineInstance combineInstance = default(CombineInstance);
 				combineInstance.mesh = renderer.sharedMesh;
@@ -1208,8 +1206,7 @@ namespace KingdomsClient
 				Color[] chargingColor = ClientBattle.BattleSettings.ChargingColor;
 				for (int i = 0; i < chargingColor.Length; i++)
 				{
-					Color colour = chargingColor[i];
-					colours.Add(colour);
+					colours.Add(chargingColor[i]);
 				}
 			}
 			else

@@ -202,9 +202,7 @@ public abstract class HexGrid
             cell1 = temp;
         }
 
-        var y = (uint)( ( cell1.Y << 24 ) | ( cell1.X << 16 ) | ( cell0.Y << 8 ) | cell0.X );
-        
-        return y;
+        return (uint)( ( cell1.Y << 24 ) | ( cell1.X << 16 ) | ( cell0.Y << 8 ) | cell0.X );
     }
 
     public PerimeterType GetPerimeter( GridCell cell0, GridCell cell1 )
