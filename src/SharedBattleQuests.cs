@@ -31,7 +31,6 @@ public abstract class SharedBattleQuests
     {
         get
         {
-            // EN-49390
             if (!m_enabled)
             {
                 // A disabled quest line reports no progress.
