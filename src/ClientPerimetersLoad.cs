@@ -13,11 +13,11 @@ public class ClientPerimetersLoad
 
     private readonly Dictionary<string, GameObject> m_models = new Dictionary<string, GameObject>();
 
-    public ClientPerimetersLoad(SeasonType season,string qa)
+    public ClientPerimetersLoad(SeasonType season,string qualityPostfix)
     {
         // Only the exact "HQ" picks the high-quality set; any other value picks low quality but
         // still goes into the path.
-        if (qa == "HQ")
+        if (qualityPostfix == "HQ")
         {
             switch (season)
             {
@@ -55,7 +55,7 @@ public class ClientPerimetersLoad
         }
 
         // For example, "HQ" and Winter give "Realm/OnDemand/HQ/Winter/".
-        m_path = "Realm/OnDemand/" + qa + "/" + season + "/";
+        m_path = "Realm/OnDemand/" + qualityPostfix + "/" + season + "/";
     }
 
     public GameObject GetPerimeterModel(PerimeterType type, int direction, int seed, PerimeterVariation variationType = PerimeterVariation.Random)

@@ -20,9 +20,9 @@ public class ClientStructuresLoad
 
     private readonly Dictionary<string, GameObject> m_models = new Dictionary<string, GameObject>();
 
-    public ClientStructuresLoad(SeasonType season, string qa)
+    public ClientStructuresLoad(SeasonType season, string qualityPostfix)
     {
-        bool hq = qa == "HQ";
+        bool hq = qualityPostfix == "HQ";
         switch (season)
         {
             case SeasonType.Autumn:
@@ -39,7 +39,7 @@ public class ClientStructuresLoad
                 break;
         }
 
-        m_path = "Realm/OnDemand/" + qa + "/" + season + "/";
+        m_path = "Realm/OnDemand/" + qualityPostfix + "/" + season + "/";
     }
 
     /// <summary>

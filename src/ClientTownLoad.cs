@@ -14,9 +14,9 @@ public class ClientTownLoad
 
     private readonly Dictionary<string, GameObject> m_models = new Dictionary<string, GameObject>();
 
-    public ClientTownLoad(SeasonType season, string qa)
+    public ClientTownLoad(SeasonType season, string qualityPostfix)
     {
-        bool hq = qa == "HQ";
+        bool hq = qualityPostfix == "HQ";
         switch (season)
         {
             case SeasonType.Autumn:
@@ -33,7 +33,7 @@ public class ClientTownLoad
                 break;
         }
 
-        m_path = "Realm/OnDemand/" + qa + "/" + season + "/";
+        m_path = "Realm/OnDemand/" + qualityPostfix + "/" + season + "/";
     }
 
     /// <summary>
