@@ -47,7 +47,7 @@ namespace Kingdoms.Tests
         [Fact]
         public void AFriendListWithAnEmptySlotStillFindsItsFriends()
         {
-            // The second slot was sent as "x".
+            // The first slot was sent as "x".
             FriendsDetails friends = FriendsDetails.Deserialize("v,2,x,v,7,Bob,x,x,10,x,Offline");
 
             Assert.Equal("Bob", friends.GetFriendName(7));
