@@ -45,6 +45,7 @@ namespace KingdomsClient
 
         private int m_responseCode;
         private string m_responseMessage;
+        private int m_contentLength;
 
         private Queue<string> m_storedQueries;
         private readonly object m_storedQueriesQueueLock;
@@ -120,7 +121,8 @@ namespace KingdomsClient
             try
             {
                 m_tcpClient.ReceiveTimeout = (int)m_connectionTimeoutInMSec;
-                m_tcpClient.BeginConnect(host, port, ConnectCompleted, this);
+                // The attempt's timer goes with it: ConnectCompleted tells its own attempt by it.
+                m_tcpClient.BeginConnect(host, port, ConnectCompleted, m_connectionTimeoutTimer);
             }
             catch (Exception e)
             {
@@ -137,11 +139,15 @@ namespace KingdomsClient
         private void m_connectionTimeoutTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
             var timer = sender as System.Timers.Timer;
-            if (timer != null)
+            lock (m_connectionStateLock)
             {
+                // The connect has completed, or the connection was closed, while this event waited.
+                if (timer == null || timer != m_connectionTimeoutTimer)
+                    return;
+
                 timer.Enabled = false;
                 timer.Close();
-                this.m_connectionTimeoutTimer = timer;
+                this.m_connectionTimeoutTimer = null;
             }
 
             if (this.m_attemptedConnections < m_maximumConnectionAttempts)
@@ -164,68 +170,97 @@ namespace KingdomsClient
 
         void ConnectCompleted(IAsyncResult ar)
         {
-            var request = (HTTPRequest)ar.AsyncState;
+            var request = this;
 
-            if (request == null)
-                return;
+            // The connect has completed, so its timer stops; an attempt whose timer has already
+            // fired, or whose connection was closed, is over.
+            lock (m_connectionStateLock)
+            {
+                if (ar.AsyncState == null || ar.AsyncState != m_connectionTimeoutTimer)
+                    return;
 
+                m_connectionTimeoutTimer.Enabled = false;
+                m_connectionTimeoutTimer.Close();
+                m_connectionTimeoutTimer = null;
+            }
+
+            // A connection closed under this callback (Disconnect on another thread) leaves it
+            // nothing to work on.
             try
             {
-                request.m_tcpClient.EndConnect(ar);
-            }
-            catch (SocketException)
-            {
-                // A refused connection throws here; it takes the not-connected path below.
-            }
-
-            if(!request.m_tcpClient.Connected)
-            {
-                request.Disconnect();
-                return;
-            }
-           
-            request.m_netStream = this.m_tcpClient.GetStream();
-            request.m_sslStream = null;
-
-            request.m_netStream.ReadTimeout = Timeout.Infinite;
-            request.m_netStream.WriteTimeout = Timeout.Infinite;
-
-            if(m_port != 80)
-            {
-                // SSL
-                ServicePointManager.ServerCertificateValidationCallback += 
-                    new RemoteCertificateValidationCallback(CertificatePolicy.ServerCertificateValidationCallback);
-
-
-                request.m_sslStream = new SslStream(request.m_netStream, 
-                    true, 
-                    new RemoteCertificateValidationCallback(CertificatePolicy.ServerCertificateValidationCallback)
-                    );
-
-                request.m_sslStream.ReadTimeout = (int)m_connectionTimeoutInMSec;
-
-                request.m_sslStream.AuthenticateAsClient("GALDAVIA_Server",
-                 null, SslProtocols.Tls, false
-                );
-
-                if(!request.m_sslStream.IsSigned
-                    || !request.m_sslStream.IsEncrypted
-                    || !request.m_sslStream.IsAuthenticated)
+                try
                 {
-                    // ssl hanshake failed
-                    request.Disconnect();
-
-                    if (request.OnError != null)
-                        request.OnError("General_Message_SSL_Auth_Error", HTTPResponse.CreateResponse(500, "General_Message_SSL_Auth_Error", 0));
-                    
-                    return;
+                    request.m_tcpClient.EndConnect(ar);
+                }
+                catch (SocketException)
+                {
+                    // A refused connection throws here; it takes the not-connected path below.
                 }
 
-                request.m_sslStream.ReadTimeout = Timeout.Infinite;
-                request.m_sslStream.WriteTimeout = Timeout.Infinite;
-            }
+                if(!request.m_tcpClient.Connected)
+                {
+                    request.Disconnect();
+                    return;
+                }
+           
+                request.m_netStream = this.m_tcpClient.GetStream();
+                request.m_sslStream = null;
 
-            request.Connected();
+                request.m_netStream.ReadTimeout = Timeout.Infinite;
+                request.m_netStream.WriteTimeout = Timeout.Infinite;
+
+                if(m_port != 80)
+                {
+                    // SSL
+                    ServicePointManager.ServerCertificateValidationCallback += 
+                        new RemoteCertificateValidationCallback(CertificatePolicy.ServerCertificateValidationCallback);
+
+
+                    request.m_sslStream = new SslStream(request.m_netStream, 
+                        true, 
+                        new RemoteCertificateValidationCallback(CertificatePolicy.ServerCertificateValidationCallback)
+                        );
+
+                    request.m_sslStream.ReadTimeout = (int)m_connectionTimeoutInMSec;
+
+                    try
+                    {
+                        request.m_sslStream.AuthenticateAsClient("GALDAVIA_Server",
+                         null, SslProtocols.None, false
+                        );
+                    }
+                    catch (Exception)
+                    {
+                        // A failed handshake throws here; it takes the failed-handshake path below.
+                    }
+
+                    if(!request.m_sslStream.IsSigned
+                        || !request.m_sslStream.IsEncrypted
+                        || !request.m_sslStream.IsAuthenticated)
+                    {
+                        // ssl hanshake failed
+                        request.Disconnect();
+
+                        if (request.OnError != null)
+                            request.OnError("General_Message_SSL_Auth_Error", HTTPResponse.CreateResponse(500, "General_Message_SSL_Auth_Error", 0));
+                    
+                        return;
+                    }
+
+                    request.m_sslStream.ReadTimeout = Timeout.Infinite;
+                    request.m_sslStream.WriteTimeout = Timeout.Infinite;
+                }
+
+                request.Connected();
+            }
+            catch (Exception)
+            {
+                request.Disconnect();
+                if (request.OnError != null)
+                {
+                    request.OnError("General_Message_Disconnected", HTTPResponse.CreateResponse(500, "General_Message_Disconnected", 0));
+                }
+            }
         }
 
         void Connected()
@@ -503,6 +538,7 @@ namespace KingdomsClient
             string[] parts = header.Split((char)10);
 
             bool chunking = false;
+            m_contentLength = 0;
 
             for (int i = 0; i < parts.Length; i++)
             {
@@ -522,6 +558,10 @@ namespace KingdomsClient
                         && s.Contains("chunked"))
                     {
                         chunking = true;
+                    }
+                    else if (s.StartsWith("content-length:"))
+                    {
+                        m_contentLength = Convert.ToInt32(s.Substring("content-length:".Length).Trim());
                     }
                 }
             }
@@ -546,6 +586,12 @@ namespace KingdomsClient
 
             if (!chunked)
             {
+                // A body longer than one read: the rest of what Content-Length gives is read here.
+                while (response.BytesRead < position + m_contentLength)
+                {
+                    ReadMore(response);
+                }
+
                 var newResponse = new HTTPResponse(response.BytesRead - position);
                 newResponse.BytesRead = newResponse.Bytes.Length;
                 Buffer.BlockCopy(response.Bytes, position, newResponse.Bytes, 0, newResponse.BytesRead);
@@ -562,8 +608,14 @@ namespace KingdomsClient
             }
 
             int p = position;
+
+            // The read may end before the chunk-size line does (or right after the header).
+            while (Array.IndexOf(response.Bytes, (byte)10, position, response.BytesRead - position) < 0)
+            {
+                ReadMore(response);
+            }
             
-            for (int i = position; i < response.BytesRead - 2; i++ )
+            for (int i = position; i < response.BytesRead - 1; i++ )
             {
                 if(response.Bytes[i] == 13
                     && response.Bytes[i+1] == 10)
@@ -586,20 +638,15 @@ namespace KingdomsClient
 
             if (responseBytesLength > 0)
             {
-                if(response.BytesRead < position + responseBytesLength)
+                // The chunk's data and the CRLF after it.
+                if(response.BytesRead < position + responseBytesLength + 2)
                 {
                     try
                     {
-                        while(response.BytesRead < position + responseBytesLength)
+                        while(response.BytesRead < position + responseBytesLength + 2)
                         {
                             // get the rest of the response
-                            if(m_sslStream != null)
-                            {
-                                response.BytesRead += m_sslStream.Read(response.Bytes, response.BytesRead, response.Bytes.Length - response.BytesRead);
-                            }else{
-                                response.BytesRead += m_netStream.Read(response.Bytes, response.BytesRead, response.Bytes.Length - response.BytesRead);
-                            }
-
+                            ReadMore(response);
                         }
                     }catch(Exception e)
                     {
@@ -637,6 +684,32 @@ namespace KingdomsClient
             position += responseBytesLength + 2; // 2 for the CRLF after the chunk data
 
             return position;
+        }
+
+        /// <summary>
+        /// Reads what follows into the response's buffer, which grows when it is full. A connection
+        /// that ends before the response does throws.
+        /// </summary>
+        void ReadMore(HTTPResponse response)
+        {
+            if (response.BytesRead == response.Bytes.Length)
+            {
+                Array.Resize(ref response.Bytes, response.Bytes.Length * 2);
+            }
+
+            int bytesJustRead;
+            if(m_sslStream != null)
+            {
+                bytesJustRead = m_sslStream.Read(response.Bytes, response.BytesRead, response.Bytes.Length - response.BytesRead);
+            }else{
+                bytesJustRead = m_netStream.Read(response.Bytes, response.BytesRead, response.Bytes.Length - response.BytesRead);
+            }
+
+            if (bytesJustRead == 0)
+            {
+                throw new Exception("Connection lost, read 0 bytes");
+            }
+            response.BytesRead += bytesJustRead;
         }
 
         private void ResetNetworkConnectionState()

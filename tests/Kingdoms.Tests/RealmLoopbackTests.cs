@@ -25,9 +25,6 @@ namespace Kingdoms.Tests
             {
                 UnityEngine.Object.DestroyImmediate(root);
             }
-            // The realm's last requests (ConnectCompleted) finish before the servers go: the client's
-            // HTTPRequest lets a refused connection escape on a pool thread.
-            Thread.Sleep(500);
             WebRequest.DisconnectAll();
             StandInServers.Stop();
         }

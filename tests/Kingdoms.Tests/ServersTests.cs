@@ -5,6 +5,9 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Net.Security;
+using System.Net.Sockets;
+using System.Security.Authentication;
 using System.Text;
 using System.Threading;
 using System.Linq;
@@ -20,9 +23,8 @@ using WebRequest = KingdomsClient.WebRequest;
 namespace Kingdoms.Tests
 {
     /// <summary>
-    /// The client's own transport (WebRequest, HTTPRequest over TLS 1.0) and ack framing
-    /// (AckSendReceive), wired as ClientComponent wires them, against the realm stand-in. TLS 1.0
-    /// needs the OPENSSL_CONF of stubs/Servers/openssl-tls1.cnf (see the servers' README part).
+    /// The client's own transport (WebRequest, HTTPRequest over TLS) and ack framing
+    /// (AckSendReceive), wired as ClientComponent wires them, against the realm stand-in.
     /// </summary>
     [Collection("Engine")]
     public class ServersTests : IDisposable
@@ -228,7 +230,6 @@ namespace Kingdoms.Tests
                 UnityEngine.Object.DestroyImmediate(root);
             }
             Time.timeScale = 1f;
-            Thread.Sleep(500);
             WebRequest.DisconnectAll();
             StandInServers.Stop();
         }
@@ -323,6 +324,118 @@ namespace Kingdoms.Tests
             LoginLoopbackTests.StepUntil(() => Manager.ActivePanelType == GamePanelType.DisconnectPanel);
 
             Assert.Equal(GamePanelType.DisconnectPanel, Manager.ActivePanelType);
+        }
+    }
+
+    /// <summary>
+    /// The client's transport (WebRequest, HTTPRequest, as ClientComponent sends) against a TLS
+    /// server of TLS 1.2 or later that writes its reply in pieces, each in its own record.
+    /// </summary>
+    [Collection("Engine")]
+    public class ClientTransportTests : IDisposable
+    {
+        readonly TcpListener m_listener = new TcpListener(IPAddress.Loopback, 0);
+        readonly BlockingCollection<string> m_replies = new BlockingCollection<string>();
+
+        public ClientTransportTests()
+        {
+            m_listener.Start();
+        }
+
+        public void Dispose()
+        {
+            WebRequest.DisconnectAll();
+            m_listener.Stop();
+        }
+
+        /// <summary>Sends one request, as ClientComponent does: a reply is its text (or length), an error its message.</summary>
+        void Send()
+        {
+            WebRequest.Send("http://" + m_listener.LocalEndpoint + "/?send.c&order=ping", (message, response) => m_replies.Add("error " + message),
+                (message, response) => m_replies.Add(response.BytesRead > 20 ? "bytes " + response.BytesRead : Encoding.UTF8.GetString(response.Bytes, 0, response.BytesRead)), null);
+        }
+
+        string NextReply()
+        {
+            string reply;
+            Assert.True(m_replies.TryTake(out reply, 10000));
+            return reply;
+        }
+
+        /// <summary>The connection's TLS stream, once the request has come.</summary>
+        SslStream Accept()
+        {
+            var tls = new SslStream(m_listener.AcceptTcpClient().GetStream());
+            tls.AuthenticateAsServer(new SslServerAuthenticationOptions
+            {
+                ServerCertificate = HttpStandIn.MakeCertificate("GALDAVIA_Server"),
+                EnabledSslProtocols = SslProtocols.Tls12 | SslProtocols.Tls13
+            });
+            var request = new StreamReader(tls, Encoding.ASCII);
+            while (request.ReadLine() != string.Empty) { }
+            return tls;
+        }
+
+        void Write(SslStream tls, string piece)
+        {
+            tls.Write(Encoding.ASCII.GetBytes(piece));
+            tls.Flush();
+            Thread.Sleep(100);
+        }
+
+        [Fact]
+        public void AChunkedReplyInPiecesGivesEachChunkWhole()
+        {
+            Send();
+            using (SslStream tls = Accept())
+            {
+                // The header alone, a size line cut before its LF, then a chunk larger than the read buffer.
+                Write(tls, "HTTP/1.1 200 OK\r\nTransfer-Encoding: chunked\r\n\r\n");
+                Write(tls, "5\r");
+                Write(tls, "\nhello\r\n");
+                Write(tls, "493e0\r\n" + new string('a', 300000) + "\r\n0\r\n\r\n");
+
+                Assert.Equal("hello", NextReply());
+                Assert.Equal("bytes 300000", NextReply());
+            }
+        }
+
+        [Fact]
+        public void AReplyWithItsLengthInPiecesGivesTheWholeBody()
+        {
+            Send();
+            using (SslStream tls = Accept())
+            {
+                Write(tls, "HTTP/1.1 200 OK\r\nContent-Length: 10\r\n\r\nhello");
+                Write(tls, "world");
+
+                Assert.Equal("helloworld", NextReply());
+            }
+        }
+
+        [Fact]
+        public void AFailedHandshakeIsReportedAndAConnectionClosedDuringItIsLeft()
+        {
+            // A server that answers the handshake in plain text.
+            Send();
+            using (TcpClient plain = m_listener.AcceptTcpClient())
+            {
+                plain.GetStream().Write(Encoding.ASCII.GetBytes("HTTP/1.1 400 Bad Request\r\n\r\n"));
+                Assert.Equal("error General_Message_SSL_Auth_Error", NextReply());
+            }
+
+            // The client leaves (as a scene change does) while its handshake waits for the server.
+            Send();
+            using (TcpClient silent = m_listener.AcceptTcpClient())
+            {
+                NetworkStream stream = silent.GetStream();
+                Assert.True(stream.Read(new byte[1], 0, 1) > 0);
+                WebRequest.DisconnectAll();
+                stream.ReadTimeout = 10000;
+                while (stream.Read(new byte[4096], 0, 4096) > 0) { }
+            }
+            Thread.Sleep(200);
+            Assert.Empty(m_replies);
         }
     }
 }
