@@ -125,8 +125,11 @@ public abstract class SharedRealmQuests
 
             if (deletion)
             {
-                // DELETE entries remove a quest loaded earlier; the name must already be active.
-                m_activeRealmQuests.RemoveAt(activeQuestIndex);
+                // DELETE entries remove a quest loaded earlier; one skipped as unknown is not there.
+                if (activeQuestIndex >= 0)
+                {
+                    m_activeRealmQuests.RemoveAt(activeQuestIndex);
+                }
             }
             else
             {
@@ -271,7 +274,11 @@ public abstract class SharedRealmQuests
                 bool deletion = skip0 == "DELETE";
                 if( deletion )
                 {
-                    m_activeRealmQuests.RemoveAt(activeQuestIndex);
+                    // A quest discarded or never added has nothing to remove.
+                    if (activeQuestIndex >= 0)
+                    {
+                        m_activeRealmQuests.RemoveAt(activeQuestIndex);
+                    }
                 }
                 else
                 {
@@ -284,9 +291,10 @@ public abstract class SharedRealmQuests
                     int gatedTypeCount = 0;
                     // When no count is present the word is taken as the single gated type, so the
                     // same word is not read again.
-                    if (!int.TryParse(gatedTypeCountString, out gatedTypeCount))
+                    bool hasGatedTypeCount = int.TryParse(gatedTypeCountString, out gatedTypeCount);
+                    if (!hasGatedTypeCount)
                     {
-                        // old quest data with no gated content
+                        // old quest data: a single gated type with no count before it
                         gatedTypeCount = 1;
                     }
 
@@ -296,7 +304,7 @@ public abstract class SharedRealmQuests
                         gatedTypes = new GatedContentType[gatedTypeCount];
                         for (int gatedIndex = 0; gatedIndex < gatedTypeCount; ++gatedIndex)
                         {
-                            gatedTypes[gatedIndex] = (GatedContentType)Enum.Parse(typeof(GatedContentType), ParsingHelpers.ReadWord(reader));
+                            gatedTypes[gatedIndex] = (GatedContentType)Enum.Parse(typeof(GatedContentType), hasGatedTypeCount ? ParsingHelpers.ReadWord(reader) : gatedTypeCountString);
                         }
                     }
 

@@ -327,8 +327,8 @@ namespace KingdomsClient
 
 			// Reshows so the portrait panel appears straight away when the group is already open.
 			if (IsVisible) {
-				Show();
 				m_currentTab = SetupsPanelGroupTabType.Portrait;
+				Show();
 			}
 		}
 

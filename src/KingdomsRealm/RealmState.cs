@@ -1243,6 +1243,11 @@ namespace KingdomsRealm
 			// The base rate comes from the current active markets, not from the markets argument.
 			// The argument affects only the staffing bonus.
 			int marketCount = ActiveMarkets.Count;
+			// The tables start at one market: with none there is no rate.
+			if (marketCount == 0)
+			{
+				return 0;
+			}
 			bool isCurrencyGold = currency == ResourceType.Gold;
 			// The market count is clamped to the last table entry, so counts beyond the table all
 			// share the highest rate. The gold table's length bounds the index for both tables.

@@ -119,19 +119,7 @@ namespace Kingdoms.Tests
             Transform bar = m_uiRoot.transform.Find("MessageBarNode");
             typeof(ClientComponent).GetProperty("MessageBar").SetValue(Camera.main.GetComponent<ClientRealm>(), new MessageBar(bar.gameObject));
             // The setups group's portrait tab, where Back returns.
-            Transform group = Node(m_uiRoot.transform.Find("ModalPanels"), "SetupsPanelGroupNode", typeof(UIPanel)).transform;
-            Tree(group, "TabPanel:G");
-            for (int i = 0; i < 5; i++)
-            {
-                Tree(group, "Tab" + i + "/Icon:BS", "Tab" + i + "/Background:S", "Tab" + i + "/Lock");
-            }
-            Transform portraitSetup = Node(group, "PortraitSetupNode", typeof(UIPanel)).transform;
-            Tree(portraitSetup, "Title:L", "Apply:B");
-            Node(portraitSetup, "Portrait", typeof(UITexture));
-            for (var attribute = PortraitAttributeType.Gender; attribute < PortraitAttributeType.Count; ++attribute)
-            {
-                Tree(portraitSetup, attribute + "/Next:B", attribute + "/Previous:B", attribute + "/Value:L");
-            }
+            Transform portraitSetup = PortraitSetupNodes(SetupsGroupNode());
             // The player's portrait, applied just before in the portrait setup.
             PortraitConfig before = ClientRealm.AvatarPortraitConfig;
             ClientRealm.AvatarPortraitConfig = PortraitConfig.CreateDefaultSetup();

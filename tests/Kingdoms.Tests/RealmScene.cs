@@ -146,6 +146,35 @@ namespace Kingdoms.Tests
         }
 
         /// <summary>
+        /// The setups panel group's node with its five tabs.
+        /// </summary>
+        protected Transform SetupsGroupNode()
+        {
+            Transform group = Node(m_uiRoot.transform.Find("ModalPanels"), "SetupsPanelGroupNode", typeof(UIPanel)).transform;
+            Tree(group, "TabPanel:G");
+            for (int i = 0; i < 5; i++)
+            {
+                Tree(group, "Tab" + i + "/Icon:BS", "Tab" + i + "/Background:S", "Tab" + i + "/Lock");
+            }
+            return group;
+        }
+
+        /// <summary>
+        /// The portrait tab's nodes in the setups group: its portrait and each attribute's buttons and value.
+        /// </summary>
+        protected Transform PortraitSetupNodes(Transform group)
+        {
+            Transform portraitSetup = Node(group, "PortraitSetupNode", typeof(UIPanel)).transform;
+            Tree(portraitSetup, "Title:L", "Apply:B");
+            Node(portraitSetup, "Portrait", typeof(UITexture));
+            for (var attribute = PortraitAttributeType.Gender; attribute < PortraitAttributeType.Count; ++attribute)
+            {
+                Tree(portraitSetup, attribute + "/Next:B", attribute + "/Previous:B", attribute + "/Value:L");
+            }
+            return portraitSetup;
+        }
+
+        /// <summary>
         /// The construction popup's nodes (every selection options panel closes it).
         /// </summary>
         protected Transform ConstructionPopupNodes()

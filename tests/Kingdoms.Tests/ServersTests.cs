@@ -302,10 +302,16 @@ namespace Kingdoms.Tests
             Assert.False(gold.Find("ExchangeButton").GetComponent<UIButton>().isEnabled);
         }
 
-        [Fact]
-        public async Task Quests_ThePanelListsTheServedQuestWithItsProgress()
+        [Theory]
+        [InlineData(null)]
+        // Older saves: a quest no longer in the data, skipped, then its DELETE entry; a DELETE entry
+        // for a quest never added; a gated type written without its count.
+        [InlineData("Version1 True False -1 3 Old_Quest False x 0 0 False Old_Quest DELETE Realm_Level4_Quest2 False x 60 20 False")]
+        [InlineData("True False -1 2 Old_Quest DELETE Realm_Level4_Quest2 Unordered Mining 0 1 CollectResources 0 False x 60 20 False")]
+        [InlineData("True False -1 1 Realm_Level4_Quest2 Unordered Mining Market 1 CollectResources 0 False x 60 20 False")]
+        public async Task Quests_ThePanelListsTheServedQuestWithItsProgress(string savedQuests)
         {
-            m_realm = await LoadServedRealm();
+            m_realm = await LoadServedRealm(dataDirectory: savedQuests == null ? null : ServedData(lines => lines[lines.IndexOf("RealmQuestSystem") + 1] = savedQuests));
 
             Transform item = m_ui.Find("NonModalPanels/QuestsInfoNode/RealmQuestsPage/RealmQuestGrid").GetChild(0);
             Assert.True(Manager.IsPanelVisible(GamePanelType.QuestsInfoPanel));
