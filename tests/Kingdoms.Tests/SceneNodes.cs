@@ -150,8 +150,9 @@ namespace Kingdoms.Tests
             camera.tag = "MainCamera";
             ClientRealm realm = camera.gameObject.AddComponent<ClientRealm>();
 
-            // Frames until the server's realm messages have built the realm, then a few more (the camera is set the frame after).
-            LoginLoopbackTests.StepUntil(() => realm.RealmWorldRendering != null);
+            // Frames until the server's realm messages have built the realm and the client's ConnectCompleted
+            // is acked (buttons wait for it), then a few more (the camera is set the frame after).
+            LoginLoopbackTests.StepUntil(() => realm.RealmWorldRendering != null && !realm.HasBlockingPendingMessage);
             Player.Run(5);
             return realm;
         }
