@@ -354,11 +354,15 @@ namespace Kingdoms.Tests
             m_listener.Stop();
         }
 
-        /// <summary>Sends one request, as ClientComponent does: a reply is its text (or length), an error its message.</summary>
+        /// <summary>
+        /// Sends one request, as ClientComponent does: a reply is its text (or length), an error its message.
+        /// It is sent from another thread: a connect that completes at once runs the handshake on the
+        /// sending thread, and this thread is the server.
+        /// </summary>
         void Send()
         {
-            WebRequest.Send("http://" + m_listener.LocalEndpoint + "/?send.c&order=ping", (message, response) => m_replies.Add("error " + message),
-                (message, response) => m_replies.Add(response.BytesRead > 20 ? "bytes " + response.BytesRead : Encoding.UTF8.GetString(response.Bytes, 0, response.BytesRead)), null);
+            ThreadPool.QueueUserWorkItem(_ => WebRequest.Send("http://" + m_listener.LocalEndpoint + "/?send.c&order=ping", (message, response) => m_replies.Add("error " + message),
+                (message, response) => m_replies.Add(response.BytesRead > 20 ? "bytes " + response.BytesRead : Encoding.UTF8.GetString(response.Bytes, 0, response.BytesRead)), null));
         }
 
         string NextReply()
